@@ -1,0 +1,27 @@
+namespace Welnora.Rush.Managers
+{
+	using Utils;
+	using Welnora.Utils;
+
+	public class SharingManager
+	{
+		public static void ShareScreenshot(int score)
+		{
+			string shareMessage = LanguageTexts.Common.ShareMessage;
+			string playUrl = GetUrel();
+			// Argument 0 of the message is the score and argument 1 is the link, on its own line.
+			string message = string.Format(shareMessage, score, "\n"+playUrl);
+			// The link is passed both inside the text and separately.
+			UserActivity.Instance.ShareScreenshot(message, playUrl);
+		}
+
+		private static string GetUrel()
+		{						
+			string d = string.Empty;
+			
+			d = "http://play.google.com/store/apps/details?id=com.example.versusrun";
+			
+			return d;
+		}
+	}
+}

@@ -1,0 +1,427 @@
+//-----------------------------
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+//-----------------------------
+
+namespace Welnora.Rush
+{
+    /// <summary>
+    /// Each Validate method takes one parsed configuration section, returns true only when every
+    /// expected field is present and parses, and sends one named exception to Bugsnag on failure so
+    /// the caller can skip that section.
+    /// </summary>
+    public static class RushFeaturesValidator
+    {
+        #region Settings Validation Methods
+
+        public static bool ValidateLanguageSettings(Dictionary<string, object> languageSettings)
+        {
+            var validationSuccess = true;
+
+            // ----  dictionary variables for code optimization  ----
+            // none
+            // -------------------------------------------------------
+
+            try
+            {
+                if(languageSettings != null && languageSettings.ContainsKey("LanguageOrder"))
+                {
+                    var langOrder = (Dictionary<string, object>)languageSettings["LanguageOrder"];
+
+                 // Only the values are parsed, as integers; the parse results are discarded, so
+                 // duplicate orders or gaps are accepted.
+                 foreach (var order in langOrder.Values) { int.Parse(order.ToString()); }
+                }
+                else {
+                    validationSuccess = false;
+                   }
+
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("LanguageSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateLevelSettings(Dictionary<string, object> levelSettings)
+        {
+            var validationSuccess = true;
+
+            try
+            {
+                // ----  dictionary variables for code optimization  ----
+                var availSettings = (Dictionary<string, object>)levelSettings["LevelAvailability"];
+                // A pipe-separated list such as "1|5|12" gives three IDs; an empty string or a
+                // trailing pipe makes int.Parse throw, which fails the section.
+                var levelsIDs = availSettings["Gameplay"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+                // Each level ID is paired with a pack index at the same position, so both lists
+                // must have the same number of entries.
+                var packsIDs = availSettings["PackIndex"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+                // -------------------------------------------------------
+
+                if (levelsIDs.Length != packsIDs.Length) validationSuccess = false;
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("LevelSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateGameSettings(Dictionary<string, object> gameSettings)
+        {
+            var validationSuccess = true;
+
+            try
+            {
+                // ----  dictionary variables for code optimization  ----  
+                var denSettings = (Dictionary<string, object>)gameSettings["GemDensity"];
+                var denBoards = denSettings["BoardSchedule"].ToString().Split('|').Select(arc => int.Parse(arc)).ToArray();
+                var denGems = denSettings["GemCount"].ToString().Split('|').Select(arc => int.Parse(arc)).ToArray();
+                // -------------------------------------------------------
+
+                if (denBoards.Length != denGems.Length) validationSuccess = false;
+                // Each pipe-separated entry must be two dash-separated integers, e.g. "3-10|8-20";
+                // a negative number such as "-5" splits into an empty part and fails.
+                var sliderSpeedsells = gameSettings["SliderSchedule"].ToString().Split('|').Select(rs => rs.Split('-').Select(arc => int.Parse(arc)).ToArray()).ToArray();
+                // The throw reuses the catch below, so a wrong pair length is reported the same
+                // way as a parse failure.
+                Array.ForEach(sliderSpeedsells, ss => { if (ss.Length != 2) throw new Exception(); });
+
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("GameSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateCommonSettings(Dictionary<string, object> commonSettings)
+        {
+            var validationSuccess = true;
+
+            try
+            {
+                // ----  dictionary variables for code optimization  ----
+                var ttxwVariables = (Dictionary<string, object>)commonSettings["CommonSettings"];
+
+                // Every CommonSettings value is parsed only to prove it exists and has the right
+                // type; a missing key throws and fails the whole section.
+                var rateShowFreq = int.Parse(ttxwVariables["ShowRateUsAfterPlayCount"].ToString());
+
+                // bool.Parse accepts "True" or "False" in any case, so the value must not be "1"
+                // or "0".
+                var bugsnagDisabled = bool.Parse(ttxwVariables["BugSnagDisabled"].ToString());
+                var bannerDisabled = bool.Parse(ttxwVariables["BannerDisabled"].ToString());
+
+                var getTimeSyntxRefreshInterval = int.Parse(ttxwVariables["GetAppDataInterval"].ToString());
+
+                // LevelPoolsSettings sits beside CommonSettings at the top level of the section,
+                // not inside it.
+                var availPoolsSettings = (Dictionary<string, object>)commonSettings["LevelPoolsSettings"];
+
+                var slDevicePoolSize = int.Parse(availPoolsSettings["SlowDevicePoolSize"].ToString());
+                var slDeviceLevelsPerLoad = int.Parse(availPoolsSettings["SlowDeviceLevelsPerLoad"].ToString());
+
+                var fsDevicePoolSize = int.Parse(availPoolsSettings["FastDevicePoolSize"].ToString());
+                var fsDeviceLevelsPerLoad = int.Parse(availPoolsSettings["FastDeviceLevelsPerLoad"].ToString());
+                // -------------------------------------------------------
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("CommonSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateEnemySettings(Dictionary<string, object> enemySettings)
+        {
+            var validationSuccess = true;
+
+            try
+            {
+                // ----  dictionary variables for code optimization  ----
+                var basicSettings = (Dictionary<string, object>)enemySettings["GameplayMappings"];
+                // Schedule and SettingGroups are positional pairs; a length mismatch marks failure
+                // but the loop below still runs so parse errors in the groups are also caught.
+                var basicScheduleSequence = basicSettings["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+                var basicGroupsSequence = basicSettings["SettingGroups"].ToString().Split('|');
+                // -------------------------------------------------------
+
+                if (basicScheduleSequence.Length != basicGroupsSequence.Length) validationSuccess = false;
+
+                foreach (var group in basicGroupsSequence)
+                {
+                    // Every name in SettingGroups must also be a top-level key of the section; a
+                    // missing one throws KeyNotFoundException.
+                    var settings = (Dictionary<string, object>)enemySettings[group];
+
+                    var schedule = settings["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+
+                    // float.Parse uses the current culture, so on a device whose decimal separator
+                    // is a comma, "0.5" can fail to parse.
+                    var delays = settings["Delays"].ToString().Split('|').Select(sl => float.Parse(sl)).ToArray();
+                    var jumpDurations = settings["JumpDurations"].ToString().Split('|').Select(sl => float.Parse(sl)).ToArray();
+                    var distances = settings["MaxDistances"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+
+                    // All four lists of one group are indexed together and must have equal length,
+                    // e.g. three schedule entries need three delays, three durations and three
+                    // distances.
+                    if ((schedule.Length != delays.Length) || (delays.Length != jumpDurations.Length) || (jumpDurations.Length != distances.Length))
+                        validationSuccess = false;
+                }
+
+                var invisibilityMap = (Dictionary<string, object>)enemySettings["InvisibilityMapping"];
+                // The invisibility lists are parsed but their lengths are not compared.
+                var invisibilityScheduleSequence = invisibilityMap["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+                var invisibilityShowScoresSequence = invisibilityMap["ShowAfterScore"].ToString().Split('|');
+
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("EnemySettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateNoAdsSettings(Dictionary<string, object> noAdsSettings)
+        {
+            var validationSuccess = true;
+
+            // ----  dictionary variables for code optimization  ----  
+            // none
+            // -------------------------------------------------------
+
+            try
+            {
+                // Only the presence of the IAP key is checked; any value, including an empty
+                // string, passes.
+                var IAPid = noAdsSettings["IAP"].ToString();
+            }
+            catch 
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("NoAdsSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateRewardedVideoSettings(Dictionary<string, object> rewardedVideoSettings)
+        {
+            var validationSuccess = true;
+
+            // ----  dictionary variables for code optimization  ----  
+            // none
+            // -------------------------------------------------------
+
+            try
+            {
+                // Both values must be integers; a decimal such as "2.5" fails.
+                var frequency = int.Parse(rewardedVideoSettings["Frequency"].ToString());
+                var videobonus = int.Parse(rewardedVideoSettings["GemCount"].ToString());
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("RewardedVideoSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateGemsSettings(Dictionary<string, object> gemsSettings)
+        {
+            var validationSuccess = true;
+
+            try {
+                // ----  dictionary variables for code optimization  ----
+                Dictionary<string, object> fGem = (Dictionary<string, object>)gemsSettings["Pack1"];
+                 // Each pack uses its own key name for the IAP id, e.g. "Pack2_IAP" inside Pack2.
+                 string fIAP = fGem["Pack1_IAP"].ToString();
+                 // Pack1 has no DiscountPercent field, unlike Pack2 and Pack3.
+                 int fAmnt = int.Parse(fGem["Amount"].ToString());
+
+                Dictionary<string, object> sGem = (Dictionary<string, object>)gemsSettings["Pack2"];
+                    string sIAP = sGem["Pack2_IAP"].ToString();
+                    int sAmnt = int.Parse(sGem["Amount"].ToString());
+                    float secondDCNT = float.Parse(sGem["DiscountPercent"].ToString());
+
+                Dictionary<string, object> tGem = (Dictionary<string, object>)gemsSettings["Pack3"];
+                    string tIAP = tGem["Pack3_IAP"].ToString();
+                    int tAmnt = int.Parse(tGem["Amount"].ToString());
+                    float thirdDCNT = float.Parse(tGem["DiscountPercent"].ToString());
+                // -------------------------------------------------------
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("GemsSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateThemeSettings(Dictionary<string, object> themeSettings)
+        {
+            var validationSuccess = true;
+
+            try
+            {
+                // ----  dictionary variables for code optimization  ----
+                Dictionary<string, object> themesVisibility = (Dictionary<string, object>)themeSettings["ThemesVisibility"];
+                // -------------------------------------------------------
+
+                if (themesVisibility.Keys.Count == 0) validationSuccess = false;
+
+                // Only keys whose value is true must be integer theme indices; hidden themes may
+                // have any key. A non-boolean value makes the cast throw.
+                foreach (string key in themesVisibility.Keys)
+                {
+                    var value = (bool)themesVisibility[key];
+                    if (value) int.Parse(key);
+                }
+
+                Dictionary<string, object> customColors = (Dictionary<string, object>)themeSettings["CustomColors"];
+
+                foreach (string key in customColors.Keys)
+                {
+                    string colorKey = customColors[key].ToString();
+                    // A color must be exactly "#" plus six characters, e.g. "#FF8800"; the six
+                    // characters are not checked to be hexadecimal.
+                    if (!colorKey.StartsWith("#") || colorKey.Length != 7) validationSuccess = false;
+                }
+
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("ThemeSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateHeroesSettings(Dictionary<string, object> heroSettings)
+        {
+            var validationSuccess = true;
+
+            // Social reward fields, when present, must hold one of these two exact names;
+            // comparison is case-sensitive.
+            List<string> constReward = new List<string> { "Ketchapp", "Welnora" };
+
+            try
+            {
+                // Each top-level key is one hero, and each hero must be a nested dictionary with
+                // an integer Index and a Status.
+                foreach (string key in heroSettings.Keys)
+                {
+                    Dictionary<string, object> heroData = (Dictionary<string, object>)heroSettings[key];
+                    int iData = int.Parse(heroData["Index"].ToString());
+
+                    string fData = null;
+                    if (heroData.ContainsKey("FBLikeReward"))
+                    {
+                        fData = heroData["FBLikeReward"].ToString();
+                        if (!constReward.Contains(fData)) validationSuccess = false;
+                    }
+
+
+                    string tData = null;
+                    if (heroData.ContainsKey("TwitterFollowReward"))
+                    {
+                        tData = heroData["TwitterFollowReward"].ToString();
+                        if (!constReward.Contains(tData)) validationSuccess = false;
+                    }
+
+                    string sData = heroData["Status"].ToString();
+                    // Any status outside these four exact strings fails the section.
+                    switch (sData)
+                    {
+                        case "Reversed": break;
+                        case "Disabled": break;
+                        case "Removed": break;
+                        case "Normal": break;
+                        default: validationSuccess = false; break;
+                    }
+
+                    // GemPrice is checked only for heroes without an FBLikeReward.
+                    if (fData == null && heroData.ContainsKey("GemPrice"))
+                    {
+                        int priceData = int.Parse(heroData["GemPrice"].ToString());
+                    }
+
+                    if (heroData.ContainsKey("Tags"))
+                    {
+                        string[] tagsData = heroData["Tags"].ToString().Split('|');
+                    }
+                }
+
+                // An empty hero list fails, checked after the loop so it also covers a section
+                // with no heroes at all.
+                if (heroSettings.Keys.Count == 0) validationSuccess = false;
+            }
+            catch(Exception)
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("HeroesSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        public static bool ValidateBonusSettings(Dictionary<string, object> bonusSettings) 
+        {
+            var validationSuccess = true;
+
+            try
+            {
+                // ----  dictionary variables for code optimization  ----
+                Dictionary<string,object> density = (Dictionary<string,object>)bonusSettings["PipeDensity"];
+                // Each schedule entry pairs with one dash-separated group of pipe counts at the
+                // same position, e.g. "1|10" with "2-3|4-5".
+                int[] boardsData = density["GameplaySchedule"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+                // GetLength(0) of this jagged array is its number of groups; groups may hold
+                // different counts.
+                int[][] densityData = density["PipeBoards"].ToString().Split('|').Select(rc => rc.Split('-').Select(rcn => int.Parse(rcn)).ToArray()).ToArray();
+                // -------------------------------------------------------
+
+                if (boardsData.Length != densityData.GetLength(0)) validationSuccess = false; 
+            }
+            catch
+            {
+                validationSuccess = false;
+            }
+
+            if (!validationSuccess) Bugsnag.Notify(new Exception("BonusSettingsValidationFailed"));
+
+            return validationSuccess;
+        }
+
+        #endregion
+    }
+}

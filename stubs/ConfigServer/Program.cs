@@ -1,0 +1,1 @@
+class ConfigServerMain { static void Main() { } }

@@ -1,4 +1,3 @@
-using Welnora.Core.Classes;
 using Welnora.Core.Utils;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Managers;

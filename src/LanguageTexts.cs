@@ -1,7 +1,6 @@
 using UnityEngine;
 using SmartLocalization;
 using Welnora.Rush.Skin;
-using Welnora.Rush.Ads.GemHeap;
 
 /// <summary>
 /// Groups the interface texts by screen; every getter reads the current language on each access, so

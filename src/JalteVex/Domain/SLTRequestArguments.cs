@@ -24,7 +24,7 @@ namespace JalteVex.Domain
 			_jsonSerializerSettings = new JsonSerializerSettings
 			{
 				NullValueHandling = NullValueHandling.Ignore,
-				ContractResolver = new SLTCamelCasePropertyNamesExceptDictionaryKeysContractResolver(),
+				ContractResolver = new Welnora.Core.Utils.Newtonsoft.Json.Serialization.CamelCasePropertyNamesExceptDictionaryKeysContractResolver(),
 			};
 		}
 

@@ -39,8 +39,10 @@ public event Action LoadComplete = () => { };
         {
             GameObject obj = new GameObject("[ResourceManager]");
             UnityEngine.Object.DontDestroyOnLoad(obj);
-            _monoBehaviour = obj.AddComponent<MonoBehaviour>();
+            _monoBehaviour = obj.AddComponent<CoroutineHost>();
         }
+
+        private class CoroutineHost : MonoBehaviour { }
 
         /// <summary>
         /// A scene can be registered once; a second call throws. The list is stored as given, not

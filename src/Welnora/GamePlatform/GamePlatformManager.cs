@@ -1,6 +1,5 @@
 using System;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 
 namespace Welnora.GamePlatform
 {

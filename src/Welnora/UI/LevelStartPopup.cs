@@ -2,7 +2,6 @@ using System.Collections;
 using Welnora.Rush.Skin;
 using UnityEngine;
 using System.Collections.Generic;
-using Welnora.CaptureThePoints;
 using SmartLocalization;
 using Welnora.UI;
 using Welnora.Core.Utils;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Soomla;
 using DG.Tweening;
-using LanguageTexts;
+using static LanguageTexts;
 using Welnora.Core.Utils;
 using Welnora.Rush.Managers;
 using Welnora.Rush.Skin;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Welnora.Rush.Managers;
-using Welnora.Rush.Smart;
 using Welnora.Rush.Utils;
 using Soomla;
 using Soomla.Store;

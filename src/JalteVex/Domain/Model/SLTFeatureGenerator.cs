@@ -17,7 +17,7 @@ namespace JalteVex.Domain.Model
         {
             TypeNameHandling = TypeNameHandling.None,
 			NullValueHandling = NullValueHandling.Ignore,
-            ContractResolver = new SLTCamelCasePropertyNamesExceptDictionaryKeysContractResolver(),
+            ContractResolver = new Welnora.Core.Utils.Newtonsoft.Json.Serialization.CamelCasePropertyNamesExceptDictionaryKeysContractResolver(),
             Converters = {
                 new SLTNestedDictionaryConverter(),
             }

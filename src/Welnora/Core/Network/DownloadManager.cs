@@ -59,7 +59,7 @@ namespace Welnora.Core.Network
             Execute();
         }
 
-        private void Destroy()
+        private void OnDestroy()
         {
             Dispose();
             _instance = null;

@@ -10,6 +10,10 @@ namespace Welnora.Core.Network
 
         private static MonoBehaviour _monoBehaviour;
 
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
+
 
         /// <summary>
         /// Runs on first use of the class and creates a hidden host object that survives scene
@@ -19,7 +23,7 @@ namespace Welnora.Core.Network
         {
             GameObject obj = new GameObject("[UrlDownloader]");
             UnityEngine.Object.DontDestroyOnLoad(obj);
-            _monoBehaviour = obj.AddComponent<MonoBehaviour>();
+            _monoBehaviour = obj.AddComponent<CoroutineHost>();
         }
 
         public static void Download(string url, Action<WWW> callback)

@@ -39,7 +39,8 @@ namespace Welnora.Rush.Gameplay
 				PoolUtils.AddToPool(gem, GONames.Gem);
 			}
 
-			List<Transform> obstacles = _obstacles.transform.Cast<Transform>().ToList();
+			// Child movers sit under their root mover, so every obstacle view below the container is returned.
+			List<Transform> obstacles = _obstacles.GetComponentsInChildren<ObstacleView>().Select(view => view.transform).ToList();
 			foreach (Transform obstacle in obstacles)
 			{
 				PoolUtils.AddToPool(obstacle, GONames.Obstacle);

@@ -1,9 +1,6 @@
 using DG.Tweening;
-using Welnora.Board;
 using Welnora.Pool;
 using Welnora.Rush.Managers;
-using Welnora.Rush.Managers.Status;
-using Welnora.Rush.Positions;
 using Welnora.Rush.Skin;
 using System;
 using System.Collections;

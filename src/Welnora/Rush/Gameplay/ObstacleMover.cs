@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Welnora.Core.Utils;
 using Welnora.Rush.Managers;
-using Welnora.Rush.SettingsLevel.Models;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,7 +116,7 @@ namespace Welnora.Rush.Gameplay
 
         /// <summary>
         /// When the last point resets after a delay, each child gets one extra point at the same
-        /// position with no delay, plus the root's last asset. This keeps child paths one entry
+        /// position with no delay, plus its own last asset again. This keeps child paths one entry
         /// longer than before, and _isFixed records that.
         /// </summary>
         private void FixPathIfLastIsResetWithDelay_HOTFIX()
@@ -132,7 +131,7 @@ namespace Welnora.Rush.Gameplay
 
                     child.movingPathPositions.Add(childLastPathPositionWithoutDelay);
 
-                    child.movingPathAssets.Add(movingPathAssets.Last());
+                    child.movingPathAssets.Add(child.movingPathAssets.Last());
                 }
 
                 _isFixed = true;

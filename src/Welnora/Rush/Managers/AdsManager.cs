@@ -52,14 +52,13 @@ namespace Welnora.Rush.Managers
             HZIncentivizedAd.Fetch();
         }
         /// <summary>
-        /// This always returns true, so every check below on it takes the "no ads purchased" path,
-        /// whatever PlayerPrefs holds.
+        /// True once OnNoAdsPurchased has saved the token.
         /// </summary>
         public bool IsNoAdsPurchased
         {
             get
             {
-                return true;
+                return PlayerPrefs.GetString(NoAdsPlayerPrefsToken, "false") == "true";
             }
         }
 
@@ -77,7 +76,7 @@ namespace Welnora.Rush.Managers
 
         public void OnNoAdsPurchased()
         {
-            // The token is stored as the string "true"; IsNoAdsPurchased does not read it back.
+            // The token is stored as the string "true", which IsNoAdsPurchased reads back.
             PlayerPrefs.SetString(NoAdsPlayerPrefsToken, "true");
             HZBannerAd.Hide();
         }

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Welnora.Core.Utils;
 using Welnora.Rush.Gameplay;
 using Welnora.UI;
-using Welnora.Utils;
 using UnityEngine;
 
 namespace Welnora.Rush.Managers
@@ -280,6 +279,7 @@ namespace Welnora.Rush.Managers
                     // Hitting an obstacle ends the turn: no step, score or tile creation.
                     return;
                 case RushCellType.MovingObstacle:
+                case RushCellType.MovingObstacleTransparent:
                     var mover = asset.View.GetComponent<ObstacleMover>();
 
                     if (mover.CheckCollidingWithHero(asset))

@@ -5,14 +5,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Soomla;
 using DG.Tweening;
-using Welnora.Analytics;
 using Welnora.Core.Utils;
 using Welnora.GamePlatform;
-using Welnora.Managers;
 using Welnora.Rush.Skin;
 using Welnora.Rush.Utils;
 using Welnora.UI;
-using Welnora.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

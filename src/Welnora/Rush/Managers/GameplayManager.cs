@@ -6,7 +6,6 @@ using DG.Tweening;
 using Welnora.Core.Utils;
 using Welnora.Rush.Gameplay;
 using Welnora.UI;
-using Welnora.Utils;
 using PathologicalGames;
 using UnityEngine;
 

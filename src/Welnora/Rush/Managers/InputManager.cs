@@ -50,6 +50,9 @@ namespace Welnora.Rush.Managers
 
         private void Update()
         {
+            if (Input.GetKeyDown(KeyCode.A)) CustomInputEvent(KeyCode.A);
+            if (Input.GetKeyDown(KeyCode.P)) CustomInputEvent(KeyCode.P);
+            if (Input.GetKeyDown(KeyCode.U)) CustomInputEvent(KeyCode.U);
             bool isTouchDown = Input.touchCount > 0;
 
             if (isTouchDown)

@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Facebook.MiniJSON;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Utils;
-using PersistenceSDK.CoreObjects;
 using JalteVex.Domain;
 using JalteVex.Domain.Model;
-using JalteVex.Domain.Model.Output;
-using JalteVex.Engine;
-using JalteVex.Engine.Facade;
-using JalteVex.Packages;
 using SmartLocalization;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
-using SaltrRemoteConfig;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Welnora.Platformers.Utils;
 using Welnora.Pool;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Utils;
@@ -101,6 +99,7 @@ namespace Welnora.Rush.Managers
 			CreateNextAssetBoard();
 
 			BoardCreatedEvent += EnableFirstBoardAssets;
+			BoardCreatedEvent -= OnObstaclesCreated;
 			BoardCreatedEvent += OnObstaclesCreated;
 		}
 
@@ -679,7 +678,8 @@ namespace Welnora.Rush.Managers
 				{
 					// The prefab variant is picked by the device's resolution class.
 					string pipeGemPrefabPath = "PipeGem_" + (MainLevelProvider.IsSDDevice() ? "sd" : "hd");
-					var pipeGemTransform = Instantiate(Resources.Load(pipeGemPrefabPath)) as GameObject;
+					var pipeGemTransform = pipeTransform.FindChild(GONames.PipeGem) != null ? pipeTransform.FindChild(GONames.PipeGem).gameObject : Instantiate(Resources.Load(pipeGemPrefabPath)) as GameObject;
+					pipeGemTransform.SetActive(true);
 					pipeGemTransform.transform.SetParent(pipeTransform);
 					pipeGemTransform.transform.localPosition = new Vector3(0, 0.2f, 0);
 					pipeGemTransform.name = "PipeGem";

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welnora.Core.Utils;
-using Welnora.Framework.Game.Config;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Utils;
-using PersistenceSDK.CoreObjects;
 using JalteVex.Domain;
 using JalteVex.Domain.InternalModel.Matrix;
 using JalteVex.Domain.Model;
 using JalteVex.Domain.Model.Matrix;
-using JalteVex.Engine;
-using JalteVex.Engine.Facade;
-using JalteVex.Packages;
 using UnityEngine;
 
 namespace Welnora.Rush.Managers
@@ -335,7 +330,7 @@ namespace Welnora.Rush.Managers
                                     asset.AltPositions.Where(item => item.Tags != null && !item.Tags.Contains("tile")).Count() > 0)
                                 {
                                     var mObstacleCoords = new List<Vector2>();
-                                    var mObstacleType = asset.Token == AssetTokenMovingObstacleCollider ? RushCellType.MovingObstacleCollider : RushCellType.MovingObstacle;
+                                    var mObstacleType = asset.Token == AssetTokenMovingObstacleCollider ? RushCellType.MovingObstacleTransparent : RushCellType.MovingObstacle;
                                     var mObstacle = new RushCell(diagonalBoardRowIndex, diagonalBoardColIndex, mObstacleType, asset.Name);
 
                                     var listOfMovingObstacles = new List<MovingObstaclePoint>();

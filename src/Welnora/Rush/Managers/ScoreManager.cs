@@ -1,7 +1,6 @@
 namespace Welnora.Rush.Managers
 {
 	using UnityEngine;
-	using Features.Social;
 	using Assets.Scripts.Soomla;
 
 	public class ScoreManager
@@ -26,8 +25,7 @@ namespace Welnora.Rush.Managers
 
 		public static int GemsBalance
 		{
-			// Returns a fixed value and does not read any balance.
-			get { return 999999999; }
+			get { return SoomlaScript.Instance.GetGemBalance(); }
 		}
 
 		public static int Score 

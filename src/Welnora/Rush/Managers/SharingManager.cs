@@ -1,7 +1,6 @@
 namespace Welnora.Rush.Managers
 {
 	using Utils;
-	using Welnora.Utils;
 
 	public class SharingManager
 	{

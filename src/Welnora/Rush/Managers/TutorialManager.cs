@@ -4,19 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Welnora.GameData;
-using Welnora.SaveManager;
 using Welnora.UI;
-using Welnora.UI.Animation;
-using Welnora.Utils;
 using Welnora.Core.Utils;
-using Welnora.Display;
 using Welnora.Rush.Skin;
-using Welnora.Rush.Skin.Spine;
 using Welnora.Rush.Gameplay;
-using Welnora.Core.Ease;
-using Welnora.Rush.DisplayManagment;
-using Welnora.Rush.Gameplay.UI;
 
 using DG.Tweening;
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using Welnora.UI;
-using Welnora.UI.Popups;
 using Welnora.Rush.Skin;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Managers;
-using Welnora.Core.Preloader;
 
 namespace Welnora.Rush.Skin
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Welnora.Rush.Skin;
-using Welnora.Rush.Hero;
 using Welnora.Rush.Utils;
 using Soomla.Store;
 
@@ -86,7 +85,7 @@ namespace Welnora.Rush.Skin
         /// Rebuilds and caches the display name on every call from the current hero and enemy, so
         /// the name follows the reversed state.
         /// </summary>
-        public string SkinPairName(int fontSize)
+        public string SkinPairName(int fontSize = 60)
         {
             SkinItem firstSkin = SkinItems.Instance.GetSkinItemById(heroSkinId);
             SkinItem secondSkin = SkinItems.Instance.GetSkinItemById(enemySkinId);

@@ -10,7 +10,7 @@ namespace Welnora.Core.Utils.Newtonsoft.Json.Serialization
             JsonDictionaryContract contract = base.CreateDictionaryContract(objectType);
             // Properties are still camelCased but dictionary keys keep their case: property
             // PlayerName becomes playerName, a key PlayerName stays.
-            contract.PropertyNameResolver = propertyName => propertyName;
+            contract.DictionaryKeyResolver = propertyName => propertyName;
 
             return contract;
         }

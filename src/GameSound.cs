@@ -1,0 +1,12 @@
+public enum GameSound
+{
+    ButtonTap,
+    Reverse,
+    GemCollect,
+    HeroFall,
+    EnterPipe,
+    ExitPipe,
+    SliderCollect,
+    Hit,
+    Step
+}

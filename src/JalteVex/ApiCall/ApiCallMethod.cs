@@ -1,0 +1,7 @@
+namespace JalteVex.ApiCall
+{
+    public enum ApiCallMethod
+    {
+        Post
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalteVex.Domain
+{
+    public enum SLTErrorStatusCode
+    {
+        Unknown,
+        ApiError
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Names of the sprites UIResourceManager holds.
+/// </summary>
+public enum UIResourceName
+{
+    StartPopupLogo
+}

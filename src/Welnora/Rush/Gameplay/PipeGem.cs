@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Welnora.Rush.Gameplay
+{
+    /// <summary>
+    /// The gem badge over a main-level pipe.
+    /// </summary>
+    public class PipeGem : MonoBehaviour
+    {
+        public void Hide()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

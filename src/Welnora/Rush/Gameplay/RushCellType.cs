@@ -1,0 +1,14 @@
+namespace Welnora.Rush.Gameplay
+{
+    public enum RushCellType
+    {
+        Free,
+        Tile,
+        Obstacle,
+        MovingObstacle,
+        MovingObstacleTransparent,
+        Slider,
+        Gem,
+        Pipe
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welnora.Rush.Managers
+{
+    public enum InputType
+    {
+        Left,
+        Right
+    }
+}

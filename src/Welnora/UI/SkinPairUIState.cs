@@ -1,0 +1,9 @@
+namespace Welnora.UI
+{
+    public enum SkinPairUIState
+    {
+        Locked,
+        Unlocked,
+        Selected
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the native alert-box plugin: shows nothing, logs the box and keeps its callback until the host answers.
+using System;
+using UnityEngine;
+
+public class NativeDialogs
+{
+    private static NativeDialogs _instance;
+
+    private string[] _buttons;
+    private Action<string> _callback;
+
+    public static NativeDialogs Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new NativeDialogs();
+            }
+            return _instance;
+        }
+    }
+
+    public void ShowMessageBox(string title, string message, string[] buttons, bool cancelable, Action<string> callback)
+    {
+        Debug.Log("NativeDialogs: [" + title + "] " + message + " buttons: " + string.Join(" | ", buttons));
+        _buttons = buttons;
+        _callback = callback;
+    }
+
+    /// <summary>
+    /// For the host: presses the button with this label on the open box. False if no open box has it.
+    /// </summary>
+    public static bool Answer(string buttonLabel)
+    {
+        NativeDialogs dialogs = Instance;
+        if (dialogs._callback == null || Array.IndexOf(dialogs._buttons, buttonLabel) < 0)
+        {
+            Debug.Log("NativeDialogs: no open box with the button '" + buttonLabel + "'");
+            return false;
+        }
+        Action<string> callback = dialogs._callback;
+        dialogs._callback = null;
+        dialogs._buttons = null;
+        callback(buttonLabel);
+        return true;
+    }
+}

@@ -70,9 +70,15 @@ namespace Example
             }
         }
 
+        static ILookup<string, Type> _components;
+
         public static Type TypeOf(string name)
         {
-            Type[] found = Assemblies.SelectMany(a => a.GetTypes()).Where(t => t.Name == name && typeof(Component).IsAssignableFrom(t)).ToArray();
+            if (_components == null)
+            {
+                _components = Assemblies.SelectMany(a => a.GetTypes()).Where(t => typeof(Component).IsAssignableFrom(t)).ToLookup(t => t.Name);
+            }
+            Type[] found = _components[name].ToArray();
             if (found.Length != 1)
             {
                 throw new ArgumentException(found.Length + " component types named " + name);

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using PathologicalGames;
 using UnityEngine;
-using Welnora.Core.Platformer2D;
+using UnityEngine.UI;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Skin;
 using Welnora.UI;
@@ -88,7 +88,7 @@ namespace Example
             {
                 ["Obstacle"] = Enumerable.Range(0, ThemeCount).Select(i => Obstacle("Obstacle" + i)).ToList(),
                 ["Pipe"] = Enumerable.Range(0, ThemeCount).Select(i => "Pipe" + i).Append("PipeBonus").Select(Pipe).ToList(),
-                ["Gem"] = new List<GameObject> { Gem("Gem"), Gem("GemBonus"), Piece("GemFloater", "Gem", ": GemFloater") },
+                ["Gem"] = new List<GameObject> { Gem("Gem"), Gem("GemBonus"), Piece("GemFloater", "Gem", ": GemFloater", "Text: Text") },
                 ["Slider"] = new List<GameObject> { Piece("Slider", "Slider", ": View", "View: SpriteRenderer") },
                 ["Tile"] = new List<GameObject> { Piece(TilePrefabName, "Tile", ": View", "View: SpriteRenderer") },
                 ["Default"] = new List<GameObject>()

@@ -4,8 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
+using Welnora.Rush.Gameplay;
+using Welnora.Rush.Managers;
 using Welnora.UI;
 
 namespace Example
@@ -13,6 +17,7 @@ namespace Example
     public static class Program
     {
         const int SettleFrames = 5;
+        const int MaxTexts = 12;
 
         public static void Main(string[] args)
         {
@@ -33,10 +38,10 @@ namespace Example
                 Say(line);
                 if (!Run(line))
                 {
-                    break;
+                    return;
                 }
             }
-            Say("quit");
+            Say("quit (end of input)");
         }
 
         static bool Run(string line)
@@ -112,11 +117,15 @@ namespace Example
             if (freeSpace != null)
             {
                 Say("tap hits " + PathOf(freeSpace.transform));
-                freeSpace.onClick.Invoke();
+                UiEvents.Send(freeSpace.onClick.Invoke);
             }
             EngineHost.RunFrames(SettleFrames);
         }
 
+        /// <summary>
+        /// The free-space button under a finger on the middle of the screen: the topmost one, unless
+        /// a popup or blocker drawn above it takes the touch first.
+        /// </summary>
         static Button TopFreeSpace()
         {
             if (UIManager.Instance == null)
@@ -124,9 +133,20 @@ namespace Example
                 return null;
             }
             string[] names = { "FreeSpace", "Freespace", "SettingsFreeSpace" };
-            return UIManager.Instance.GetComponentsInChildren<Button>()
-                .Where(b => names.Contains(b.name) && b.interactable)
-                .LastOrDefault();
+            foreach (Transform layer in UIManager.Instance.transform.Cast<Transform>().Reverse().Where(t => t.gameObject.activeSelf))
+            {
+                Button freeSpace = layer.GetComponentsInChildren<Button>().LastOrDefault(b => names.Contains(b.name) && b.interactable);
+                Popup popup = layer.GetComponent<Popup>();
+                if (freeSpace != null)
+                {
+                    return freeSpace;
+                }
+                if ((popup != null && !(popup is HelpUI || popup is SettingsPopup)) || layer.GetComponent<Image>() != null)
+                {
+                    return null;
+                }
+            }
+            return null;
         }
 
         static bool UiTakesClicks()
@@ -137,9 +157,7 @@ namespace Example
 
         static void Click(string path)
         {
-            int slash = path.IndexOf('/');
-            GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
-            Transform target = root == null ? null : slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
+            Transform target = FindPath(path);
             Button button = target == null ? null : target.GetComponent<Button>();
             Toggle toggle = target == null ? null : target.GetComponent<Toggle>();
             if (button == null && toggle == null)
@@ -164,19 +182,44 @@ namespace Example
             }
             if (button != null)
             {
-                button.onClick.Invoke();
+                UiEvents.Send(button.onClick.Invoke);
             }
             else
             {
                 // The setter raises onValueChanged, as in Unity.
-                toggle.isOn = !toggle.isOn;
-                Say(path + " isOn=" + toggle.isOn);
+                Say(path + " isOn=" + !toggle.isOn);
+                UiEvents.Send(() => toggle.isOn = !toggle.isOn);
             }
             EngineHost.RunFrames(SettleFrames);
         }
 
         /// <summary>
-        /// Prints every popup and HUD element on screen, with the texts it shows.
+        /// "Root/a/b": a root object, then children by name; "#2" is the third child, for items
+        /// that share a name.
+        /// </summary>
+        static Transform FindPath(string path)
+        {
+            string[] parts = path.Split('/');
+            GameObject root = GameObject.Find(parts[0]);
+            Transform t = root == null ? null : root.transform;
+            for (int i = 1; i < parts.Length && t != null; i++)
+            {
+                int index;
+                if (parts[i].StartsWith("#") && int.TryParse(parts[i].Substring(1), out index))
+                {
+                    t = index < t.childCount ? t.GetChild(index) : null;
+                }
+                else
+                {
+                    t = t.Find(parts[i]);
+                }
+            }
+            return t;
+        }
+
+        /// <summary>
+        /// Prints every popup, HUD element and tutorial overlay on screen, with the texts it shows and
+        /// the buttons it offers, then the board around the hero during a run.
         /// </summary>
         static void PrintScreen()
         {
@@ -189,7 +232,8 @@ namespace Example
             foreach (Transform t in UIManager.Instance.GetComponentsInChildren<Transform>())
             {
                 bool isPanel = t.GetComponent<Popup>() != null || t.GetComponent<ScoreUI>() != null || t.GetComponent<GemUI>() != null
-                    || t.GetComponent<GemAddedUI>() != null || t.GetComponent<SoundSettingsPanel>() != null || t.name == "TextHint";
+                    || t.GetComponent<GemAddedUI>() != null || t.GetComponent<SoundSettingsPanel>() != null
+                    || (t.parent != null && t.parent.name == "Tutorials");
                 if (isPanel && !shown.Any(p => t.IsChildOf(p)))
                 {
                     shown.Add(t);
@@ -198,8 +242,83 @@ namespace Example
             Say("screen:" + (shown.Count == 0 ? " (nothing)" : ""));
             foreach (Transform panel in shown)
             {
-                var texts = panel.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => t.name + "=\"" + t.text + "\"");
-                Console.WriteLine("  " + PathOf(panel) + ": " + string.Join(", ", texts));
+                var texts = panel.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text))
+                    .Select(t => t.name + "=\"" + t.text.Replace("\n", " ") + "\"").ToList();
+                Console.WriteLine("  " + PathOf(panel) + ": " + string.Join(", ", texts.Take(MaxTexts))
+                    + (texts.Count > MaxTexts ? " ... (" + (texts.Count - MaxTexts) + " more)" : ""));
+                // Items that share a name are told apart by index ("#3"), a run of them is shown once.
+                var buttons = panel.GetComponentsInChildren<Selectable>().Where(b => b.interactable)
+                    .Select(b => ClickPath(b.transform, panel) + (b is Toggle ? "[" + (((Toggle)b).isOn ? "on" : "off") + "]" : ""))
+                    .GroupBy(path => Regex.Replace(path, "#[0-9]+", "#i"))
+                    .Select(g => g.Count() == 1 ? g.First() : g.Key + " (i=" + g.First().Split('#')[1].Split('/')[0] + ".." + g.Last().Split('#')[1].Split('/')[0] + ")");
+                if (buttons.Any())
+                {
+                    Console.WriteLine("    click: " + string.Join(", ", buttons));
+                }
+            }
+            // The board is shown while nothing but the in-run overlays covers it.
+            if (!shown.Any(p => p.GetComponent<Popup>() != null && !(p.GetComponent<Popup>() is HelpUI || p.GetComponent<Popup>() is StaticTutorial || p.GetComponent<Popup>() is DynamicTutorial)))
+            {
+                PrintBoard();
+            }
+        }
+
+        static string ClickPath(Transform t, Transform panel)
+        {
+            if (t == panel)
+            {
+                return "";
+            }
+            string name = t.name;
+            if (t.parent.Cast<Transform>().Count(c => c.name == t.name) > 1)
+            {
+                name = "#" + t.parent.Cast<Transform>().ToList().IndexOf(t);
+            }
+            string parentPath = ClickPath(t.parent, panel);
+            return parentPath.Length == 0 ? name : parentPath + "/" + name;
+        }
+
+        /// <summary>
+        /// The rows just ahead of the hero, top row first: each tap hops one row up and one column
+        /// left or right.
+        /// </summary>
+        static void PrintBoard()
+        {
+            GameManager game = GameManager.Instance;
+            Hero hero = Hero.Instance;
+            if (game == null || hero == null)
+            {
+                return;
+            }
+            Transform boardManager = game.transform.parent.Find(game.isInBonusLevel ? "BonusBoardManager" : "RushBoardManager");
+            RushBoardManager board = boardManager == null ? null : boardManager.GetComponent<RushBoardManager>();
+            if (board == null || board.BoardHeight == 0)
+            {
+                return;
+            }
+            Enemy enemy = Enemy.Instance;
+            bool enemyShown = enemy != null && enemy.view != null && enemy.view.enabled;
+            Console.WriteLine("  board (H hero, E enemy, # obstacle, M moving obstacle, * gem, O pipe, = slider, . path)"
+                + (enemyShown ? ", enemy " + (hero.Row - enemy.Row) + " rows behind:" : ":"));
+            for (int row = hero.Row + 6; row >= hero.Row - 3; row--)
+            {
+                var line = new StringBuilder("   |");
+                for (int col = 0; col < RushBoardManager.BoardWidth; col++)
+                {
+                    if (row == hero.Row && col == hero.Col)
+                    {
+                        line.Append('H');
+                    }
+                    else if (enemyShown && row == enemy.Row && col == enemy.Col)
+                    {
+                        line.Append('E');
+                    }
+                    else
+                    {
+                        line.Append(" .#MM=*O"[(int)board.GetAssetAt(row, col).Cell.Type]);
+                    }
+                }
+                Console.WriteLine(line.Append('|'));
             }
         }
 
@@ -211,6 +330,34 @@ namespace Example
         static void Say(string text)
         {
             Console.WriteLine("> " + text);
+        }
+    }
+
+    /// <summary>
+    /// Stands in for Unity's event system: clicks are delivered during the next frame's Update, so
+    /// what they start (a scene load, a coroutine) runs as it would on a device.
+    /// </summary>
+    public class UiEvents : MonoBehaviour
+    {
+        static readonly Queue<Action> Pending = new Queue<Action>();
+        static UiEvents _instance;
+
+        public static void Send(Action click)
+        {
+            if (_instance == null)
+            {
+                _instance = new GameObject("[UiEvents]").AddComponent<UiEvents>();
+                DontDestroyOnLoad(_instance.gameObject);
+            }
+            Pending.Enqueue(click);
+        }
+
+        void Update()
+        {
+            while (Pending.Count > 0)
+            {
+                Pending.Dequeue()();
+            }
         }
     }
 }

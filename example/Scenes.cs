@@ -1,14 +1,12 @@
 // The scenes the game loads ("Splash", "Main"), built in code with just the objects, components
 // and serialized values the scripts look up. Tests build their scenes through these builders too.
-using Assets.Scripts.Soomla;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.UI;
-using Welnora.Core.Utils;
 using Welnora.Rush;
-using Welnora.Rush.Gameplay;
 using Welnora.Rush.Managers;
 using Welnora.Rush.Skin;
+using Welnora.Rush.Utils;
 using Welnora.UI;
 using static Example.Build;
 
@@ -30,14 +28,13 @@ namespace Example
         {
             new GameObject("MainSceneLoader").AddComponent<MainSceneLoader>();
             new GameObject("ResolutionBasedIniter").AddComponent<ResolutionBasedIniter>();
-            new GameObject("RushSaltr").AddComponent<RushSaltr>();
-            new GameObject("AudioPlayer").AddComponent<AudioPlayer>();
             BuildUI();
         }
 
         public static void BuildMain()
         {
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0f, 0f, -10f);
             Table(camera, ": Camera SmoothMover", "Background: SpriteRenderer");
 
             var managers = new GameObject("Managers");
@@ -51,16 +48,15 @@ namespace Example
             }
             Table(new GameObject("Hero"), ": Hero SkinChanger", "View: SpriteRenderer");
             Table(new GameObject("Enemy"), ": Enemy SkinChanger", "View: SpriteRenderer");
-            Add<Enemy>(GameObject.Find("Enemy")).view = Add<SpriteRenderer>(GameObject.Find("Enemy"), "View");
 
             foreach (string single in new[] { "HeroController", "EnemyController", "ThemeManager", "SkinManager", "RateUsManager",
-                "AdsManager", "SoomlaScript", "Bugsnag", "ResolutionBasedIniter" })
+                "AdsManager", "SoomlaScript", "Bugsnag", "ResolutionBasedIniter", "RushSaltr", "AudioPlayer" })
             {
                 new GameObject(single).AddComponent(TypeOf(single));
             }
             Table(new GameObject("TutorialManager"), ": TutorialManager PlexTimer");
 
-            // Theme id = index; the colours are the title logo's per-theme colours.
+            // One background colour per theme id (the list index).
             var themes = new System.Collections.Generic.List<ThemeSettings>();
             foreach (string hex in ThemeColors)
             {
@@ -77,18 +73,15 @@ namespace Example
 
         /// <summary>
         /// The persistent canvas: every popup, HUD element and tutorial overlay UIManager and the
-        /// popups find by path. Only the splash, loading screen and gem counter start visible.
+        /// popups find by path, in drawing order (later children cover earlier ones). Only the
+        /// splash, loading screen and gem counter start visible.
         /// </summary>
         static void BuildUI()
         {
             var ui = new GameObject("UIManager", typeof(RectTransform));
             ui.AddComponent<Canvas>();
-            Table(ui, "EventSystem", "Splash: Image Splash", "LoadingPopup: Image LoadingPopup", "LoadingPopup/TxtLoading: Text",
-                "!ScoreUI: ScoreUI", "ScoreUI/TxtScore: Text", "!ScoreUI/Highscore: Image",
-                "!GemUI: CanvasGroup GemUI", "GemUI/TxtGemCount: Text",
-                "GemAddedUI: Animator GemAddedUI", "GemAddedUI/TextGemCount: Text");
-            // The "gems added" clip fades the gem counter in.
-            EngineHost.AddAnimationEvent(Add<Animator>(ui, "GemAddedUI"), "ShowGemsAdded", "ShowGem", 0.5f);
+            Table(ui, "!ScoreUI: ScoreUI", "ScoreUI/TxtScore: Text", "!ScoreUI/Highscore: Image",
+                "!GemUI: CanvasGroup GemUI", "GemUI/TxtGemCount: Text", "!HelpUI: HelpUI", "HelpUI/BtnHelp: Button");
 
             Table(ui, "!LevelStartPopup: CanvasGroup LevelStartPopup", "LevelStartPopup/Blocker: Image", "LevelStartPopup/Mask: Image",
                 "LevelStartPopup/Logo: Image UILogo", "LevelStartPopup/FreeSpace: Button",
@@ -106,11 +99,8 @@ namespace Example
             Table(ui, "!SettingsPopup: SettingsPopup", "SettingsPopup/Label: Text", "SettingsPopup/Buttons/BtnIAP/Button: Button",
                 "SettingsPopup/Buttons/BtnLanguage/Button: Button", "SettingsPopup/Buttons/BtnNoAds/Button: Button",
                 "SettingsPopup/Buttons/BtnMusic/Button: Toggle", "SettingsPopup/Buttons/BtnSounds/Button: Toggle",
-                "SettingsPopup/BtnLike: Button", "SettingsPopup/BtnLike/InfoPanel/TextLike: Text", "SettingsPopup/BtnLike/InfoPanel/TextLiked: Text");
-
-            Table(ui, "!LanguagePopup: LanguagePopup", "LanguagePopup/TxtTitle: Text", "LanguagePopup/Buttons/BtnBack/Button: Button",
-                "LanguagePopup/Languages/LanguageItem: Button", "LanguagePopup/Languages/LanguageItem/Text: Text",
-                "LanguagePopup/Languages/LanguageItem/Selected: Image");
+                "SettingsPopup/BtnLike: Button", "SettingsPopup/BtnLike/InfoPanel/TextLike: Text", "SettingsPopup/BtnLike/InfoPanel/TextLiked: Text",
+                "!Blocker: Image");
 
             Table(ui, "!LevelEndPopup: LevelEndPopup", "LevelEndPopup/FreeSpace: Button", "LevelEndPopup/TxtScore: Text",
                 "LevelEndPopup/TxtBestLabel: Text", "LevelEndPopup/TxtBestScore: Text", "LevelEndPopup/TxtTapToReplay: Text",
@@ -148,13 +138,17 @@ namespace Example
                 Table(ui, "BuyGemsPopup/Packs/Pack" + i + "/Button: Button", "BuyGemsPopup/Packs/Pack" + i + "/TxtAmount: Text");
             }
 
-            Table(ui, "!PausePopup: PausePopup", "PausePopup/Freespace: Button", "PausePopup/Buttons/BtnPlay/Button: Button",
-                "PausePopup/Buttons/BtnSounds/Button: Toggle", "PausePopup/Buttons/BtnSounds/Button/Text: Text",
-                "PausePopup/Buttons/BtnMusic/Button: Toggle", "PausePopup/Buttons/BtnMusic/Button/Text: Text",
-                "!HelpUI: HelpUI", "HelpUI/BtnHelp: Button",
+            Table(ui, "!LanguagePopup: LanguagePopup", "LanguagePopup/TxtTitle: Text", "LanguagePopup/Buttons/BtnBack/Button: Button",
+                "LanguagePopup/Languages/LanguageItem: Button", "LanguagePopup/Languages/LanguageItem/Text: Text",
+                "LanguagePopup/Languages/LanguageItem/Selected: Image",
                 "!SoundSettingsPanel: SoundSettingsPanel", "SoundSettingsPanel/Buttons/BtnSounds/Button: Toggle",
                 "SoundSettingsPanel/Buttons/BtnMusic/Button: Toggle",
-                "!Blocker: Image", "!ScreenFader: Image ScreenFader");
+                "!PausePopup: PausePopup", "PausePopup/Freespace: Button", "PausePopup/Buttons/BtnPlay/Button: Button",
+                "PausePopup/Buttons/BtnSounds/Button: Toggle", "PausePopup/Buttons/BtnSounds/Button/Text: Text",
+                "PausePopup/Buttons/BtnMusic/Button: Toggle", "PausePopup/Buttons/BtnMusic/Button/Text: Text",
+                "GemAddedUI: Animator GemAddedUI", "GemAddedUI/TextGemCount: Text");
+            // The "gems added" clip fades the gem counter in.
+            EngineHost.AddAnimationEvent(Add<Animator>(ui, "GemAddedUI"), "ShowGemsAdded", "ShowGem", 0.5f);
 
             Table(ui, "!Tutorials/TextHint: Text",
                 "!Tutorials/StaticTutorial: StaticTutorial", "Tutorials/StaticTutorial/TutStaticRight/HintText: Text",
@@ -168,6 +162,9 @@ namespace Example
                 "Tutorials/TutorialObstacles/Arrows: CanvasGroup", "Tutorials/TutorialObstacles/Arrows/Txt: Text",
                 "!Tutorials/TutorialBonus: CanvasGroup", "Tutorials/TutorialBonus/TxtStart: Text",
                 "!Tutorials/TutorialTouchHinter", "Tutorials/TutorialTouchHinter/ViewLeft: Image", "Tutorials/TutorialTouchHinter/ViewRight: Image");
+
+            Table(ui, "!ScreenFader: Image ScreenFader", "LoadingPopup: Image LoadingPopup", "LoadingPopup/TxtLoading: Text",
+                "Splash: Image Splash", "EventSystem");
 
             // The skin preview's page pool lives with the canvas, since the preview is set up in Splash.
             var pool = Add<SpawnPool>(ui, "SkinViewItemPool");

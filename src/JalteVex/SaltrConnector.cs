@@ -483,7 +483,7 @@ namespace JalteVex
 
                     GetAppDataSuccess(sltAppData);
                 }
-                else if (sltAppData != null && sltAppData.Error != null)
+                else if (sltAppData.Error != null)
                 {
                     GetAppDataFail(sltAppData.Error);
                 }

@@ -274,6 +274,7 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) { return _children[index]; }
+        public int GetSiblingIndex() { return _parent is null ? 0 : _parent._children.IndexOf(this); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t is not null; t = t._parent) { if (ReferenceEquals(t, p)) return true; } return false; }
 
         /// <summary>Finds a descendant by "a/b/c" path of child names (inactive ones included).</summary>

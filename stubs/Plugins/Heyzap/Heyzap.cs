@@ -11,102 +11,84 @@ namespace Heyzap
         }
     }
 
-    public static class HZInterstitialAd
+    public delegate void AdDisplayListener(string state, string tag);
+
+    /// <summary>
+    /// One ad kind: available once fetched; showing it reports its states to the display listener.
+    /// </summary>
+    internal class AdUnit
     {
-        public delegate void AdDisplayListener(string state, string tag);
+        private readonly string _name;
+        private readonly string[] _shownStates;
+        private AdDisplayListener _listener;
+        private bool _isFetched;
 
-        private static AdDisplayListener _listener;
-        private static bool _isFetched;
+        public AdUnit(string name, params string[] shownStates)
+        {
+            _name = name;
+            _shownStates = shownStates;
+        }
 
-        public static void SetDisplayListener(AdDisplayListener listener)
+        public void SetDisplayListener(AdDisplayListener listener)
         {
             _listener = listener;
         }
 
-        public static void Fetch()
+        public void Fetch()
         {
             _isFetched = true;
             Report("available");
         }
 
-        private static void Report(string state)
+        public bool IsAvailable()
+        {
+            return _isFetched;
+        }
+
+        public void Show()
+        {
+            Debug.Log("Heyzap: " + _name + " ad " + (_isFetched ? "shown" : "not fetched"));
+            foreach (string state in _isFetched ? _shownStates : new[] { "failed" })
+            {
+                Report(state);
+            }
+        }
+
+        private void Report(string state)
         {
             if (_listener != null)
             {
                 _listener(state, "default");
             }
-        }
-
-        public static bool IsAvailable()
-        {
-            return _isFetched;
-        }
-
-        public static void Show()
-        {
-            Debug.Log("Heyzap: interstitial ad " + (_isFetched ? "shown" : "not fetched"));
-            if (!_isFetched)
-            {
-                Report("failed");
-                return;
-            }
-            Report("show");
-            Report("hide");
         }
     }
 
+    public static class HZInterstitialAd
+    {
+        private static readonly AdUnit Unit = new AdUnit("interstitial", "show", "hide");
+
+        public static void SetDisplayListener(AdDisplayListener listener) { Unit.SetDisplayListener(listener); }
+        public static void Fetch() { Unit.Fetch(); }
+        public static bool IsAvailable() { return Unit.IsAvailable(); }
+        public static void Show() { Unit.Show(); }
+    }
+
+    /// <summary>
+    /// The video is watched to the end: "show", "incentivized_result_complete", "hide".
+    /// </summary>
     public static class HZIncentivizedAd
     {
-        public delegate void AdDisplayListener(string state, string tag);
+        private static readonly AdUnit Unit = new AdUnit("incentivized", "show", "incentivized_result_complete", "hide");
 
-        private static AdDisplayListener _listener;
-        private static bool _isFetched;
-
-        public static void SetDisplayListener(AdDisplayListener listener)
-        {
-            _listener = listener;
-        }
-
-        public static void Fetch()
-        {
-            _isFetched = true;
-            Report("available");
-        }
-
-        private static void Report(string state)
-        {
-            if (_listener != null)
-            {
-                _listener(state, "default");
-            }
-        }
-
-        public static bool IsAvailable()
-        {
-            return _isFetched;
-        }
-
-        /// <summary>
-        /// The video is watched to the end: "show", "incentivized_result_complete", "hide".
-        /// </summary>
-        public static void Show()
-        {
-            Debug.Log("Heyzap: incentivized ad " + (_isFetched ? "shown" : "not fetched"));
-            if (!_isFetched)
-            {
-                Report("failed");
-                return;
-            }
-            Report("show");
-            Report("incentivized_result_complete");
-            Report("hide");
-        }
+        public static void SetDisplayListener(AdDisplayListener listener) { Unit.SetDisplayListener(listener); }
+        public static void Fetch() { Unit.Fetch(); }
+        public static bool IsAvailable() { return Unit.IsAvailable(); }
+        public static void Show() { Unit.Show(); }
     }
 
     public static class HZBannerAd
     {
         public delegate void AdDisplayListener(string state, string tag);
-
         private static AdDisplayListener _listener;
 
         public static void SetDisplayListener(AdDisplayListener listener)

@@ -8,6 +8,8 @@ namespace Heyzap
         public static void Start(string publisherId, int options)
         {
             Debug.Log("Heyzap: started with publisher id " + publisherId);
+            // The network fetches interstitials by itself once started.
+            HZInterstitialAd.Fetch();
         }
     }
 
@@ -99,10 +101,14 @@ namespace Heyzap
         public static void ShowWithOptions(HZBannerShowOptions options)
         {
             Debug.Log("Heyzap: banner shown at " + options.Position);
-            if (_listener != null)
+            // The banner loads after the call returns, so the listener set just after it hears of it.
+            DG.Tweening.DOVirtual.DelayedCall(0f, () =>
             {
-                _listener("loaded", "default");
-            }
+                if (_listener != null)
+                {
+                    _listener("loaded", "default");
+                }
+            });
         }
 
         public static void Hide()

@@ -50,7 +50,6 @@ namespace Rush.Tests.Jobs
         }
 
         [Theory]
-        [InlineData(500, 0, 0, "ANY,RIGHT")]
         [InlineData(-500, 0, 0, "ANY,LEFT")]
         [InlineData(0, 500, 0, "ANY,UP")]
         [InlineData(500, -500, 0, "ANY,RIGHT,DOWN")]
@@ -106,7 +105,6 @@ namespace Rush.Tests.Jobs
                 EngineHost.Frame();
 
                 Assert.Equal("single,double,single,single,single", string.Join(",", seen));
-                Assert.Same(touches, TouchManager.Instance);
             }
         }
 

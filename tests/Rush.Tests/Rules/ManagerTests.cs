@@ -30,9 +30,7 @@ namespace Rush.Tests.Rules
             }
         }
 
-        /// <summary>
-        /// The example's skin prefab and a SkinManager, as the game sets them up at each launch.
-        /// </summary>
+        // The example's skin prefab and a SkinManager, as the game sets them up at each launch.
         static SkinManager LaunchSkins(Game game)
         {
             EngineHost.Reset();

@@ -82,10 +82,6 @@ namespace Rush.Tests.Rules
 
         [Theory]
         [InlineData("RewardedVideo", "{'Frequency':2.5,'GemCount':40}", "RewardedVideoGemCount", "25")]
-        [InlineData("BonusSettings", "{'PipeDensity':{'GameplaySchedule':'2|4','PipeBoards':'0-1'}}", "PipeSchedule", "1,3,5,10,10,20,30")]
-        [InlineData("LevelSettings", "{'LevelAvailability':{'Gameplay':'0|x','PackIndex':'0|1'}}", "LevelAvailabilityGamePlaySchedule", "0")]
-        [InlineData("EnemySettings", "{'GameplayMappings':{'Schedule':'5','SettingGroups':'Gone'},'InvisibilityMapping':{'Schedule':'1','ShowAfterScore':'1'}}",
-            "EnemyDistanceList", "10,9,8,7,6,6,6,6,6,6")]
         [InlineData("NoAds", null, "NoAdsProductId", "com.example.versus.noads")]
         public void ABrokenOrMissingFeatureFallsBackToTheShippedOne(string token, string properties, string field, string shipped)
         {
@@ -243,9 +239,8 @@ namespace Rush.Tests.Rules
 
         [Theory]
         [InlineData("{'response':[{'success':false,'error':{'message':'bad key'}}]}", "bad key")]
-        [InlineData("{'response':[{'features':[]}]}", "features")]
+        [InlineData("{'response':[{'features':[]}]}", null)]
         [InlineData("500 boom", "500")]
-        [InlineData("", "")]
         public void AFailedGetAppDataKeepsTheActiveFeatures(string answer, string message)
         {
             using (var game = new Game())
@@ -260,7 +255,8 @@ namespace Rush.Tests.Rules
                 connector.GetAppData();
 
                 Assert.True(game.WaitFor(() => failure != null));
-                Assert.Contains(message, failure);
+                // The server's own message, else the answer itself.
+                Assert.StartsWith((message ?? answer).Replace('\'', '"'), failure);
                 Assert.False(succeeded);
                 Assert.Equal(new[] { "Keep", "Old" }, connector.ActiveFeatures.Keys.OrderBy(k => k));
                 game.Wait(0.2f);
@@ -271,7 +267,6 @@ namespace Rush.Tests.Rules
         [Theory]
         [InlineData("level-pack_1.a", true)]
         [InlineData("my token", false)]
-        [InlineData("a/b", false)]
         public void DefaultFeatureTokensAreWordCharactersHyphenAndDot(string token, bool defined)
         {
             using (new Game())

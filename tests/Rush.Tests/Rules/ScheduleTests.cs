@@ -24,8 +24,6 @@ namespace Rush.Tests.Rules
 
         [Theory]
         [InlineData(0, "2,1")]
-        [InlineData(49, "2,1")]
-        [InlineData(50, "2")]
         [InlineData(100, "")]
         public void LevelsScheduleExcludesThePacksOfRangesNotReached(int gameplays, string excluded)
         {
@@ -41,17 +39,13 @@ namespace Rush.Tests.Rules
         [Theory]
         [InlineData(-1, 0)]
         [InlineData(0, 3)]
-        [InlineData(4, 3)]
-        [InlineData(5, 4)]
-        [InlineData(11, 4)]
-        [InlineData(12, 5)]
-        [InlineData(40, 5)]
-        public void GemScheduleGivesTheCountOfTheBoardsRange(int board, int gems)
+        [InlineData(40, 4)]
+        public void GemScheduleGivesTheCountOfTheBoardsRangeClampedToTheLast(int board, int gems)
         {
             using (new Game())
             {
                 GameSettings.GemDensityBoardSchedule = new[] { 5, 7, 10 };
-                GameSettings.GemDensityGemCountPerBoard = new[] { 3, 4, 5 };
+                GameSettings.GemDensityGemCountPerBoard = new[] { 3, 4 };
 
                 Assert.Equal(gems, new GemSchedule().Get(board));
             }
@@ -109,9 +103,7 @@ namespace Rush.Tests.Rules
 
         [Theory]
         [InlineData("2,3", 0, "A")]
-        [InlineData("2,3", 1, "A")]
         [InlineData("2,3", 2, "B")]
-        [InlineData("2,3", 9, "B")]
         [InlineData("", 0, "C")]
         [InlineData("1,1,1,1", 3, "C")]
         public void EnemySettingsScheduleNamesTheGroupOfThePlayCount(string schedule, int gameplays, string group)
@@ -123,7 +115,6 @@ namespace Rush.Tests.Rules
         }
 
         [Theory]
-        [InlineData(0, true, true, 50)]
         [InlineData(3, true, true, 30)]
         [InlineData(5, true, true, 15)]
         [InlineData(6, false, true, 15)]

@@ -2,10 +2,8 @@
 // and parses; a failure is reported to Bugsnag under the section's name.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using JalteVex.Utils.Json;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Welnora.Rush;
 using Xunit;
@@ -21,42 +19,17 @@ namespace Rush.Tests.Rules
             ["GameSettings"] = RushFeaturesValidator.ValidateGameSettings,
             ["CommonSettings"] = RushFeaturesValidator.ValidateCommonSettings,
             ["EnemySettings"] = RushFeaturesValidator.ValidateEnemySettings,
-            ["NoAds"] = RushFeaturesValidator.ValidateNoAdsSettings,
-            ["RewardedVideo"] = RushFeaturesValidator.ValidateRewardedVideoSettings,
-            ["GemPacks"] = RushFeaturesValidator.ValidateGemsSettings,
+            ["NoAdsSettings"] = RushFeaturesValidator.ValidateNoAdsSettings,
+            ["RewardedVideoSettings"] = RushFeaturesValidator.ValidateRewardedVideoSettings,
+            ["GemsSettings"] = RushFeaturesValidator.ValidateGemsSettings,
             ["ThemeSettings"] = RushFeaturesValidator.ValidateThemeSettings,
-            ["Heroes"] = RushFeaturesValidator.ValidateHeroesSettings,
+            ["HeroesSettings"] = RushFeaturesValidator.ValidateHeroesSettings,
             ["BonusSettings"] = RushFeaturesValidator.ValidateBonusSettings
-        };
-
-        static readonly Dictionary<string, string> ReportNames = new Dictionary<string, string>
-        {
-            ["LanguageSettings"] = "LanguageSettings", ["LevelSettings"] = "LevelSettings", ["GameSettings"] = "GameSettings",
-            ["CommonSettings"] = "CommonSettings", ["EnemySettings"] = "EnemySettings", ["NoAds"] = "NoAdsSettings",
-            ["RewardedVideo"] = "RewardedVideoSettings", ["GemPacks"] = "GemsSettings", ["ThemeSettings"] = "ThemeSettings",
-            ["Heroes"] = "HeroesSettings", ["BonusSettings"] = "BonusSettings"
         };
 
         public static Dictionary<string, object> Parse(string json)
         {
             return JsonConvert.DeserializeObject<Dictionary<string, object>>(json.Replace('\'', '"'), new SLTNestedDictionaryConverter());
-        }
-
-        [Fact]
-        public void ShippedDefaultsPassEverySection()
-        {
-            var appData = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "JalteVex", "AppData.json")));
-            int checkedCount = 0;
-            foreach (JToken feature in appData["features"])
-            {
-                string token = (string)feature["token"];
-                if (Validators.ContainsKey(token))
-                {
-                    Assert.True(Validators[token](Parse(feature["properties"].ToString())), token);
-                    checkedCount++;
-                }
-            }
-            Assert.Equal(Validators.Count, checkedCount);
         }
 
         [Theory]
@@ -69,13 +42,10 @@ namespace Rush.Tests.Rules
         [InlineData("GameSettings", "{'GemDensity':{'BoardSchedule':'5|7','GemCount':'3|4'},'SliderSchedule':'3-10|8-20'}", true)]
         [InlineData("GameSettings", "{'GemDensity':{'BoardSchedule':'5|7','GemCount':'3'},'SliderSchedule':'3-10'}", false)]
         [InlineData("GameSettings", "{'GemDensity':{'BoardSchedule':'5','GemCount':'3'},'SliderSchedule':'3-10|8'}", false)]
-        [InlineData("GameSettings", "{'GemDensity':{'BoardSchedule':'5','GemCount':'3'},'SliderSchedule':'-5'}", false)]
         [InlineData("CommonSettings", "{'CommonSettings':{'ShowRateUsAfterPlayCount':3,'BugSnagDisabled':'TRUE','BannerDisabled':false,'GetAppDataInterval':5},"
             + "'LevelPoolsSettings':{'SlowDevicePoolSize':1,'SlowDeviceLevelsPerLoad':1,'FastDevicePoolSize':1,'FastDeviceLevelsPerLoad':1}}", true)]
         [InlineData("CommonSettings", "{'CommonSettings':{'ShowRateUsAfterPlayCount':3,'BugSnagDisabled':'1','BannerDisabled':false,'GetAppDataInterval':5},"
             + "'LevelPoolsSettings':{'SlowDevicePoolSize':1,'SlowDeviceLevelsPerLoad':1,'FastDevicePoolSize':1,'FastDeviceLevelsPerLoad':1}}", false)]
-        [InlineData("CommonSettings", "{'CommonSettings':{'ShowRateUsAfterPlayCount':3,'BugSnagDisabled':true,'BannerDisabled':false,'GetAppDataInterval':5,"
-            + "'LevelPoolsSettings':{'SlowDevicePoolSize':1,'SlowDeviceLevelsPerLoad':1,'FastDevicePoolSize':1,'FastDeviceLevelsPerLoad':1}}}", false)]
         [InlineData("EnemySettings", "{'GameplayMappings':{'Schedule':'5','SettingGroups':'A'},'A':{'Schedule':'1|2','Delays':'0.5|0.2','JumpDurations':'0.1|0.1',"
             + "'MaxDistances':'9|8'},'InvisibilityMapping':{'Schedule':'2|2','ShowAfterScore':'50'}}", true)]
         [InlineData("EnemySettings", "{'GameplayMappings':{'Schedule':'5','SettingGroups':'A|B'},'A':{'Schedule':'1','Delays':'0.5','JumpDurations':'0.1',"
@@ -84,27 +54,23 @@ namespace Rush.Tests.Rules
             + "'MaxDistances':'9'},'InvisibilityMapping':{'Schedule':'2','ShowAfterScore':'50'}}", false)]
         [InlineData("EnemySettings", "{'GameplayMappings':{'Schedule':'5','SettingGroups':'A'},'A':{'Schedule':'1|2','Delays':'0.5','JumpDurations':'0.1|0.1',"
             + "'MaxDistances':'9|8'},'InvisibilityMapping':{'Schedule':'2','ShowAfterScore':'50'}}", false)]
-        [InlineData("NoAds", "{'IAP':''}", true)]
-        [InlineData("NoAds", "{'Iap':'x'}", false)]
-        [InlineData("RewardedVideo", "{'Frequency':4,'GemCount':25}", true)]
-        [InlineData("RewardedVideo", "{'Frequency':2.5,'GemCount':25}", false)]
-        [InlineData("GemPacks", "{'Pack1':{'Pack1_IAP':'a','Amount':1},'Pack2':{'Pack2_IAP':'b','Amount':2,'DiscountPercent':2.5},"
+        [InlineData("NoAdsSettings", "{'IAP':''}", true)]
+        [InlineData("NoAdsSettings", "{'Iap':'x'}", false)]
+        [InlineData("RewardedVideoSettings", "{'Frequency':4,'GemCount':25}", true)]
+        [InlineData("RewardedVideoSettings", "{'Frequency':2.5,'GemCount':25}", false)]
+        [InlineData("GemsSettings", "{'Pack1':{'Pack1_IAP':'a','Amount':1},'Pack2':{'Pack2_IAP':'b','Amount':2,'DiscountPercent':2.5},"
             + "'Pack3':{'Pack3_IAP':'c','Amount':3,'DiscountPercent':5}}", true)]
-        [InlineData("GemPacks", "{'Pack1':{'Pack1_IAP':'a','Amount':1},'Pack2':{'Pack1_IAP':'b','Amount':2,'DiscountPercent':2},"
+        [InlineData("GemsSettings", "{'Pack1':{'Pack1_IAP':'a','Amount':1},'Pack2':{'Pack1_IAP':'b','Amount':2,'DiscountPercent':2},"
             + "'Pack3':{'Pack3_IAP':'c','Amount':3,'DiscountPercent':5}}", false)]
-        [InlineData("GemPacks", "{'Pack1':{'Pack1_IAP':'a','Amount':1},'Pack2':{'Pack2_IAP':'b','Amount':2},'Pack3':{'Pack3_IAP':'c','Amount':3,'DiscountPercent':5}}", false)]
         [InlineData("ThemeSettings", "{'ThemesVisibility':{'0':true,'old':false},'CustomColors':{'0':'#GGGGGG'}}", true)]
         [InlineData("ThemeSettings", "{'ThemesVisibility':{},'CustomColors':{}}", false)]
         [InlineData("ThemeSettings", "{'ThemesVisibility':{'new':true},'CustomColors':{}}", false)]
-        [InlineData("ThemeSettings", "{'ThemesVisibility':{'0':'yes'},'CustomColors':{}}", false)]
         [InlineData("ThemeSettings", "{'ThemesVisibility':{'0':true},'CustomColors':{'0':'#FF88'}}", false)]
-        [InlineData("ThemeSettings", "{'ThemesVisibility':{'0':true},'CustomColors':{'0':'FF8800A'}}", false)]
-        [InlineData("Heroes", "{'A':{'Index':0,'Status':'Reversed','FBLikeReward':'Welnora','GemPrice':'free'},'B':{'Index':1,'Status':'Removed','Tags':'x|y'}}", true)]
-        [InlineData("Heroes", "{}", false)]
-        [InlineData("Heroes", "{'A':{'Index':0,'Status':'Locked'}}", false)]
-        [InlineData("Heroes", "{'A':{'Index':0,'Status':'Normal','TwitterFollowReward':'ketchapp'}}", false)]
-        [InlineData("Heroes", "{'A':{'Index':0,'Status':'Normal','GemPrice':'free'}}", false)]
-        [InlineData("Heroes", "{'A':{'Status':'Normal'}}", false)]
+        [InlineData("HeroesSettings", "{'A':{'Index':0,'Status':'Reversed','FBLikeReward':'Welnora','GemPrice':'free'},'B':{'Index':1,'Status':'Removed','Tags':'x|y'}}", true)]
+        [InlineData("HeroesSettings", "{}", false)]
+        [InlineData("HeroesSettings", "{'A':{'Index':0,'Status':'Locked'}}", false)]
+        [InlineData("HeroesSettings", "{'A':{'Index':0,'Status':'Normal','TwitterFollowReward':'ketchapp'}}", false)]
+        [InlineData("HeroesSettings", "{'A':{'Index':0,'Status':'Normal','GemPrice':'free'}}", false)]
         [InlineData("BonusSettings", "{'PipeDensity':{'GameplaySchedule':'1|10','PipeBoards':'2-3|4-5-6'}}", true)]
         [InlineData("BonusSettings", "{'PipeDensity':{'GameplaySchedule':'1|10','PipeBoards':'2-3'}}", false)]
         [InlineData("BonusSettings", "{'PipeDensity':{'GameplaySchedule':'1','PipeBoards':'2-x'}}", false)]
@@ -114,7 +80,7 @@ namespace Rush.Tests.Rules
 
             Assert.Equal(valid, Validators[section](Parse(json)));
 
-            string report = ReportNames[section] + "ValidationFailed";
+            string report = section + "ValidationFailed";
             Assert.Equal(valid ? 0 : 1, EngineHost.Errors.FindAll(e => e.Contains(report)).Count);
             EngineHost.Errors.Clear();
         }

@@ -28,9 +28,7 @@ namespace Rush.Tests
 
         public string Dir { get; }
 
-        /// <summary>
-        /// prefs: PlayerPrefs entries as JSON members, e.g. "\"TotalGameplaysCount\":\"i:6\"".
-        /// </summary>
+        // prefs: PlayerPrefs entries as JSON members, e.g. "\"TotalGameplaysCount\":\"i:6\"".
         public Game(string prefs = null)
         {
             // Remote settings overwrite GameSettings; each test gets the values it started with back.
@@ -49,10 +47,8 @@ namespace Rush.Tests
             Console.SetOut(TextWriter.Synchronized(_log));
         }
 
-        /// <summary>
-        /// Writes the SDK's cached app data: the shipped features with some properties replaced
-        /// ('-quoted JSON; null removes the feature).
-        /// </summary>
+        // Writes the SDK's cached app data: the shipped features with some properties replaced
+        // ('-quoted JSON; null removes the feature).
         public void CacheAppData(params (string token, string properties)[] changes)
         {
             var appData = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "JalteVex", "AppData.json")));
@@ -86,9 +82,7 @@ namespace Rush.Tests
             Environment.SetEnvironmentVariable(name, value);
         }
 
-        /// <summary>
-        /// As the player does: the example's scenes, then Splash (MainSceneLoader), until the game settles.
-        /// </summary>
+        // As the player does: the example's scenes, then Splash (MainSceneLoader), until the game settles.
         public void Launch()
         {
             Example.Scenes.Register();
@@ -101,10 +95,8 @@ namespace Rush.Tests
             EngineHost.RunSeconds(seconds);
         }
 
-        /// <summary>
-        /// Runs frames until the condition holds; false if it never did. Each frame also takes a
-        /// millisecond of real time, for work the SDK does on worker threads.
-        /// </summary>
+        // Runs frames until the condition holds; false if it never did. Each frame also takes a
+        // millisecond of real time, for work the SDK does on worker threads.
         public bool WaitFor(Func<bool> condition, float seconds = 10f)
         {
             for (int i = 0; i < seconds * 60; i++)
@@ -151,9 +143,7 @@ namespace Rush.Tests
             return Find(path).GetComponent<Text>().text;
         }
 
-        /// <summary>
-        /// A click on a Button (or a Toggle's switch) that is on screen and interactable.
-        /// </summary>
+        // A click on a Button (or a Toggle's switch) that is on screen and interactable.
         public void Click(string path)
         {
             GameObject go = Find(path);
@@ -179,10 +169,8 @@ namespace Rush.Tests
             Click(path);
         }
 
-        /// <summary>
-        /// From wherever the launch left the game (title popup or a run already started, since
-        /// GameManager keeps static flags in one process) to a run that takes taps.
-        /// </summary>
+        // From wherever the launch left the game (title popup or a run already started, since
+        // GameManager keeps static flags in one process) to a run that takes taps.
         public void StartRun()
         {
             Assert.True(WaitFor(() => Shown("UIManager/LevelStartPopup/FreeSpace") || Playing), "neither the title popup nor a run came up");
@@ -194,10 +182,8 @@ namespace Rush.Tests
             Assert.True(WaitFor(() => Playing), "the run never took input");
         }
 
-        /// <summary>
-        /// From wherever the launch left the game to the title popup, as a player does: when a run
-        /// started at once, by ending it and pressing home.
-        /// </summary>
+        // From wherever the launch left the game to the title popup, as a player does: when a run
+        // started at once, by ending it and pressing home.
         public void ToTitle()
         {
             Assert.True(WaitFor(() => Shown("UIManager/LevelStartPopup/FreeSpace") || Playing), "neither the title popup nor a run came up");
@@ -210,9 +196,7 @@ namespace Rush.Tests
             Wait(1f);
         }
 
-        /// <summary>
-        /// Ends the run (hops left into whatever is there) and waits for the end popup.
-        /// </summary>
+        // Ends the run (hops left into whatever is there) and waits for the end popup.
         public void Die()
         {
             for (int i = 0; i < 20 && !Shown("UIManager/LevelEndPopup"); i++)
@@ -255,10 +239,8 @@ namespace Rush.Tests
             return type == RushCellType.Free || type == RushCellType.Tile || type == RushCellType.Gem;
         }
 
-        /// <summary>
-        /// The hops (at most maxRows) from the hero over safe cells to the first cell that meets
-        /// the goal; null when there is none.
-        /// </summary>
+        // The hops (at most maxRows) from the hero over safe cells to the first cell that meets
+        // the goal; null when there is none.
         public static List<InputType> PathTo(Func<int, int, RushCellType, bool> goal, int maxRows = 40)
         {
             var from = new Dictionary<(int, int), ((int, int) cell, InputType side)>();
@@ -298,10 +280,8 @@ namespace Rush.Tests
             return null;
         }
 
-        /// <summary>
-        /// The board around the hero, for failure messages (. free, _ tile, O obstacle, M/m moving,
-        /// S slider, G gem, P pipe, H hero).
-        /// </summary>
+        // The board around the hero, for failure messages (. free, _ tile, O obstacle, M/m moving,
+        // S slider, G gem, P pipe, H hero).
         public static string BoardText(int below = 5, int above = 40)
         {
             var text = new System.Text.StringBuilder("\nplaying " + Playing + ", caught " + GameplayManager.Instance.IsCollidedWithEnemy
@@ -318,9 +298,7 @@ namespace Rush.Tests
             return text.ToString();
         }
 
-        /// <summary>
-        /// Gems the hero has hopped onto.
-        /// </summary>
+        // Gems the hero has hopped onto.
         public int Gems { get; private set; }
 
         void Hop(InputType side)
@@ -334,10 +312,8 @@ namespace Rush.Tests
             Wait(0.1f);
         }
 
-        /// <summary>
-        /// Hops (planned again after each one) to the first cell PathTo finds; false when there
-        /// is none.
-        /// </summary>
+        // Hops (planned again after each one) to the first cell PathTo finds; false when there
+        // is none.
         public bool HopTo(Func<int, int, RushCellType, bool> goal, int maxRows = 40)
         {
             List<InputType> path = PathTo(goal, maxRows);
@@ -370,9 +346,7 @@ namespace Rush.Tests
                 && (rows == 0 || WayOn(row + 1, col - 1, rows - 1) || WayOn(row + 1, col + 1, rows - 1));
         }
 
-        /// <summary>
-        /// Safe hops, towards the middle of the board, until the hero has gone up the given rows.
-        /// </summary>
+        // Safe hops, towards the middle of the board, until the hero has gone up the given rows.
         public void HopRows(int rows)
         {
             int target = Hero.Row + rows;

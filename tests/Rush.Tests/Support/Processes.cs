@@ -45,9 +45,7 @@ namespace Rush.Tests
             return Process.Start(info);
         }
 
-        /// <summary>
-        /// Runs the example on a save folder with the typed commands; its whole output.
-        /// </summary>
+        // Runs the example on a save folder with the typed commands; its whole output.
         public static string RunExample(string saveDir, string commands, Dictionary<string, string> env = null, int timeoutSeconds = 90)
         {
             using (Process process = Start("Example", "\"" + saveDir + "\"", env))
@@ -72,9 +70,7 @@ namespace Rush.Tests
             }
         }
 
-        /// <summary>
-        /// The config server stand-in on a free port of 127.0.0.1; its API address.
-        /// </summary>
+        // The config server stand-in on a free port of 127.0.0.1; its API address.
         public static Process StartConfigServer(string appDataFile, out string apiUrl)
         {
             int port = FreePort();
@@ -90,10 +86,8 @@ namespace Rush.Tests
         }
     }
 
-    /// <summary>
-    /// Answers each request with answer(path, body); a null answer is never sent (the request hangs
-    /// until Dispose).
-    /// </summary>
+    // Answers each request with answer(path, body); a null answer is never sent (the request hangs
+    // until Dispose).
     public sealed class LocalHttp : IDisposable
     {
         readonly HttpListener _listener = new HttpListener();

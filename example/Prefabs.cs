@@ -79,9 +79,6 @@ namespace Example
             return root;
         }
 
-        /// <summary>
-        /// The PoolManager object: one SpawnPool per pool name, holding the board pieces.
-        /// </summary>
         static Dictionary<string, List<GameObject>> BuildPieces()
         {
             return new Dictionary<string, List<GameObject>>
@@ -95,6 +92,9 @@ namespace Example
             };
         }
 
+        /// <summary>
+        /// The PoolManager object: one SpawnPool per pool name, holding the board pieces.
+        /// </summary>
         static GameObject BuildPools(Dictionary<string, List<GameObject>> pools)
         {
             var root = new GameObject("PoolSd");

@@ -35,8 +35,8 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Engine.Instantiate(original); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original); }
 
-        /// <summary>Destroyed at the end of the frame (or after t seconds of scaled time).</summary>
-        public static void Destroy(Object obj, float t = 0) { Engine.Destroy(obj, t); }
+        /// <summary>Destroyed at the end of the frame.</summary>
+        public static void Destroy(Object obj) { Engine.Destroy(obj); }
         public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
     }
 
@@ -49,8 +49,6 @@ namespace UnityEngine
         [NonSerialized] internal bool _asset;
         [NonSerialized] internal bool _dontDestroy;
         [NonSerialized] Transform _transform;
-
-        public GameObject(string name) : this(name, false) { }
 
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -66,7 +64,7 @@ namespace UnityEngine
             _transform = rectTransform ? new RectTransform() : new Transform();
             _transform._gameObject = this;
             _components.Add(_transform);
-            Engine.Register(this);
+            Engine.Objects.Add(this);
         }
 
         public Transform transform { get { return _transform; } }
@@ -143,16 +141,6 @@ namespace UnityEngine
             Engine.SendMessage(new[] { this }, methodName, value, options);
         }
 
-        internal void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            var targets = new List<GameObject>();
-            for (Transform t = _transform; t is not null; t = t._parent)
-            {
-                targets.Add(t._gameObject);
-            }
-            Engine.SendMessage(targets.Where(g => g.activeInHierarchy), methodName, value, options);
-        }
-
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
         /// <summary>Sent to this object and its children that are active in the hierarchy.</summary>
@@ -161,27 +149,11 @@ namespace UnityEngine
             Engine.SendMessage(Engine.Subtree(this).Where(g => g.activeInHierarchy).ToList(), methodName, parameter, options);
         }
 
-        /// <summary>Finds an active object by name, or by a "root/child/..." path.</summary>
+        /// <summary>Finds an active object by name.</summary>
         public static GameObject Find(string name)
         {
-            if (name.Contains("/"))
-            {
-                string trimmed = name.TrimStart('/');
-                int slash = trimmed.IndexOf('/');
-                string rootName = slash < 0 ? trimmed : trimmed.Substring(0, slash);
-                foreach (var root in Engine.SceneObjects().Where(g => g.transform.parent is null && g.name == rootName && g.activeInHierarchy))
-                {
-                    Transform found = slash < 0 ? root.transform : root.transform.Find(trimmed.Substring(slash + 1));
-                    if (found is not null && found.gameObject.activeInHierarchy)
-                    {
-                        return found.gameObject;
-                    }
-                }
-                return null;
-            }
             return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-
     }
 
     public class Component : Object
@@ -194,12 +166,21 @@ namespace UnityEngine
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentsInChildren<T>().FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string methodName, SendMessageOptions options) { _gameObject.SendMessage(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(methodName, value, options); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(methodName, parameter, options); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, parameter, options); }
+
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        {
+            var targets = new List<GameObject>();
+            for (Transform t = transform; t is not null; t = t._parent)
+            {
+                targets.Add(t._gameObject);
+            }
+            Engine.SendMessage(targets.Where(g => g.activeInHierarchy), methodName, value, options);
+        }
     }
 
     /// <summary>Position and scale in a parent-child hierarchy; world position composes the parents' positions and scales.</summary>
@@ -274,7 +255,6 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) { return _children[index]; }
-        public int GetSiblingIndex() { return _parent is null ? 0 : _parent._children.IndexOf(this); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t is not null; t = t._parent) { if (ReferenceEquals(t, p)) return true; } return false; }
 
         /// <summary>Finds a descendant by "a/b/c" path of child names (inactive ones included).</summary>
@@ -345,14 +325,6 @@ namespace UnityEngine
 
     public class YieldInstruction
     {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
     }
 
     public sealed class WaitForSeconds : YieldInstruction

@@ -19,7 +19,7 @@ namespace UnityEngine
         static readonly List<Timer> _timers = new List<Timer>();
         static readonly List<Object> _destroyQueue = new List<Object>();
         static readonly List<KeyValuePair<string, AsyncOperation>> _pendingScenes = new List<KeyValuePair<string, AsyncOperation>>();
-        static readonly Dictionary<(Type, string), MethodInfo[]> _methods = new Dictionary<(Type, string), MethodInfo[]>();
+        static readonly Dictionary<(Type, string), (MethodInfo Method, Type Parameter)[]> _methods = new Dictionary<(Type, string), (MethodInfo, Type)[]>();
         static readonly System.Diagnostics.Stopwatch _frameClock = System.Diagnostics.Stopwatch.StartNew();
         internal static bool InFrame;
         internal static int Suspended;
@@ -31,8 +31,6 @@ namespace UnityEngine
             public Object Owner;
             public Action Action;
         }
-
-        internal static void Register(GameObject go) { Objects.Add(go); }
 
         internal static bool IsAsset(GameObject go) { return go.transform.root.gameObject._asset; }
 
@@ -140,99 +138,95 @@ namespace UnityEngine
             {
                 return;
             }
-            if (mb.gameObject.activeInHierarchy)
+            if (!mb.gameObject.activeInHierarchy)
             {
-                if (!mb._awoken)
-                {
-                    mb._awoken = true;
-                    CallMethod(mb, "Awake", null);
-                }
-                if (mb._destroyed || !mb.gameObject.activeInHierarchy)
-                {
-                    return;
-                }
-                if (mb.enabled && !mb._enabledCalled)
-                {
-                    mb._enabledCalled = true;
-                    CallMethod(mb, "OnEnable", null);
-                }
-                else if (!mb.enabled && mb._enabledCalled)
-                {
-                    mb._enabledCalled = false;
-                    CallMethod(mb, "OnDisable", null);
-                }
-            }
-            else
-            {
-                if (mb._enabledCalled)
-                {
-                    mb._enabledCalled = false;
-                    CallMethod(mb, "OnDisable", null);
-                }
+                Disable(mb);
                 StopCoroutines(mb, c => true);
+                return;
+            }
+            if (!mb._awoken)
+            {
+                mb._awoken = true;
+                CallMethod(mb, "Awake", null);
+            }
+            if (mb._destroyed || !mb.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            if (!mb.enabled)
+            {
+                Disable(mb);
+            }
+            else if (!mb._enabledCalled)
+            {
+                mb._enabledCalled = true;
+                CallMethod(mb, "OnEnable", null);
+            }
+        }
+
+        static void Disable(MonoBehaviour mb)
+        {
+            if (mb._enabledCalled)
+            {
+                mb._enabledCalled = false;
+                CallMethod(mb, "OnDisable", null);
             }
         }
 
         // ---- messages ----
 
-        static MethodInfo[] FindMethods(Type type, string name)
+        // The methods of that name with no or one parameter (Parameter null for none), found once per type.
+        static (MethodInfo Method, Type Parameter)[] FindMethods(Type type, string name)
         {
-            lock (_methods)
+            if (!_methods.TryGetValue((type, name), out var found))
             {
-                if (!_methods.TryGetValue((type, name), out var found))
+                var list = new List<MethodInfo>();
+                for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 {
-                    var list = new List<MethodInfo>();
-                    for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-                    {
-                        list.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                            .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethod && !list.Any(o => o.GetBaseDefinition() == m.GetBaseDefinition())));
-                    }
-                    _methods[(type, name)] = found = list.ToArray();
+                    list.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethod && !list.Any(o => o.GetBaseDefinition() == m.GetBaseDefinition())));
                 }
-                return found;
+                _methods[(type, name)] = found = list.Select(m => (m, m.GetParameters().FirstOrDefault()?.ParameterType)).ToArray();
             }
+            return found;
         }
 
-        internal static bool HasMethod(object target, string name, object arg)
-        {
-            return PickMethod(target.GetType(), name, arg) != null;
-        }
-
-        static MethodInfo PickMethod(Type type, string name, object arg)
+        static (MethodInfo Method, Type Parameter) PickMethod(Type type, string name, object arg)
         {
             var methods = FindMethods(type, name);
+            var plain = methods.FirstOrDefault(m => m.Parameter == null);
             if (arg != null)
             {
-                return methods.FirstOrDefault(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(arg))
-                    ?? methods.FirstOrDefault(m => m.GetParameters().Length == 0);
+                var match = methods.FirstOrDefault(m => m.Parameter != null && m.Parameter.IsInstanceOfType(arg));
+                return match.Method != null ? match : plain;
             }
-            return methods.FirstOrDefault(m => m.GetParameters().Length == 0) ?? methods.FirstOrDefault();
+            return plain.Method != null ? plain : methods.FirstOrDefault();
         }
 
-        /// <summary>Calls a script method by name; a method returning IEnumerator runs as a coroutine.</summary>
-        internal static void CallMethod(object target, string name, object arg)
+        /// <summary>Calls a script method by name; a method returning IEnumerator runs as a coroutine. False when it has none.</summary>
+        internal static bool CallMethod(object target, string name, object arg)
         {
-            var method = PickMethod(target.GetType(), name, arg);
+            var (method, parameter) = PickMethod(target.GetType(), name, arg);
             if (method == null)
             {
-                return;
+                return false;
             }
             object result;
             try
             {
-                var ps = method.GetParameters();
-                object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+                object[] args = parameter == null ? null : new[] { arg ?? (parameter.IsValueType ? Activator.CreateInstance(parameter) : null) };
                 result = method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException);
-                return;
+                return true;
             }
             if (result is IEnumerator routine && target is MonoBehaviour mb)
             {
                 StartCoroutine(mb, routine);
             }
+            return true;
         }
 
         internal static void SendMessage(IEnumerable<GameObject> targets, string name, object value, SendMessageOptions options)
@@ -242,11 +236,7 @@ namespace UnityEngine
             {
                 foreach (var mb in go._components.OfType<MonoBehaviour>().ToList())
                 {
-                    if (!mb._destroyed && HasMethod(mb, name, value))
-                    {
-                        received = true;
-                        CallMethod(mb, name, value);
-                    }
+                    received |= !mb._destroyed && CallMethod(mb, name, value);
                 }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
@@ -371,7 +361,7 @@ namespace UnityEngine
             foreach (var t in _timers.Where(t => t.At <= Time.Now + 1e-7).OrderBy(t => t.At).ToList())
             {
                 _timers.Remove(t);
-                if (t.Owner is null || !t.Owner._destroyed)
+                if (!t.Owner._destroyed)
                 {
                     try
                     {
@@ -387,17 +377,9 @@ namespace UnityEngine
 
         // ---- destroy ----
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
-            if (Object.IsNull(obj))
-            {
-                return;
-            }
-            if (delay > 0)
-            {
-                AddTimer(delay, null, () => Destroy(obj, 0));
-            }
-            else if (!_destroyQueue.Contains(obj))
+            if (!Object.IsNull(obj) && !_destroyQueue.Contains(obj))
             {
                 _destroyQueue.Add(obj);
             }
@@ -413,10 +395,9 @@ namespace UnityEngine
             {
                 var objects = Subtree(go);
                 var behaviours = Behaviours(objects);
-                foreach (var mb in behaviours.Where(b => b._enabledCalled))
+                foreach (var mb in behaviours)
                 {
-                    mb._enabledCalled = false;
-                    CallMethod(mb, "OnDisable", null);
+                    Disable(mb);
                 }
                 foreach (var mb in behaviours.Where(b => b._awoken && !b._destroyed))
                 {
@@ -440,11 +421,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
-                    if (mb._enabledCalled)
-                    {
-                        mb._enabledCalled = false;
-                        CallMethod(mb, "OnDisable", null);
-                    }
+                    Disable(mb);
                     if (mb._awoken)
                     {
                         CallMethod(mb, "OnDestroy", null);
@@ -543,14 +520,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                var copy = (Object)CreateInstance(original.GetType());
-                CopyFields(original, copy, new Dictionary<Object, Object>(), true);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject clone;
             Suspended++;
@@ -702,11 +672,13 @@ namespace UnityEngine
                 Input.BeginFrame();
                 Time.Advance();
                 RunStarts();
-                Each("FixedUpdate");
-                Each("Update");
+                // Scripts made later in the frame have not started, so one list serves the frame.
+                var behaviours = Behaviours(SceneObjects());
+                Each(behaviours, "FixedUpdate");
+                Each(behaviours, "Update");
                 RunCoroutines(false);
                 RunTimers();
-                Each("LateUpdate");
+                Each(behaviours, "LateUpdate");
                 RunCoroutines(true);
                 ProcessDestroyQueue();
                 var scenes = _pendingScenes.ToList();
@@ -743,11 +715,11 @@ namespace UnityEngine
             }
         }
 
-        static void Each(string message)
+        static void Each(IEnumerable<MonoBehaviour> behaviours, string message)
         {
-            foreach (var mb in Behaviours(SceneObjects()))
+            foreach (var mb in behaviours)
             {
-                if (mb._started && mb._enabledCalled && !mb._destroyed && FindMethods(mb.GetType(), message).Length > 0)
+                if (mb._started && mb._enabledCalled && !mb._destroyed)
                 {
                     CallMethod(mb, message, null);
                 }
@@ -758,7 +730,7 @@ namespace UnityEngine
         {
             foreach (var mb in Behaviours(SceneObjects().Where(g => g.activeInHierarchy)))
             {
-                if (!mb._destroyed && HasMethod(mb, message, arg))
+                if (!mb._destroyed)
                 {
                     CallMethod(mb, message, arg);
                 }
@@ -781,7 +753,6 @@ namespace UnityEngine
             Prefabs.Clear();
             Suspended = 0;
             Time.Reset();
-            Input.EndFrame();
             Input.Reset();
             PlayerPrefs.Drop();
             Random.Reset();
@@ -797,9 +768,6 @@ namespace UnityEngine
     {
         /// <summary>Messages of Debug.LogError and Debug.LogException since the start or the last Reset.</summary>
         public static readonly List<string> Errors = new List<string>();
-
-        /// <summary>When false, Debug.Log* and Analytics print nothing (errors are still collected).</summary>
-        public static bool LogToConsole { get; set; } = true;
 
         /// <summary>Application.LoadLevel(name) destroys the scene objects and calls this builder.</summary>
         public static void RegisterScene(string name, Action builder) { Engine.Scenes[name] = builder; }
@@ -822,14 +790,12 @@ namespace UnityEngine
             try
             {
                 prefab = build();
-                prefab._asset = true;
-                prefab.transform.SetParent(null, false);
             }
             finally
             {
                 Engine.Suspended--;
             }
-            Engine.Prefabs[path] = prefab;
+            RegisterPrefab(path, prefab);
             return prefab;
         }
 

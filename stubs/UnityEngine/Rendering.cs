@@ -93,7 +93,6 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { _parameters[name] = value; }
-        public bool GetBool(string name) { return _parameters.TryGetValue(name, out var v) && v is bool b && b; }
 
         void Fire(string name)
         {
@@ -122,6 +121,6 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        public Collider2D collider { get; internal set; }
+        public Collider2D collider { get; }
     }
 }

@@ -1,6 +1,7 @@
 // Part of the stand-in for the Unity engine: time, application, resources, prefs, input, screen,
 // device, log, web requests and the analytics service.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -17,25 +18,24 @@ namespace UnityEngine
     {
         internal const float FrameSeconds = 1f / 60f;
         internal static double Now;
-        static float _deltaTime;
 
         internal static void Advance()
         {
             frameCount++;
-            _deltaTime = FrameSeconds * timeScale;
-            Now += _deltaTime;
+            deltaTime = FrameSeconds * timeScale;
+            Now += deltaTime;
         }
 
         internal static void Reset()
         {
             Now = 0;
-            _deltaTime = 0;
+            deltaTime = 0;
             frameCount = 0;
             timeScale = 1;
         }
 
         public static float time { get { return (float)Now; } }
-        public static float deltaTime { get { return _deltaTime; } }
+        public static float deltaTime { get; private set; }
         public static float timeScale { get; set; } = 1;
         internal static int frameCount { get; private set; }
     }
@@ -75,18 +75,12 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         /// <summary>A prefab the host registered under the path, else a file Resources/&lt;path&gt;.* of the output as TextAsset.</summary>
-        internal static Object Load(string path, Type type)
+        public static Object Load(string path)
         {
             if (Engine.Prefabs.TryGetValue(path, out var prefab))
             {
-                return type.IsInstanceOfType(prefab) ? prefab : prefab.GetComponent(type);
-            }
-            if (!type.IsAssignableFrom(typeof(TextAsset)))
-            {
-                return null;
+                return prefab;
             }
             string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string dir = Path.GetDirectoryName(full);
@@ -192,6 +186,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            EndFrame();
             _nextTouches.Clear();
             _nextKeys.Clear();
             _nextDown = _nextUp = false;
@@ -210,14 +205,8 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
-    }
+    // The debug keys the game reads.
+    public enum KeyCode { A = 97, P = 112, U = 117 }
 
     public static class Screen
     {
@@ -240,49 +229,29 @@ namespace UnityEngine
 
     public static class Debug
     {
-        static void Write(string text)
-        {
-            if (EngineHost.LogToConsole)
-            {
-                Console.WriteLine(text);
-            }
-        }
-
-        public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
+        public static void Log(object message) { Console.WriteLine(message?.ToString() ?? "Null"); }
+        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 
         public static void LogError(object message)
         {
             EngineHost.Errors.Add(message?.ToString());
-            Write("Error: " + message);
+            Console.WriteLine("Error: " + message);
         }
 
         internal static void LogException(Exception exception)
         {
             EngineHost.Errors.Add(exception.ToString());
-            Write("Exception: " + exception);
+            Console.WriteLine("Exception: " + exception);
         }
     }
 
+    /// <summary>No caller adds fields: a form posts an empty url-encoded body.</summary>
     public class WWWForm
     {
-        readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
-
-        public void AddField(string fieldName, string value) { _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-
-        internal Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-        }
-
-        internal byte[] data
-        {
-            get { return Encoding.UTF8.GetBytes(string.Join("&", _fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); }
-        }
     }
 
     /// <summary>Real HTTP through HttpClient: GET, or POST when there is a body. Yield it in a coroutine to wait.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : IEnumerator, IDisposable
     {
         static readonly HttpClient _client = new HttpClient();
         readonly CancellationTokenSource _cancel = new CancellationTokenSource();
@@ -291,7 +260,8 @@ namespace UnityEngine
         string _error;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+        public WWW(string url, WWWForm form)
+            : this(url, new byte[0], new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -337,15 +307,19 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
+        public string url { get; }
         public bool isDone { get { return _done; } }
         public string error { get { return _done ? _error : null; } }
-        public byte[] bytes { get { return _done ? _bytes ?? new byte[0] : new byte[0]; } }
-        public string text { get { return _done && _bytes != null ? Encoding.UTF8.GetString(_bytes) : ""; } }
+        public byte[] bytes { get { return _done && _bytes != null ? _bytes : new byte[0]; } }
+        public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return new Texture2D(); } }
         public AudioClip audioClip { get { return new AudioClip(); } }
         public AssetBundle assetBundle { get { return new AssetBundle(); } }
-        public override bool keepWaiting { get { return !_done; } }
+
+        // Yielded in a coroutine, it waits until done.
+        public object Current { get { return null; } }
+        public bool MoveNext() { return !_done; }
+        public void Reset() { }
 
         public void Dispose() { _cancel.Cancel(); }
     }

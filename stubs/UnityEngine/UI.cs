@@ -89,7 +89,7 @@ namespace UnityEngine.UI
         {
         }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
@@ -101,7 +101,7 @@ namespace UnityEngine.UI
 
         bool _isOn = true;
 
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleEvent onValueChanged { get; } = new ToggleEvent();
 
         /// <summary>Setting a new value raises onValueChanged, like Unity.</summary>
         public bool isOn

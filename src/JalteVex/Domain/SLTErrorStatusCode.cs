@@ -2,7 +2,6 @@ namespace JalteVex.Domain
 {
     public enum SLTErrorStatusCode
     {
-        Unknown,
-        ApiError
+        Unknown
     }
 }

@@ -2,7 +2,6 @@ namespace JalteVex.Domain
 {
     public enum SLTExperimentType
     {
-        Generic,
-        LevelCollection
+        Generic
     }
 }

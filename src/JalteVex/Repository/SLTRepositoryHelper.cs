@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json;
 using JalteVex.Domain.InternalModel;
 using JalteVex.Domain.Model;
@@ -28,20 +27,7 @@ namespace JalteVex.Repository
         /// </summary>
         public SLTAppData GetAppDataFromCache()
         {
-            string json = _repository.GetObjectFromCache(AppDataFileName);
-            if (string.IsNullOrEmpty(json))
-            {
-                return null;
-            }
-
-            try
-            {
-                return JsonConvert.DeserializeObject<SLTAppData>(json, new SLTNestedDictionaryConverter());
-            }
-            catch (Exception)
-            {
-                return null;
-            }
+            return SLTNestedDictionaryConverter.Deserialize<SLTAppData>(_repository.GetObjectFromCache(AppDataFileName));
         }
 
         public void CacheAppData(SLTAppData appData)

@@ -4,9 +4,9 @@ namespace Welnora.Pool
 {
     public static class PoolExtensions
     {
-        public static void AddToPool(this Transform pooledTransform, string poolName, float seconds = 0)
+        public static void AddToPool(this Transform pooledTransform, string poolName)
         {
-            PoolUtils.AddToPool(pooledTransform, poolName, seconds);
+            PoolUtils.AddToPool(pooledTransform, poolName);
         }
     }
 }

@@ -14,7 +14,6 @@ namespace Welnora.UI
     /// </summary>
     public class BuyGemsPopup : Popup
     {
-        private Button _btnBack;
         private Button[] _packButtons;
         private Text[] _packAmountTexts;
         private Text _txtSaveSecond;
@@ -32,7 +31,6 @@ namespace Welnora.UI
 
         public void Init()
         {
-            _btnBack = Util.GetChild<Button>(gameObject, "Buttons/BtnBack/Button");
             _txtTitle = transform.FindChild("TxtTitle").GetComponent<Text>();
             _txtNotification = transform.FindChild("TxtNotification").GetComponent<Text>();
             _txtGemCount = transform.FindChild("TxtGemCount").GetComponent<Text>();
@@ -48,7 +46,7 @@ namespace Welnora.UI
             _txtSaveSecond = Util.GetChild<Text>(gameObject, "Packs/Pack2/TxtSave");
             _txtSaveThird = Util.GetChild<Text>(gameObject, "Packs/Pack3/TxtSave");
 
-            _btnBack.onClick.AddListener(() => { BtnBackClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnBack/Button").onClick.AddListener(() => { BtnBackClickEvent(); });
             _packButtons[0].onClick.AddListener(() => BuyGemPack(GemPackTypes.Small));
             _packButtons[1].onClick.AddListener(() => BuyGemPack(GemPackTypes.Medium));
             _packButtons[2].onClick.AddListener(() => BuyGemPack(GemPackTypes.Large));

@@ -33,15 +33,23 @@ namespace Welnora.UI
             _isJumping = true;
             JumpingAnimStarted();
 
-            float startY = transform.localPosition.y;
-            Sequence sequence = DOTween.Sequence();
-            sequence.Append(transform.DOLocalMoveY(startY + JumpPower, JumpDuration / 2).SetEase(Ease.OutQuad));
-            sequence.Append(transform.DOLocalMoveY(startY, JumpDuration / 2).SetEase(Ease.InQuad));
-            sequence.OnComplete(() =>
+            Hop(transform).OnComplete(() =>
             {
                 _isJumping = false;
                 JumpingAnimEnded();
             });
+        }
+
+        /// <summary>
+        /// One hop up and back down, as the characters of the title screen and the skin preview do.
+        /// </summary>
+        public static Sequence Hop(Transform target)
+        {
+            float startY = target.localPosition.y;
+            Sequence sequence = DOTween.Sequence();
+            sequence.Append(target.DOLocalMoveY(startY + JumpPower, JumpDuration / 2).SetEase(Ease.OutQuad));
+            sequence.Append(target.DOLocalMoveY(startY, JumpDuration / 2).SetEase(Ease.InQuad));
+            return sequence;
         }
     }
 }

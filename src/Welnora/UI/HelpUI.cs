@@ -8,14 +8,11 @@ namespace Welnora.UI
     /// </summary>
     public class HelpUI : Popup
     {
-        private Button _btnHelp;
-
         public event Action BtnHelpClickEvent = delegate { };
 
         public void Init()
         {
-            _btnHelp = transform.FindChild("BtnHelp").GetComponent<Button>();
-            _btnHelp.onClick.AddListener(() => { BtnHelpClickEvent(); });
+            transform.FindChild("BtnHelp").GetComponent<Button>().onClick.AddListener(() => { BtnHelpClickEvent(); });
         }
     }
 }

@@ -15,7 +15,6 @@ namespace Welnora.UI
     /// </summary>
     public class LanguagePopup : Popup
     {
-        private Button _btnBack;
         private Text _txtTitle;
         private Transform _content;
         private GameObject _itemTemplate;
@@ -26,13 +25,12 @@ namespace Welnora.UI
 
         public void Init()
         {
-            _btnBack = Util.GetChild<Button>(gameObject, "Buttons/BtnBack/Button");
             _txtTitle = transform.FindChild("TxtTitle").GetComponent<Text>();
             _content = transform.FindChild("Languages");
             _itemTemplate = _content.FindChild("LanguageItem").gameObject;
             _itemTemplate.SetActive(false);
 
-            _btnBack.onClick.AddListener(() => { BtnBackClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnBack/Button").onClick.AddListener(() => { BtnBackClickEvent(); });
         }
 
         public void UpdateTexts()

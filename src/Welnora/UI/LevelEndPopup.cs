@@ -14,12 +14,6 @@ namespace Welnora.UI
     {
         private const string VideoCompleteState = "incentivized_result_complete";
 
-        private Button _freeSpace;
-        private Button _btnHome;
-        private Button _btnSkins;
-        private Button _btnShare;
-        private Button _btnRate;
-        private Button _btnLeaderboard;
         private GameObject _watchAd;
         private Button _btnWatchAd;
         private Text _txtWatchAd;
@@ -47,12 +41,6 @@ namespace Welnora.UI
 
         public void Init()
         {
-            _freeSpace = transform.FindChild("FreeSpace").GetComponent<Button>();
-            _btnHome = Util.GetChild<Button>(gameObject, "Buttons/BtnHome/Button");
-            _btnSkins = Util.GetChild<Button>(gameObject, "Buttons/BtnSkins/Button");
-            _btnShare = Util.GetChild<Button>(gameObject, "Buttons/BtnShare/Button");
-            _btnRate = Util.GetChild<Button>(gameObject, "Buttons/BtnRate/Button");
-            _btnLeaderboard = Util.GetChild<Button>(gameObject, "Buttons/BtnLeaderboard/Button");
             _watchAd = Util.GetChild(gameObject, "Buttons/BtnWatchAd");
             _btnWatchAd = Util.GetChild<Button>(_watchAd, "Button");
             _txtWatchAd = Util.GetChild<Text>(_watchAd, "Button/Text");
@@ -64,12 +52,12 @@ namespace Welnora.UI
             _newHighscore = transform.FindChild("NewHighscore").gameObject;
             _txtNewHighscore = Util.GetChild<Text>(_newHighscore, "Text");
 
-            _freeSpace.onClick.AddListener(() => { FreeSpaceClickEvent(); });
-            _btnHome.onClick.AddListener(() => { BtnRestartClickEvent(); });
-            _btnSkins.onClick.AddListener(() => { BtnSkinsClickEvent(); });
-            _btnShare.onClick.AddListener(() => { BtnShareClickEvent(); });
-            _btnRate.onClick.AddListener(() => { BtnRateClickEvent(); });
-            _btnLeaderboard.onClick.AddListener(() => { BtnLeaderboardClickEvent(); });
+            transform.FindChild("FreeSpace").GetComponent<Button>().onClick.AddListener(() => { FreeSpaceClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnHome/Button").onClick.AddListener(() => { BtnRestartClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnSkins/Button").onClick.AddListener(() => { BtnSkinsClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnShare/Button").onClick.AddListener(() => { BtnShareClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnRate/Button").onClick.AddListener(() => { BtnRateClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnLeaderboard/Button").onClick.AddListener(() => { BtnLeaderboardClickEvent(); });
             _btnWatchAd.onClick.AddListener(OnWatchAdClick);
 
             _watchAd.SetActive(false);

@@ -16,9 +16,9 @@ namespace Welnora.UI
 
         public Button prevButton;
         public Button nextButton;
+        public int startingPage;
 
         private ScrollRect _scrollRect;
-        private int _startingPage;
         private bool _isButtonsWired;
         private Tween _tween;
 
@@ -27,11 +27,6 @@ namespace Welnora.UI
         public int currentPage { get; private set; }
         public int pageCount { get; private set; }
 
-        public int startingPage
-        {
-            set { _startingPage = value; }
-        }
-
         /// <summary>
         /// Counts the pages and jumps to the starting page without an event.
         /// </summary>
@@ -39,7 +34,7 @@ namespace Welnora.UI
         {
             _scrollRect = GetComponent<ScrollRect>();
             pageCount = _scrollRect.content.childCount;
-            currentPage = Mathf.Clamp(_startingPage, 0, Mathf.Max(pageCount - 1, 0));
+            currentPage = Mathf.Clamp(startingPage, 0, Mathf.Max(pageCount - 1, 0));
             KillTween();
             _scrollRect.horizontalNormalizedPosition = GetPagePosition(currentPage);
 
@@ -48,31 +43,16 @@ namespace Welnora.UI
                 _isButtonsWired = true;
                 if (prevButton != null)
                 {
-                    prevButton.onClick.AddListener(PreviousScreen);
+                    prevButton.onClick.AddListener(() => OnFocusToItem(currentPage - 1));
                 }
                 if (nextButton != null)
                 {
-                    nextButton.onClick.AddListener(NextScreen);
+                    nextButton.onClick.AddListener(() => OnFocusToItem(currentPage + 1));
                 }
             }
         }
 
         public void OnFocusToItem(int page)
-        {
-            LerpToPage(page);
-        }
-
-        public void NextScreen()
-        {
-            LerpToPage(currentPage + 1);
-        }
-
-        public void PreviousScreen()
-        {
-            LerpToPage(currentPage - 1);
-        }
-
-        private void LerpToPage(int page)
         {
             // Turning pages follows the same switch as sliding.
             if (!_scrollRect.enabled || page < 0 || page >= pageCount || page == currentPage)

@@ -16,15 +16,12 @@ namespace Welnora.UI
     public class SkinPopup : Popup
     {
         private const string SkinPairUIPrefab = "SkinPairUI";
-        private const int NameFontSize = 60;
 
         /// <summary>
         /// The popup the skins popup was opened from, shown again when it closes.
         /// </summary>
         public static Popup lastOpenedPopup { get; set; }
 
-        private Button _btnBack;
-        private Button _btnPlus;
         private Text _txtGemCount;
         private ScrollRect _scrollRect;
         private Transform _content;
@@ -38,14 +35,12 @@ namespace Welnora.UI
 
         public void Init()
         {
-            _btnBack = Util.GetChild<Button>(gameObject, "Buttons/BtnBack/Button");
-            _btnPlus = Util.GetChild<Button>(gameObject, "Buttons/BtnPlus/Button");
             _txtGemCount = transform.FindChild("TxtGemCount").GetComponent<Text>();
             _scrollRect = transform.FindChild("Panel").GetComponent<ScrollRect>();
             _content = transform.FindChild("Panel/Content");
 
-            _btnBack.onClick.AddListener(() => { BtnBackClickEvent(); });
-            _btnPlus.onClick.AddListener(() => { BtnPlusClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnBack/Button").onClick.AddListener(() => { BtnBackClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnPlus/Button").onClick.AddListener(() => { BtnPlusClickEvent(); });
         }
 
         /// <summary>
@@ -84,7 +79,7 @@ namespace Welnora.UI
 
             foreach (SkinPair pair in pairs)
             {
-                SkinPairUI item = Util.Create(SkinPairUIPrefab).GetComponent<SkinPairUI>();
+                SkinPairUI item = Util.Create<SkinPairUI>(SkinPairUIPrefab);
                 item.transform.SetParent(_content, false);
                 item.transform.localScale = Vector3.one;
 
@@ -94,7 +89,7 @@ namespace Welnora.UI
                 bool isSelected = pair.Id == SkinManager.Instance.CurrentSkinPairId;
                 bool isAvailable = GameManager.Instance.IsSkinAvailableForPurchase(pair, balance);
 
-                item.Init(pair.Id, heroItem, enemyItem, isLocked, isSelected, isAvailable, pair.SkinPairName(NameFontSize), pair);
+                item.Init(pair.Id, heroItem, enemyItem, isLocked, isSelected, isAvailable, pair.SkinPairName(), pair);
                 item.ChangeState(isSelected ? SkinPairUIState.Selected : (isLocked ? SkinPairUIState.Locked : SkinPairUIState.Unlocked));
                 item.ClickEvent += OnItemClick;
                 _items.Add(item);

@@ -15,9 +15,6 @@ namespace Welnora.UI
     /// </summary>
     public class SkinViewItem : MonoBehaviour
     {
-        private const int NameFontSize = 60;
-        private const float JumpPower = 46f;
-        private const float JumpDuration = 0.2f;
         private const string WelnoraPage = "Welnora";
         private const string TwitterUrl = "https://twitter.com/";
 
@@ -44,8 +41,6 @@ namespace Welnora.UI
         private SkinItem _heroItem;
         private SkinItem _enemyItem;
         private bool _isLocked;
-        private int _price;
-        private SkinPreviewPopup _popup;
         private BubbleScript _heroBubble;
         private BubbleScript _enemyBubble;
 
@@ -55,15 +50,9 @@ namespace Welnora.UI
 
         public SkinPair SkinPair { get; set; }
 
-        public int Price
-        {
-            get { return _price; }
-        }
+        public int Price { get; private set; }
 
-        public SkinPreviewPopup Popup
-        {
-            set { _popup = value; }
-        }
+        public SkinPreviewPopup Popup { get; set; }
 
         public void Init(SkinPairID id, SkinItem hero, SkinItem enemy, bool isLocked, bool isSelected, string pairName, int price, SkinPair pair)
         {
@@ -74,7 +63,7 @@ namespace Welnora.UI
             _heroItem = hero;
             _enemyItem = enemy;
             _isLocked = isLocked;
-            _price = price;
+            Price = price;
 
             _txtName.text = pairName;
             _txtName.color = isSelected ? SelectedTextColor : _nameColor;
@@ -117,16 +106,9 @@ namespace Welnora.UI
         /// </summary>
         public void AnimateIcons(Action done)
         {
-            Transform hero = _heroImage.transform;
-            Transform enemy = _enemyImage.transform;
-            float heroY = hero.localPosition.y;
-            float enemyY = enemy.localPosition.y;
-
             Sequence sequence = DOTween.Sequence();
-            sequence.Append(hero.DOLocalMoveY(heroY + JumpPower, JumpDuration / 2).SetEase(Ease.OutQuad));
-            sequence.Join(enemy.DOLocalMoveY(enemyY + JumpPower, JumpDuration / 2).SetEase(Ease.OutQuad));
-            sequence.Append(hero.DOLocalMoveY(heroY, JumpDuration / 2).SetEase(Ease.InQuad));
-            sequence.Join(enemy.DOLocalMoveY(enemyY, JumpDuration / 2).SetEase(Ease.InQuad));
+            sequence.Append(CharacterTapJumping.Hop(_heroImage.transform));
+            sequence.Join(CharacterTapJumping.Hop(_enemyImage.transform));
             sequence.OnComplete(() => done());
         }
 
@@ -228,7 +210,7 @@ namespace Welnora.UI
 
             _heroItem = SkinItems.Instance.GetSkinItemById(SkinPair.heroSkinId);
             _enemyItem = SkinItems.Instance.GetSkinItemById(SkinPair.enemySkinId);
-            _txtName.text = SkinPair.SkinPairName(NameFontSize);
+            _txtName.text = SkinPair.SkinPairName();
             if (_heroBubble != null)
             {
                 _heroBubble.Hide();
@@ -252,7 +234,7 @@ namespace Welnora.UI
             }
 
             SkinManager.Instance.UnlockSkin(SkinPair.Id);
-            _popup.ProcessSkinUnlockAfterLiking(this);
+            Popup.ProcessSkinUnlockAfterLiking(this);
         }
     }
 }

@@ -7,11 +7,6 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        private static Tweener FloatTween(Func<float> getter, Action<float> setter, float endValue, float duration, UnityEngine.Object target)
-        {
-            return DOTween.Create(getter, setter, endValue, duration, (a, b, e) => a + (b - a) * e, target);
-        }
-
         /// <summary>
         /// Moves in a straight line to endValue while hopping numJumps times up to jumpPower.
         /// </summary>
@@ -29,23 +24,23 @@ namespace DG.Tweening
             DOTween.Register(jump, target);
 
             Sequence sequence = DOTween.Sequence();
-            sequence.SetTarget(target);
+            sequence.Target = target;
             return sequence.Append(jump);
         }
 
         public static Tweener DOMoveX(this Transform target, float endValue, float duration)
         {
-            return FloatTween(() => target.position.x, v => { Vector3 p = target.position; p.x = v; target.position = p; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.position.x, v => { Vector3 p = target.position; p.x = v; target.position = p; }, endValue, duration, target);
         }
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            return FloatTween(() => target.position.y, v => { Vector3 p = target.position; p.y = v; target.position = p; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.position.y, v => { Vector3 p = target.position; p.y = v; target.position = p; }, endValue, duration, target);
         }
 
         public static Tweener DOMoveZ(this Transform target, float endValue, float duration)
         {
-            return FloatTween(() => target.position.z, v => { Vector3 p = target.position; p.z = v; target.position = p; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.position.z, v => { Vector3 p = target.position; p.z = v; target.position = p; }, endValue, duration, target);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
@@ -55,12 +50,12 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return FloatTween(() => target.localPosition.y, v => { Vector3 p = target.localPosition; p.y = v; target.localPosition = p; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.localPosition.y, v => { Vector3 p = target.localPosition; p.y = v; target.localPosition = p; }, endValue, duration, target);
         }
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {
-            return FloatTween(() => target.localScale.y, v => { Vector3 s = target.localScale; s.y = v; target.localScale = s; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.localScale.y, v => { Vector3 s = target.localScale; s.y = v; target.localScale = s; }, endValue, duration, target);
         }
 
         /// <summary>
@@ -109,17 +104,17 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return FloatTween(() => target.color.a, v => { Color c = target.color; c.a = v; target.color = c; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.color.a, v => { Color c = target.color; c.a = v; target.color = c; }, endValue, duration, target);
         }
 
         public static Tweener DOFade(this Image target, float endValue, float duration)
         {
-            return FloatTween(() => target.color.a, v => { Color c = target.color; c.a = v; target.color = c; }, endValue, duration, target);
+            return DOTween.FloatTween(() => target.color.a, v => { Color c = target.color; c.a = v; target.color = c; }, endValue, duration, target);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return FloatTween(() => target.alpha, v => target.alpha = v, endValue, duration, target);
+            return DOTween.FloatTween(() => target.alpha, v => target.alpha = v, endValue, duration, target);
         }
 
         public static Tweener DOColor(this Text target, Color endValue, float duration)

@@ -1,6 +1,7 @@
 // Replacement for DOTween (DG.Tweening): tweens and sequences, advanced every frame by the engine's scaled Time.deltaTime.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening.Core;
 using UnityEngine;
 
@@ -28,9 +29,8 @@ namespace DG.Tweening
         internal bool IsComplete;
         internal bool IsNested;
         internal float Elapsed;
+        internal UnityEngine.Object Target;
         private bool _started;
-        private UnityEngine.Object _target;
-        private bool _hasTarget;
 
         protected Tween(float duration, Ease ease)
         {
@@ -39,12 +39,6 @@ namespace DG.Tweening
         }
 
         internal float FullDuration { get { return Delay + Duration; } }
-
-        internal void SetTarget(UnityEngine.Object target)
-        {
-            _target = target;
-            _hasTarget = true;
-        }
 
         /// <summary>
         /// Moves the tween to the given time since its start (delay included).
@@ -56,7 +50,7 @@ namespace DG.Tweening
                 return;
             }
             // Like DOTween's safe mode: a tween whose target was destroyed dies silently.
-            if (_hasTarget && _target == null)
+            if (Target is not null && Target == null)
             {
                 KillTween();
                 return;
@@ -74,10 +68,7 @@ namespace DG.Tweening
             if (atEnd && !IsKilled)
             {
                 IsComplete = true;
-                if (CompleteCallback != null)
-                {
-                    CompleteCallback();
-                }
+                CompleteCallback?.Invoke();
             }
         }
 
@@ -107,18 +98,12 @@ namespace DG.Tweening
 
         protected override void Startup()
         {
-            if (_startup != null)
-            {
-                _startup();
-            }
+            _startup?.Invoke();
         }
 
         protected override void Apply(float easedPosition, bool atEnd)
         {
-            if (_apply != null)
-            {
-                _apply(easedPosition);
-            }
+            _apply?.Invoke(easedPosition);
         }
     }
 
@@ -129,7 +114,6 @@ namespace DG.Tweening
     {
         private readonly List<Tween> _children = new List<Tween>();
         private readonly List<float> _starts = new List<float>();
-        private float _lastStart;
 
         internal Sequence()
             : base(0f, Ease.Linear)
@@ -141,11 +125,10 @@ namespace DG.Tweening
             tween.IsNested = true;
             _children.Add(tween);
             _starts.Add(start);
-            _lastStart = start;
             Duration = Mathf.Max(Duration, start + tween.FullDuration);
         }
 
-        internal float LastStart { get { return _lastStart; } }
+        internal float LastStart { get { return _starts.LastOrDefault(); } }
 
         protected override void Apply(float easedPosition, bool atEnd)
         {
@@ -181,7 +164,12 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Create(() => getter(), v => setter(v), endValue, duration, (a, b, e) => a + (b - a) * e, null);
+            return FloatTween(() => getter(), v => setter(v), endValue, duration, null);
+        }
+
+        internal static Tweener FloatTween(Func<float> getter, Action<float> setter, float endValue, float duration, UnityEngine.Object target)
+        {
+            return Create(getter, setter, endValue, duration, (a, b, e) => a + (b - a) * e, target);
         }
 
         internal static Tweener Create<T>(Func<T> getter, Action<T> setter, T endValue, float duration,
@@ -196,7 +184,7 @@ namespace DG.Tweening
         {
             if (target != null)
             {
-                tween.SetTarget(target);
+                tween.Target = target;
             }
             // The runner is made on first use and made again if it was destroyed (the engine was
             // reset); the tweens it ran are dropped with it.

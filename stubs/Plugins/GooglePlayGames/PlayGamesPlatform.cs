@@ -7,28 +7,11 @@ namespace GooglePlayGames
 {
     public class PlayGamesPlatform
     {
-        private static PlayGamesPlatform _instance;
-
         private readonly Dictionary<string, long> _bestScores = new Dictionary<string, long>();
 
-        public static PlayGamesPlatform Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = new PlayGamesPlatform();
-                }
-                return _instance;
-            }
-        }
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 
-        public PlayGamesLocalUser localUser { get; private set; }
-
-        private PlayGamesPlatform()
-        {
-            localUser = new PlayGamesLocalUser();
-        }
+        public PlayGamesLocalUser localUser { get; } = new PlayGamesLocalUser();
 
         public static PlayGamesPlatform Activate()
         {
@@ -57,11 +40,8 @@ namespace GooglePlayGames
 
     public class PlayGamesLocalUser
     {
-        public bool authenticated { get; private set; }
-
         public void Authenticate(Action<bool> callback)
         {
-            authenticated = true;
             Debug.Log("PlayGames: signed in");
             callback(true);
         }

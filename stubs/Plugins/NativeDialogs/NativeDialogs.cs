@@ -4,22 +4,10 @@ using UnityEngine;
 
 public class NativeDialogs
 {
-    private static NativeDialogs _instance;
-
     private string[] _buttons;
     private Action<string> _callback;
 
-    public static NativeDialogs Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = new NativeDialogs();
-            }
-            return _instance;
-        }
-    }
+    public static NativeDialogs Instance { get; } = new NativeDialogs();
 
     public void ShowMessageBox(string title, string message, string[] buttons, bool cancelable, Action<string> callback)
     {

@@ -78,11 +78,11 @@ namespace PathologicalGames
             instance.gameObject.SetActive(false);
 
             string prefabName = _prefabNames[instance];
-            if (!_despawned.ContainsKey(prefabName))
+            if (!_despawned.TryGetValue(prefabName, out Stack<Transform> despawned))
             {
-                _despawned[prefabName] = new Stack<Transform>();
+                _despawned[prefabName] = despawned = new Stack<Transform>();
             }
-            _despawned[prefabName].Push(instance);
+            despawned.Push(instance);
         }
 
         public void Despawn(Transform instance, float seconds, Transform parent)

@@ -6,11 +6,6 @@ namespace Soomla.Store
 {
     public static class SoomlaStore
     {
-        /// <summary>
-        /// For tests only: the billing stand-in answers real-money purchases unpaid unless this is set.
-        /// </summary>
-        public static bool BillingAnswersPaid = false;
-
         public static void Initialize(IStoreAssets storeAssets)
         {
             StoreInfo.SetStoreAssets(storeAssets);
@@ -44,20 +39,12 @@ namespace Soomla.Store
         }
 
         /// <summary>
-        /// Billing stand-in: cancelled (nothing given) unless BillingAnswersPaid is set.
+        /// Billing stand-in: every purchase is answered unpaid, cancelled with nothing given.
         /// </summary>
-        internal static void BuyWithBilling(PurchasableVirtualItem item, MarketItem marketItem, string payload)
+        internal static void BuyWithBilling(PurchasableVirtualItem item, MarketItem marketItem)
         {
-            if (!BillingAnswersPaid)
-            {
-                SoomlaUtils.LogDebug("Billing", "purchase of " + marketItem.ProductId + " not paid: cancelled");
-                StoreEvents.OnMarketPurchaseCancelled(item);
-                return;
-            }
-            SoomlaUtils.LogDebug("Billing", "purchase of " + marketItem.ProductId + " paid");
-            marketItem.MarketCurrencyCode = "USD";
-            StoreInventory.GiveItem(item.ItemId, 1);
-            StoreEvents.OnItemPurchased(item, payload);
+            SoomlaUtils.LogDebug("Billing", "purchase of " + marketItem.ProductId + " not paid: cancelled");
+            StoreEvents.OnMarketPurchaseCancelled(item);
         }
     }
 
@@ -71,8 +58,7 @@ namespace Soomla.Store
         {
             Currencies = storeAssets.GetCurrencies().ToList();
             Items.Clear();
-            foreach (VirtualItem item in storeAssets.GetCurrencies().Cast<VirtualItem>()
-                .Concat(storeAssets.GetGoods()).Concat(storeAssets.GetCurrencyPacks()))
+            foreach (VirtualItem item in Currencies.Concat<VirtualItem>(storeAssets.GetGoods()).Concat(storeAssets.GetCurrencyPacks()))
             {
                 Items[item.ItemId] = item;
             }

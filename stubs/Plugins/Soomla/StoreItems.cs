@@ -7,11 +7,9 @@ namespace Soomla.Store
 {
     public interface IStoreAssets
     {
-        int GetVersion();
         VirtualCurrency[] GetCurrencies();
         VirtualGood[] GetGoods();
         VirtualCurrencyPack[] GetCurrencyPacks();
-        VirtualCategory[] GetCategories();
     }
 
     /// <summary>
@@ -21,14 +19,10 @@ namespace Soomla.Store
     {
         private const string BalanceKeyPrefix = "soomla.balance.";
 
-        public string Name;
-        public string Description;
         public string ItemId;
 
         protected VirtualItem(string name, string description, string itemId)
         {
-            Name = name;
-            Description = description;
             ItemId = itemId;
         }
 
@@ -154,15 +148,11 @@ namespace Soomla.Store
         }
     }
 
+    // The game lists its categories; nothing reads them.
     public class VirtualCategory
     {
-        public string Name;
-        public List<string> GoodItemIds;
-
         public VirtualCategory(string name, List<string> goodItemIds)
         {
-            Name = name;
-            GoodItemIds = goodItemIds;
         }
     }
 
@@ -213,7 +203,7 @@ namespace Soomla.Store
 
         internal override void Buy(PurchasableVirtualItem item, string payload)
         {
-            SoomlaStore.BuyWithBilling(item, MarketItem, payload);
+            SoomlaStore.BuyWithBilling(item, MarketItem);
         }
     }
 

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using JalteVex.Domain.InternalModel.Matrix;
 using JalteVex.Utils.Json;
 
@@ -22,19 +20,7 @@ namespace JalteVex.Domain.InternalModel
         /// </summary>
         public static SLTInternalLevelContent Deserialize(string json)
         {
-            if (string.IsNullOrEmpty(json))
-            {
-                return null;
-            }
-
-            try
-            {
-                return JsonConvert.DeserializeObject<SLTInternalLevelContent>(json, new SLTNestedDictionaryConverter());
-            }
-            catch (Exception)
-            {
-                return null;
-            }
+            return SLTNestedDictionaryConverter.Deserialize<SLTInternalLevelContent>(json);
         }
     }
 }

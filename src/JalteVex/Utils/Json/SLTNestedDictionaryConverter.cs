@@ -13,6 +13,26 @@ namespace JalteVex.Utils.Json
     /// </summary>
     public class SLTNestedDictionaryConverter : JsonConverter
     {
+        /// <summary>
+        /// The text read as T with this converter; null for missing or unreadable text.
+        /// </summary>
+        public static T Deserialize<T>(string json) where T : class
+        {
+            if (string.IsNullOrEmpty(json))
+            {
+                return null;
+            }
+
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(json, new SLTNestedDictionaryConverter());
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public override bool CanWrite
         {
             get { return false; }

@@ -8,14 +8,9 @@ namespace Welnora.Core.Network
     /// </summary>
     public class DownloadRequest
     {
-        private WWWForm _form;
+        private readonly WWWForm _form;
 
-        public DownloadRequest(string url, Action<DownloadResult> downloadCallback)
-            : this(url, downloadCallback, null)
-        {
-        }
-
-        public DownloadRequest(string url, Action<DownloadResult> downloadCallback, WWWForm form)
+        public DownloadRequest(string url, Action<DownloadResult> downloadCallback, WWWForm form = null)
         {
             Url = url;
             DownloadCallback = downloadCallback;

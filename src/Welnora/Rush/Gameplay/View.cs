@@ -13,7 +13,10 @@ namespace Welnora.Rush.Gameplay
 
         public event Action<bool> EnableEvent = isEnabled => { };
 
-        public bool IsEnabled { get; private set; }
+        public bool IsEnabled
+        {
+            get { return _view.enabled; }
+        }
 
         public SpriteRenderer Renderer
         {
@@ -23,12 +26,10 @@ namespace Welnora.Rush.Gameplay
         protected virtual void Awake()
         {
             _view = transform.Find(GONames.View).GetComponent<SpriteRenderer>();
-            IsEnabled = _view.enabled;
         }
 
         public virtual void Enable(bool isEnabled)
         {
-            IsEnabled = isEnabled;
             _view.enabled = isEnabled;
             EnableEvent(isEnabled);
         }

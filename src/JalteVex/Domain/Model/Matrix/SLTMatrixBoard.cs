@@ -18,7 +18,7 @@ namespace JalteVex.Domain.Model.Matrix
                 }
             }
 
-            LayerTokens = layerTokens != null ? new List<string>(layerTokens) : new List<string>();
+            LayerTokens = layerTokens ?? new List<string>();
             PropertyObjects = propertyObjects ?? new Dictionary<string, Dictionary<string, object>>();
         }
 

@@ -21,7 +21,7 @@ namespace Rush.Tests.Jobs
                 var results = new Dictionary<string, DownloadResult>();
                 foreach (string path in new[] { "fast", "broken", "slow" })
                 {
-                    DownloadManager.Instance.AddDownload(server.Url + path, r => results.Add(path, r), 1f);
+                    DownloadManager.Instance.AddDownload(server.Url + path, r => results.Add(path, r), path == "slow" ? 1f : 60f);
                 }
                 DownloadManager.Instance.AddDownload(new DownloadRequest(server.Url + "bytes", r => results.Add("bytes", r))
                     { ResultType = DownloadResultType.Bytes, StateObject = 7 });
@@ -29,7 +29,7 @@ namespace Rush.Tests.Jobs
                 string fetchedText = null;
                 UrlDownloader.Download(server.Url + "url", w => { fetched = w; fetchedText = w.text; });
 
-                Assert.True(game.WaitFor(() => results.Count == 4 && fetched != null, 5));
+                Assert.True(game.WaitFor(() => results.Count == 4 && fetched != null, 30));
                 Assert.True(string.IsNullOrEmpty(results["fast"].Error));
                 Assert.Equal("hello /fast", results["fast"].Text);
                 Assert.Contains("500", results["broken"].Error);

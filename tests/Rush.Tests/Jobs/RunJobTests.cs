@@ -166,8 +166,9 @@ namespace Rush.Tests.Jobs
                     game.ClickWhenShown("UIManager/LevelEndPopup/FreeSpace");
                     game.StartRun();
                 }
-                Assert.True(game.WaitFor(() => GameManager.Instance.isInBonusLevel && Game.Shown("UIManager/GemUI"), 5));
-                Assert.False(Game.Shown("UIManager/ScoreUI"));
+                // A gem taken just before the pipe shows the gem counter too, so the swap of
+                // counters is what marks the bonus level.
+                Assert.True(game.WaitFor(() => GameManager.Instance.isInBonusLevel && Game.Shown("UIManager/GemUI") && !Game.Shown("UIManager/ScoreUI"), 5));
                 game.Wait(1f);
 
                 // Each bonus gem counts three.

@@ -38,7 +38,7 @@ namespace Rush.Tests.Rules
             using (Setup(0))
             {
                 var provider = new MainLevelProvider();
-                List<SLTLevel> all = Enumerable.Range(0, 20).Select(i => Level(i, i < 15 ? 0 : 1)).ToList();
+                List<SLTLevel> all = Enumerable.Range(0, 20).Select(i => Level(i, i < 12 ? 0 : 1)).ToList();
 
                 List<SLTLevel> picked = provider.GetRandomLevelsForPool(all);
                 Assert.Equal(3, picked.Count(l => l.PackIndex == 0));

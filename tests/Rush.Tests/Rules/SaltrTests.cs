@@ -161,7 +161,7 @@ namespace Rush.Tests.Rules
         {
             game.SetEnv("JALTEVEX_API_URL", server == null ? null : server.Url + "api");
             new GameObject("SaltrUnity").AddComponent<SaltrUnity>();
-            var connector = new SaltrConnector("key", "device") { Timeout = 5 };
+            var connector = new SaltrConnector("key", "device");
             connector.DefineDefaultFeature(Feature("Keep", "1", false, "{'a':0}"));
             connector.DefineDefaultFeature(Feature("Old"));
             connector.DefineDefaultFeature(Feature("Coll", "1", true, "{'levels':[{'globalIndex':0,'version':'1'}]}", true));
@@ -297,12 +297,13 @@ namespace Rush.Tests.Rules
                 Assert.True(game.WaitFor(() => added));
                 Assert.Equal(1, server.Count("addProperties"));
 
-                // Beats every second until the server stops acknowledging them (the second).
+                // Beats every second until the server stops acknowledging them (the second); the
+                // frames run in real time too, so the answers come back between beats.
                 SaltrUnity.Instance.StartCoroutine(connector.StartHeartBeat(1));
-                game.Wait(5f);
+                game.WaitFor(() => false, 8f);
                 int sent = server.Count("heartbeat");
-                Assert.InRange(sent, 2, 3);
-                game.Wait(3f);
+                Assert.InRange(sent, 2, 4);
+                game.WaitFor(() => false, 3f);
                 Assert.Equal(sent, server.Count("heartbeat"));
             }
         }

@@ -191,7 +191,7 @@ namespace UnityEngine
         internal Vector3 _localPosition;
         internal Vector3 _localScale = Vector3.one;
 
-        internal virtual void CopyFrom(Transform other)
+        internal void CopyFrom(Transform other)
         {
             _localPosition = other._localPosition;
             _localScale = other._localScale;

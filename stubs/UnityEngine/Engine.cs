@@ -53,7 +53,7 @@ namespace UnityEngine
             return list;
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours(IEnumerable<GameObject> objects)
+        static List<MonoBehaviour> Behaviours(IEnumerable<GameObject> objects)
         {
             return objects.SelectMany(g => g._components.OfType<MonoBehaviour>()).ToList();
         }
@@ -529,12 +529,7 @@ namespace UnityEngine
                 clone = CloneTree(source, map);
                 foreach (var pair in map)
                 {
-                    if (pair.Key is Transform t)
-                    {
-                        ((Transform)pair.Value).CopyFrom(t);
-                        CopyFields(t, pair.Value, map, true);
-                    }
-                    else if (pair.Key is Component)
+                    if (pair.Key is Component)
                     {
                         CopyFields(pair.Key, pair.Value, map, false);
                     }
@@ -671,9 +666,8 @@ namespace UnityEngine
             {
                 Input.BeginFrame();
                 Time.Advance();
-                RunStarts();
                 // Scripts made later in the frame have not started, so one list serves the frame.
-                var behaviours = Behaviours(SceneObjects());
+                var behaviours = RunStarts();
                 Each(behaviours, "FixedUpdate");
                 Each(behaviours, "Update");
                 RunCoroutines(false);
@@ -695,14 +689,16 @@ namespace UnityEngine
             }
         }
 
-        static void RunStarts()
+        // Starts the scripts that are due, and hands back the scene's scripts once none is left.
+        static List<MonoBehaviour> RunStarts()
         {
             for (int pass = 0; pass < 20; pass++)
             {
-                var pending = Behaviours(SceneObjects()).Where(mb => mb._enabledCalled && !mb._started).ToList();
+                var behaviours = Behaviours(SceneObjects());
+                var pending = behaviours.Where(mb => mb._enabledCalled && !mb._started).ToList();
                 if (pending.Count == 0)
                 {
-                    return;
+                    return behaviours;
                 }
                 foreach (var mb in pending)
                 {
@@ -713,6 +709,7 @@ namespace UnityEngine
                     }
                 }
             }
+            return Behaviours(SceneObjects());
         }
 
         static void Each(IEnumerable<MonoBehaviour> behaviours, string message)

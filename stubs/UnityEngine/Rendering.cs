@@ -84,15 +84,12 @@ namespace UnityEngine
         }
 
         internal List<Event> Events = new List<Event>();
-        readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-
         public void SetTrigger(string name)
         {
-            _parameters[name] = true;
             Fire(name);
         }
 
-        public void SetBool(string name, bool value) { _parameters[name] = value; }
+        public void SetBool(string name, bool value) { }
 
         void Fire(string name)
         {

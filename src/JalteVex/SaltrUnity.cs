@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using JalteVex.Domain;
 using JalteVex.Domain.Model;
 using JalteVex.Utils;
@@ -69,7 +68,7 @@ namespace JalteVex
             _connector = new SaltrConnector(ClientKey, SystemInfo.deviceUniqueIdentifier);
             _connector.Timeout = RequestTimeout;
 
-            var defaultAppData = JsonConvert.DeserializeObject<SLTAppData>(((TextAsset)Resources.Load(DefaultAppDataPath)).text, new SLTNestedDictionaryConverter());
+            var defaultAppData = SLTNestedDictionaryConverter.Deserialize<SLTAppData>(((TextAsset)Resources.Load(DefaultAppDataPath)).text);
             foreach (var feature in defaultAppData.Features)
             {
                 _connector.DefineDefaultFeature(feature);

@@ -44,6 +44,10 @@ namespace JalteVex.Utils
             List<Action> actions;
             lock (MainThreadQueue)
             {
+                if (MainThreadQueue.Count == 0)
+                {
+                    return;
+                }
                 actions = new List<Action>(MainThreadQueue);
                 MainThreadQueue.Clear();
             }

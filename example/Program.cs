@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
+using Welnora.Core.Utils;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Managers;
 using Welnora.UI;
@@ -290,8 +291,7 @@ namespace Example
             {
                 return;
             }
-            Transform boardManager = game.transform.parent.Find(game.isInBonusLevel ? "BonusBoardManager" : "RushBoardManager");
-            RushBoardManager board = boardManager == null ? null : boardManager.GetComponent<RushBoardManager>();
+            RushBoardManager board = game.transform.parent.gameObject.GetChild<RushBoardManager>(game.isInBonusLevel ? "BonusBoardManager" : "RushBoardManager");
             if (board == null || board.BoardHeight == 0)
             {
                 return;

@@ -15,7 +15,6 @@ namespace Rush.Tests.Jobs
 {
     public class MenuJobTests
     {
-        const string Seasoned = "\"TotalGameplaysCount\":\"i:6\"," + Game.SkipTutorial;
 
         static void Replay(Game game)
         {
@@ -26,7 +25,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job8_PauseDuringARunAndResumeWithSoundAndMusicToggles()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();
@@ -76,7 +75,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job9_SkinsUnlockWithGemsAndTooFewGemsOpenTheGemShop()
         {
-            using (var game = new Game(Seasoned + ",\"soomla.balance.currency_gems\":\"i:150\""))
+            using (var game = new Game(Game.Seasoned + ",\"soomla.balance.currency_gems\":\"i:150\""))
             {
                 game.Launch();
                 game.ToTitle();
@@ -119,7 +118,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job10_GemShopAndNoAdsAreAnsweredUnpaidAndRestoreFindsNothing()
         {
-            using (var game = new Game(Seasoned + ",\"soomla.balance.currency_gems\":\"i:10\""))
+            using (var game = new Game(Game.Seasoned + ",\"soomla.balance.currency_gems\":\"i:10\""))
             {
                 game.Launch();
                 game.ToTitle();
@@ -153,7 +152,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job11_RewardedVideoAndInterstitialTakeTurnsAndTheBannerShows()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 // A rewarded video offered after every run, an interstitial in the slot after it.
                 game.CacheAppData(("RewardedVideo", "{'Frequency':1,'GemCount':30}"));
@@ -184,7 +183,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job12_APickedLanguageChangesTheTextsAndIsKept()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.ToTitle();
@@ -211,7 +210,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job13_SettingsPanelOpensClosesAndALikeGivesGemsOnce()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.ToTitle();
@@ -236,7 +235,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job14_RateShareAndLeaderboard()
         {
-            using (var game = new Game(Seasoned + ",\"RateUsGameplayCount\":\"i:11\""))
+            using (var game = new Game(Game.Seasoned + ",\"RateUsGameplayCount\":\"i:11\""))
             {
                 game.Launch();
                 game.ToTitle();
@@ -299,7 +298,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job15_TheRunTakesAVisibleThemeAndEventsCarryTheExperiments()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.CacheAppData(("ThemeSettings", "{'ThemesVisibility':{'0':false,'5':true},'CustomColors':{}}"));
                 game.Launch();
@@ -319,7 +318,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job17_DebugKeysEnterThePipeAndPause()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();

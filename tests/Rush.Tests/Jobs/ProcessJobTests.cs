@@ -18,13 +18,8 @@ namespace Rush.Tests.Jobs
 
         string NewDir(string prefs = null)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "rush-tests", System.Guid.NewGuid().ToString("N"));
+            string dir = Game.NewSaveDir(prefs);
             _dirs.Add(dir);
-            Directory.CreateDirectory(dir);
-            if (prefs != null)
-            {
-                File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{" + prefs + "}");
-            }
             return dir;
         }
 
@@ -52,7 +47,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job4_TheBestScoreIsKeptOverARelaunch()
         {
-            string dir = NewDir("\"TotalGameplaysCount\":\"i:6\"," + Game.SkipTutorial);
+            string dir = NewDir(Game.Seasoned);
             string run = "click UIManager/LevelStartPopup/FreeSpace; wait 1; tap right; tap left; tap right; wait 10; screen";
 
             string first = Processes.RunExample(dir, run);

@@ -12,12 +12,11 @@ namespace Rush.Tests.Jobs
     public class RunJobTests
     {
         // Past the tutorial, the enemy's hidden starts and the first-launch run.
-        const string Seasoned = "\"TotalGameplaysCount\":\"i:6\"," + Game.SkipTutorial;
 
         [Fact]
         public void Job2_TapsHopTheHeroScoreAndTheCameraFollows()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();
@@ -51,7 +50,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job3_GemsOfARunArePaidIntoTheStoreAtGameOver()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();
@@ -73,7 +72,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job4_ObstacleWallAndEnemyEndTheRunReplayAndHome()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();
@@ -112,7 +111,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job5_EnemyChasesObstaclesMoveSlidersCarry()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();
@@ -151,7 +150,7 @@ namespace Rush.Tests.Jobs
         [Fact]
         public void Job6_APipeLeadsToTheBonusLevelWithTripleGemsAndBack()
         {
-            using (var game = new Game(Seasoned))
+            using (var game = new Game(Game.Seasoned))
             {
                 game.Launch();
                 game.StartRun();

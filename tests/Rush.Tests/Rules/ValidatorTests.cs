@@ -82,7 +82,6 @@ namespace Rush.Tests.Rules
 
             string report = section + "ValidationFailed";
             Assert.Equal(valid ? 0 : 1, EngineHost.Errors.FindAll(e => e.Contains(report)).Count);
-            EngineHost.Errors.Clear();
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using Welnora.Core.Utils;
 using Welnora.Rush.Gameplay;
 using Welnora.Rush.Managers;
 using Welnora.Rush.Utils;
@@ -20,6 +21,7 @@ namespace Rush.Tests
     public sealed class Game : IDisposable
     {
         public const string SkipTutorial = "\"TutorialShowCount\":\"i:1\",\"IsEnemyPresented\":\"i:1\"";
+        public const string Seasoned = "\"TotalGameplaysCount\":\"i:6\"," + SkipTutorial;
 
         readonly StringWriter _log = new StringWriter();
         readonly TextWriter _console;
@@ -35,16 +37,22 @@ namespace Rush.Tests
             _settings = typeof(GameSettings).GetFields(BindingFlags.Public | BindingFlags.Static)
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
             EngineHost.Reset();
-            EngineHost.Errors.Clear();
-            Dir = Path.Combine(Path.GetTempPath(), "rush-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Dir);
-            if (prefs != null)
-            {
-                File.WriteAllText(Path.Combine(Dir, "PlayerPrefs.json"), "{" + prefs + "}");
-            }
+            Dir = NewSaveDir(prefs);
             EngineHost.PersistentDataPath = Dir;
             _console = Console.Out;
             Console.SetOut(TextWriter.Synchronized(_log));
+        }
+
+        // A new save folder under the temporary folder, with the given PlayerPrefs entries.
+        public static string NewSaveDir(string prefs)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rush-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            if (prefs != null)
+            {
+                File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{" + prefs + "}");
+            }
+            return dir;
         }
 
         // Writes the SDK's cached app data: the shipped features with some properties replaced
@@ -128,8 +136,7 @@ namespace Rush.Tests
         {
             int slash = path.IndexOf('/');
             GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
-            Transform t = root == null || slash < 0 ? root?.transform : root.transform.Find(path.Substring(slash + 1));
-            return t == null ? null : t.gameObject;
+            return root == null || slash < 0 ? root : root.GetChild(path.Substring(slash + 1));
         }
 
         public static bool Shown(string path)
@@ -223,14 +230,13 @@ namespace Rush.Tests
             get
             {
                 string board = GameManager.Instance.isInBonusLevel ? "BonusBoardManager" : "RushBoardManager";
-                return GameObject.Find("Managers").transform.Find(board).GetComponent<RushBoardManager>();
+                return GameObject.Find("Managers").GetChild<RushBoardManager>(board);
             }
         }
 
-        public static RushCellType CellAhead(InputType side)
+        static RushCellType CellAt(RushBoardManager board, int row, int col)
         {
-            RushAsset asset = Board.GetAssetAt(Hero.Row + 1, Hero.Col + (side == InputType.Left ? -1 : 1));
-            return asset.GetMainView().Value;
+            return board.GetAssetAt(row, col).GetMainView().Value;
         }
 
         public static bool Safe(RushCellType type)
@@ -243,6 +249,7 @@ namespace Rush.Tests
         // the goal; null when there is none.
         public static List<InputType> PathTo(Func<int, int, RushCellType, bool> goal, int maxRows = 40)
         {
+            RushBoardManager board = Board;
             var from = new Dictionary<(int, int), ((int, int) cell, InputType side)>();
             var queue = new Queue<(int row, int col)>();
             var start = (Hero.Row, Hero.Col);
@@ -257,9 +264,9 @@ namespace Rush.Tests
                     {
                         continue;
                     }
-                    RushCellType type = Board.GetAssetAt(next.Item1, next.Item2).GetMainView().Value;
+                    RushCellType type = CellAt(board, next.Item1, next.Item2);
                     // A goal the hero lands on alive must not be a dead end.
-                    bool reached = goal(next.Item1, next.Item2, type) && (!Safe(type) || WayOn(next.Item1, next.Item2, 6));
+                    bool reached = goal(next.Item1, next.Item2, type) && (!Safe(type) || WayOn(board, next.Item1, next.Item2, 6));
                     if (!reached && (!Safe(type) || next.Item1 - start.Item1 >= maxRows))
                     {
                         continue;
@@ -286,12 +293,13 @@ namespace Rush.Tests
         {
             var text = new System.Text.StringBuilder("\nplaying " + Playing + ", caught " + GameplayManager.Instance.IsCollidedWithEnemy
                 + ", end popup " + Shown("UIManager/LevelEndPopup") + ", bonus " + GameManager.Instance.isInBonusLevel + "\n");
+            RushBoardManager board = Board;
             for (int r = Hero.Row + above; r >= Hero.Row - below; r--)
             {
                 text.Append(r.ToString().PadLeft(4) + " ");
                 for (int c = 0; c < 15; c++)
                 {
-                    text.Append(r == Hero.Row && c == Hero.Col ? 'H' : "._OMmSGP"[(int)Board.GetAssetAt(r, c).GetMainView().Value]);
+                    text.Append(r == Hero.Row && c == Hero.Col ? 'H' : "._OMmSGP"[(int)CellAt(board, r, c)]);
                 }
                 text.Append('\n');
             }
@@ -304,7 +312,7 @@ namespace Rush.Tests
         void Hop(InputType side)
         {
             Assert.True(Playing || GameManager.Instance.isInBonusLevel, "the run has ended" + BoardText());
-            if (CellAhead(side) == RushCellType.Gem)
+            if (CellAt(Board, Hero.Row + 1, Hero.Col + (side == InputType.Left ? -1 : 1)) == RushCellType.Gem)
             {
                 Gems++;
             }
@@ -340,10 +348,10 @@ namespace Rush.Tests
             return false;
         }
 
-        static bool WayOn(int row, int col, int rows)
+        static bool WayOn(RushBoardManager board, int row, int col, int rows)
         {
-            return Safe(Board.GetAssetAt(row, col).GetMainView().Value)
-                && (rows == 0 || WayOn(row + 1, col - 1, rows - 1) || WayOn(row + 1, col + 1, rows - 1));
+            return Safe(CellAt(board, row, col))
+                && (rows == 0 || WayOn(board, row + 1, col - 1, rows - 1) || WayOn(board, row + 1, col + 1, rows - 1));
         }
 
         // Safe hops, towards the middle of the board, until the hero has gone up the given rows.
@@ -352,7 +360,8 @@ namespace Rush.Tests
             int target = Hero.Row + rows;
             while (Hero.Row < target)
             {
-                var sides = new[] { InputType.Left, InputType.Right }.Where(s => WayOn(Hero.Row + 1, Hero.Col + (s == InputType.Left ? -1 : 1), 10)).ToList();
+                RushBoardManager board = Board;
+                var sides = new[] { InputType.Left, InputType.Right }.Where(s => WayOn(board, Hero.Row + 1, Hero.Col + (s == InputType.Left ? -1 : 1), 10)).ToList();
                 Assert.True(sides.Count > 0, "no safe way on" + BoardText());
                 Hop(sides.Count == 1 ? sides[0] : Hero.Col < 7 ? InputType.Right : InputType.Left);
             }

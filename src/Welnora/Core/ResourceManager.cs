@@ -42,8 +42,6 @@ public event Action LoadComplete = () => { };
             _monoBehaviour = obj.AddComponent<CoroutineHost>();
         }
 
-        private class CoroutineHost : MonoBehaviour { }
-
         /// <summary>
         /// A scene can be registered once; a second call throws. The list is stored as given, not
         /// copied.

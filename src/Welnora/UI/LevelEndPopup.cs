@@ -23,7 +23,6 @@ namespace Welnora.UI
         private Text _txtTapToReplay;
         private GameObject _newHighscore;
         private Text _txtNewHighscore;
-        private bool _isWaitingForVideo;
 
         public event Action FreeSpaceClickEvent = delegate { };
         /// <summary>
@@ -107,22 +106,15 @@ namespace Welnora.UI
         public void ResetWatchAd()
         {
             _watchAd.SetActive(false);
-            if (_isWaitingForVideo)
-            {
-                _isWaitingForVideo = false;
-                AdsManager.Instance.IncentivizedAdCloseEvent -= OnIncentivizedAdClosed;
-            }
+            AdsManager.Instance.IncentivizedAdCloseEvent -= OnIncentivizedAdClosed;
         }
 
         private void OnWatchAdClick()
         {
             // The offer is taken once per game over.
             _btnWatchAd.interactable = false;
-            if (!_isWaitingForVideo)
-            {
-                _isWaitingForVideo = true;
-                AdsManager.Instance.IncentivizedAdCloseEvent += OnIncentivizedAdClosed;
-            }
+            AdsManager.Instance.IncentivizedAdCloseEvent -= OnIncentivizedAdClosed;
+            AdsManager.Instance.IncentivizedAdCloseEvent += OnIncentivizedAdClosed;
             AdsManager.Instance.ShowIncentivizedAd();
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Soomla;
 using UnityEngine;
 using UnityEngine.UI;
 using Welnora.Core.Utils;
@@ -54,7 +53,7 @@ namespace Welnora.UI
             {
                 _focusedPair = SkinManager.Instance.CurrentSkinPair;
             }
-            CreateItems();
+            CreateItems(gemCount);
             _isPairTapped = false;
             ShowAnimated(animType, onShown);
         }
@@ -69,12 +68,10 @@ namespace Welnora.UI
             _focusedPair = skinPair;
         }
 
-        private void CreateItems()
+        private void CreateItems(int balance)
         {
             DestroyItems();
 
-            // The "!" mark follows the real store balance, as the title screen's badge does.
-            int balance = SoomlaScript.Instance.GetGemBalance();
             List<SkinPair> pairs = SkinPairs.Instance.GetOrderedSkinPairs();
 
             foreach (SkinPair pair in pairs)

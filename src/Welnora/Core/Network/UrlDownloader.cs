@@ -10,10 +10,6 @@ namespace Welnora.Core.Network
 
         private static MonoBehaviour _monoBehaviour;
 
-        private class CoroutineHost : MonoBehaviour
-        {
-        }
-
 
         /// <summary>
         /// Runs on first use of the class and creates a hidden host object that survives scene

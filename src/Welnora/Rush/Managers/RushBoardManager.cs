@@ -678,7 +678,8 @@ namespace Welnora.Rush.Managers
 				{
 					// The prefab variant is picked by the device's resolution class.
 					string pipeGemPrefabPath = "PipeGem_" + (MainLevelProvider.IsSDDevice() ? "sd" : "hd");
-					var pipeGemTransform = pipeTransform.FindChild(GONames.PipeGem) != null ? pipeTransform.FindChild(GONames.PipeGem).gameObject : Instantiate(Resources.Load(pipeGemPrefabPath)) as GameObject;
+					Transform pooledPipeGem = pipeTransform.FindChild(GONames.PipeGem);
+					var pipeGemTransform = pooledPipeGem != null ? pooledPipeGem.gameObject : Instantiate(Resources.Load(pipeGemPrefabPath)) as GameObject;
 					pipeGemTransform.SetActive(true);
 					pipeGemTransform.transform.SetParent(pipeTransform);
 					pipeGemTransform.transform.localPosition = new Vector3(0, 0.2f, 0);

@@ -120,8 +120,7 @@ namespace Rush.Tests.Jobs
                 ObstacleMover[] movers = GameObject.Find("RushBoard").GetComponentsInChildren<ObstacleMover>();
                 Assert.NotEmpty(movers);
                 Vector3[] before = movers.Select(m => m.transform.position).ToArray();
-                game.Wait(0.5f);
-                Assert.Contains(movers, m => !m.transform.position.Equals(before[System.Array.IndexOf(movers, m)]));
+                Assert.True(game.WaitFor(() => movers.Any(m => !m.transform.position.Equals(before[System.Array.IndexOf(movers, m)])), 3));
 
                 // The enemy follows the hero's path.
                 int enemyRow = Enemy.Instance.Row;

@@ -1,8 +1,10 @@
-// The managers' own rules: best score, saved skins, the rate prompt's counter and the ad choice.
+// The managers' own rules: best score, saved skins, the rate prompt's counter, the ad choice and
+// the board's ring of sections.
 using System.Linq;
 using Heyzap;
 using UnityEngine;
 using Welnora.Rush;
+using Welnora.Rush.Gameplay;
 using Welnora.Rush.Managers;
 using Welnora.Rush.Skin;
 using Welnora.Rush.Utils;
@@ -27,6 +29,31 @@ namespace Rush.Tests.Rules
                 Assert.Equal(best + 1, ScoreManager.Score);
                 Assert.Equal(best + 5, ScoreManager.BestScore);
                 Assert.Equal(best + 5, PlayerPrefs.GetInt("BestScore"));
+            }
+        }
+
+        [Fact]
+        public void TheBoardRingKeepsTheViewsAheadOfTheHeroAcrossSections()
+        {
+            using (var game = new Game(Game.Seasoned))
+            {
+                game.Launch();
+                game.StartRun();
+                while (Game.Hero.Row < 150)
+                {
+                    game.HopRows(1);
+                    for (int row = Game.Hero.Row + 1; row <= Game.Hero.Row + 20; row++)
+                    {
+                        for (int col = 0; col < RushBoardManager.BoardWidth; col++)
+                        {
+                            var view = Game.Board.GetAssetAt(row, col).GetMainView();
+                            bool shown = view.Value != RushCellType.Obstacle && view.Value != RushCellType.Gem && view.Value != RushCellType.Pipe
+                                || view.Key.gameObject.activeInHierarchy;
+                            Assert.True(shown, "no view at " + row + ":" + col + Game.BoardText());
+                        }
+                    }
+                }
+                Assert.Empty(EngineHost.Errors);
             }
         }
 

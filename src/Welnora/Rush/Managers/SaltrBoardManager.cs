@@ -379,7 +379,7 @@ namespace Welnora.Rush.Managers
                                                     if (t.ToLower().Contains("speed_"))
                                                     {
                                                         var parts = t.Split('_');
-                                                        // A tag like "speed_1.5" gives 1.5. float.Parse
+                                                        // A tag like "speed_150" gives 150. float.Parse
                                                         // follows the current culture.
                                                         speedMultiplier = float.Parse(parts[1]);
                                                     }

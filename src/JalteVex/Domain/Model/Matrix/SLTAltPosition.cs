@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace JalteVex.Domain.Model.Matrix
 {
     /// <summary>
-    /// Another position of an asset, in board coordinates, with tags such as "speed_1.5".
+    /// Another position of an asset, in board coordinates, with tags such as "speed_150".
     /// </summary>
     public class SLTAltPosition
     {

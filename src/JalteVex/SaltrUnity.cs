@@ -9,9 +9,10 @@ using UnityEngine;
 namespace JalteVex
 {
     /// <summary>
-    /// Scene component that owns the SaltrConnector. Awake sets Instance and calls InitInstance,
-    /// which defines the default features from the shipped app data (Resources/JalteVex/AppData)
-    /// and loads the cached or default state, so settings and experiments are readable at once.
+    /// Scene component that owns the SaltrConnector, kept across scene loads. The first Awake sets
+    /// Instance and calls InitInstance, which defines the default features from the shipped app
+    /// data (Resources/JalteVex/AppData) and loads the cached or default state, so settings and
+    /// experiments are readable at once.
     /// It also runs the SDK's downloads as coroutines and, in Update, the actions queued for the
     /// main thread.
     /// </summary>
@@ -54,8 +55,17 @@ namespace JalteVex
 
         private void Awake()
         {
-            Instance = this;
-            InitInstance();
+            // The first instance lives for the whole app; a copy in a later scene destroys itself.
+            if (Instance == null)
+            {
+                Instance = this;
+                DontDestroyOnLoad(gameObject);
+                InitInstance();
+            }
+            else
+            {
+                Destroy(gameObject);
+            }
         }
 
         private void Update()

@@ -122,10 +122,11 @@ namespace Welnora.UI
         {
             ResetWatchAd();
 
-            // A failed or skipped video earns nothing.
+            // A failed or skipped video earns nothing; the gem counter shows the reward at once.
             if (state == VideoCompleteState)
             {
                 RewardVideoWatchedEvent(state);
+                UIManager.Instance.GemUI.UpdateGemCountText(ScoreManager.GemsBalance);
             }
         }
     }

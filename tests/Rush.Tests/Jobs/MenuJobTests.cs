@@ -176,6 +176,7 @@ namespace Rush.Tests.Jobs
                 game.Wait(1f);
                 Assert.Contains("Heyzap: incentivized ad shown", game.Log);
                 Assert.Equal(balance + 30, SoomlaScript.Instance.GetGemBalance());
+                Assert.Equal((balance + 30).ToString(), Game.TextOf("UIManager/GemUI/TxtGemCount"));
                 Assert.Contains("[Analytics] VideoAd", game.Log);
             }
         }
@@ -333,6 +334,18 @@ namespace Rush.Tests.Jobs
 
                 game.Key(KeyCode.A);
                 Assert.True(game.WaitFor(() => GameManager.Instance.isInBonusLevel && Game.Shown("UIManager/GemUI"), 5));
+
+                // The bonus level's tutorial hands the keys back once: after a replay, A opens one
+                // bonus level.
+                Assert.True(game.EnterPipe(), "no way out of the bonus level" + Game.BoardText());
+                Assert.True(game.WaitFor(() => Game.Playing && !GameManager.Instance.isInBonusLevel, 5));
+                game.Die();
+                Replay(game);
+                game.Key(KeyCode.A);
+                Assert.True(game.WaitFor(() => GameManager.Instance.isInBonusLevel && Game.Shown("UIManager/GemUI"), 5));
+                game.Wait(1f);
+                Assert.Single(GameObject.Find("Managers").GetComponentsInChildren<BonusGameplayManager>());
+                Assert.Empty(EngineHost.Errors);
             }
         }
     }

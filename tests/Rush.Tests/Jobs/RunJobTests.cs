@@ -137,15 +137,6 @@ namespace Rush.Tests.Jobs
             }
         }
 
-        static bool EnterPipe(Game game)
-        {
-            for (int i = 0; i < 20 && Game.PathTo((r, c, t) => t == RushCellType.Pipe, 20) == null; i++)
-            {
-                game.HopRows(2);
-            }
-            return game.HopTo((r, c, t) => t == RushCellType.Pipe, 20);
-        }
-
         [Fact]
         public void Job6_APipeLeadsToTheBonusLevelWithTripleGemsAndBack()
         {
@@ -157,7 +148,7 @@ namespace Rush.Tests.Jobs
 
                 // The schedule puts a pipe on the second board for a player of 6 runs; a pipe out
                 // of reach is left by a replay, which draws the board again.
-                for (int run = 0; !EnterPipe(game); run++)
+                for (int run = 0; !game.EnterPipe(); run++)
                 {
                     Assert.True(run < 3, "no pipe within reach" + Game.BoardText(60, 20));
                     DieOnAWall(game);
@@ -175,7 +166,7 @@ namespace Rush.Tests.Jobs
                 Assert.Equal((int.Parse(shown) + 3).ToString(), Game.TextOf("UIManager/GemUI/TxtGemCount"));
 
                 // The bonus board's pipe leads back to the main board, where the floater shows the gems.
-                Assert.True(EnterPipe(game), "no way out of the bonus level" + Game.BoardText());
+                Assert.True(game.EnterPipe(), "no way out of the bonus level" + Game.BoardText());
                 Assert.True(game.WaitFor(() => !GameManager.Instance.isInBonusLevel && Game.Shown("UIManager/ScoreUI"), 5));
                 Assert.True(game.WaitFor(() => GameObject.Find("Managers").GetComponentsInChildren<GemFloater>().Length > 0, 3));
                 Assert.Empty(EngineHost.Errors);

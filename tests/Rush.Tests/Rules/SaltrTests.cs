@@ -117,6 +117,36 @@ namespace Rush.Tests.Rules
         }
 
         [Fact]
+        public void RushSaltrAndItsLevelPoolsLiveAcrossMainLoads()
+        {
+            using (var game = new Game(Game.Seasoned))
+            {
+                game.Launch();
+                game.StartRun();
+                RushSaltr saltr = RushSaltr.Instance;
+                List<SLTLevel> first = saltr.GetLevelProvider(false).LoadedLevelsPool.ToList();
+                Assert.Equal(4, first.Count);
+
+                // A replay loads Main again: the same component, its pool grows with the newest first.
+                game.Die();
+                game.ClickWhenShown("UIManager/LevelEndPopup/FreeSpace");
+                game.StartRun();
+                Assert.Same(saltr, RushSaltr.Instance);
+                Assert.Single(Resources.FindObjectsOfTypeAll<RushSaltr>());
+                List<SLTLevel> pool = saltr.GetLevelProvider(false).LoadedLevelsPool;
+                Assert.Equal(8, pool.Count);
+                Assert.Equal(first, pool.Skip(4));
+
+                // Up to the pool's limit of 10, the oldest dropped.
+                game.Die();
+                game.ClickWhenShown("UIManager/LevelEndPopup/FreeSpace");
+                game.StartRun();
+                Assert.Equal(10, pool.Count);
+                Assert.DoesNotContain(first[3], pool);
+            }
+        }
+
+        [Fact]
         public void BoardSequencesKeepOnlyThoseOfExistingBoards()
         {
             using (new Game())

@@ -367,6 +367,16 @@ namespace Rush.Tests
             }
         }
 
+        // Hops on until a pipe is within reach, then into it; false when none came.
+        public bool EnterPipe()
+        {
+            for (int i = 0; i < 20 && PathTo((r, c, t) => t == RushCellType.Pipe, 20) == null; i++)
+            {
+                HopRows(2);
+            }
+            return HopTo((r, c, t) => t == RushCellType.Pipe, 20);
+        }
+
         public void Dispose()
         {
             EngineHost.Reset();

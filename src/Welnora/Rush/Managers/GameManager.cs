@@ -628,6 +628,7 @@ namespace Welnora.Rush.Managers
             _tutorialManager.InputEvent += OnInput;
             _tutorialManager.TutorialFinishedEvent += OnTutorialFinished;
             _inputManager.InputEvent -= OnInput;
+            _inputManager.CustomInputEvent -= OnCustomInput;
         }
 
         public void ReversePair(SkinPair pair)

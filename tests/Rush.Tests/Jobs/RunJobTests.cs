@@ -56,9 +56,14 @@ namespace Rush.Tests.Jobs
                 game.StartRun();
                 int balance = SoomlaScript.Instance.GetGemBalance();
 
-                while (game.Gems < 2)
+                // A gem out of reach is passed by.
+                for (int i = 0; game.Gems < 2; i++)
                 {
-                    Assert.True(game.HopTo((r, c, t) => t == RushCellType.Gem), "no gem within reach" + Game.BoardText());
+                    Assert.True(i < 100, "no gem within reach" + Game.BoardText());
+                    if (!game.HopTo((r, c, t) => t == RushCellType.Gem))
+                    {
+                        game.HopRows(2);
+                    }
                 }
                 Assert.Equal(balance, SoomlaScript.Instance.GetGemBalance());
                 DieOnAWall(game);
@@ -127,8 +132,13 @@ namespace Rush.Tests.Jobs
                 game.HopRows(2);
                 Assert.True(game.WaitFor(() => Enemy.Instance.Row > enemyRow, 2));
 
-                // A slider carries the hero on for one tap.
+                // A slider carries the hero on for one tap; one out of reach is passed by.
                 var slider = Game.PathTo((r, c, t) => t == RushCellType.Slider);
+                for (int i = 0; i < 150 && slider == null; i++)
+                {
+                    game.HopRows(2);
+                    slider = Game.PathTo((r, c, t) => t == RushCellType.Slider);
+                }
                 Assert.True(slider != null, "no slider within reach" + Game.BoardText());
                 int sliderRow = Game.Hero.Row + slider.Count;
                 Assert.True(game.HopTo((r, c, t) => t == RushCellType.Slider));

@@ -37,6 +37,7 @@ namespace Rush.Tests
             _settings = typeof(GameSettings).GetFields(BindingFlags.Public | BindingFlags.Static)
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
             EngineHost.Reset();
+            _pathsTime = -1;
             Dir = NewSaveDir(prefs);
             EngineHost.PersistentDataPath = Dir;
             _console = Console.Out;
@@ -234,9 +235,21 @@ namespace Rush.Tests
             }
         }
 
+        static float _pathsTime = -1;
+        static HashSet<RushAsset> _paths;
+
+        // A moving obstacle may come back to any cell of its path at any time: the path reads as
+        // the obstacle.
         static RushCellType CellAt(RushBoardManager board, int row, int col)
         {
-            return board.GetAssetAt(row, col).GetMainView().Value;
+            if (_pathsTime != Time.time)
+            {
+                _paths = new HashSet<RushAsset>(Resources.FindObjectsOfTypeAll<ObstacleMover>()
+                    .Where(m => m.gameObject.activeInHierarchy && m.movingPathAssets != null).SelectMany(m => m.movingPathAssets));
+                _pathsTime = Time.time;
+            }
+            RushAsset asset = board.GetAssetAt(row, col);
+            return _paths.Contains(asset) ? RushCellType.MovingObstacle : asset.GetMainView().Value;
         }
 
         public static bool Safe(RushCellType type)

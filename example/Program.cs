@@ -136,7 +136,7 @@ namespace Example
             string[] names = { "FreeSpace", "Freespace", "SettingsFreeSpace" };
             foreach (Transform layer in UIManager.Instance.transform.Cast<Transform>().Reverse().Where(t => t.gameObject.activeSelf))
             {
-                Button freeSpace = layer.GetComponentsInChildren<Button>().LastOrDefault(b => names.Contains(b.name) && b.interactable);
+                Button freeSpace = layer.GetComponentsInChildren<Button>().LastOrDefault(b => names.Contains(b.name) && b.IsInteractable());
                 Popup popup = layer.GetComponent<Popup>();
                 if (freeSpace != null)
                 {
@@ -171,7 +171,7 @@ namespace Example
                 Say(path + " is not on screen (inactive)");
                 return;
             }
-            if ((button != null && !button.interactable) || (toggle != null && !toggle.interactable))
+            if (!target.GetComponent<Selectable>().IsInteractable())
             {
                 Say(path + " is not interactable");
                 return;
@@ -220,7 +220,7 @@ namespace Example
 
         /// <summary>
         /// Prints every popup, HUD element and tutorial overlay on screen, with the texts it shows and
-        /// the buttons it offers, then the board around the hero during a run.
+        /// the buttons it offers, then the gem floater and the board around the hero during a run.
         /// </summary>
         static void PrintScreen()
         {
@@ -248,7 +248,7 @@ namespace Example
                 Console.WriteLine("  " + PathOf(panel) + ": " + string.Join(", ", texts.Take(MaxTexts))
                     + (texts.Count > MaxTexts ? " ... (" + (texts.Count - MaxTexts) + " more)" : ""));
                 // Items that share a name are told apart by index ("#3"), a run of them is shown once.
-                var buttons = panel.GetComponentsInChildren<Selectable>().Where(b => b.interactable)
+                var buttons = panel.GetComponentsInChildren<Selectable>().Where(b => b.IsInteractable())
                     .Select(b => ClickPath(b.transform, panel) + (b is Toggle ? "[" + (((Toggle)b).isOn ? "on" : "off") + "]" : ""))
                     .GroupBy(path => Regex.Replace(path, "#[0-9]+", "#i"))
                     .Select(g => g.Count() == 1 ? g.First() : g.Key + " (i=" + g.First().Split('#')[1].Split('/')[0] + ".." + g.Last().Split('#')[1].Split('/')[0] + ")");
@@ -256,6 +256,12 @@ namespace Example
                 {
                     Console.WriteLine("    click: " + string.Join(", ", buttons));
                 }
+            }
+            // The gems brought back from a bonus level float over the board for a moment.
+            foreach (GemFloater floater in Resources.FindObjectsOfTypeAll<GemFloater>().Where(f => f.gameObject.activeInHierarchy))
+            {
+                Text text = floater.GetComponentInChildren<Text>();
+                Console.WriteLine("  " + PathOf(floater.transform) + ": " + text.name + "=\"" + text.text + "\"");
             }
             // The board is shown while nothing but the in-run overlays covers it.
             if (!shown.Any(p => p.GetComponent<Popup>() != null && !(p.GetComponent<Popup>() is HelpUI || p.GetComponent<Popup>() is StaticTutorial || p.GetComponent<Popup>() is DynamicTutorial)))

@@ -253,7 +253,8 @@ namespace UnityEngine
     /// <summary>Real HTTP through HttpClient: GET, or POST when there is a body. Yield it in a coroutine to wait.</summary>
     public class WWW : IEnumerator, IDisposable
     {
-        static readonly HttpClient _client = new HttpClient();
+        // No connection is reused: a server that answers HTTP/1.0 may close one as it is taken again.
+        static readonly HttpClient _client = new HttpClient(new SocketsHttpHandler { PooledConnectionLifetime = TimeSpan.Zero });
         readonly CancellationTokenSource _cancel = new CancellationTokenSource();
         volatile bool _done;
         byte[] _bytes;

@@ -80,6 +80,20 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         public bool interactable { get; set; } = true;
+
+        /// <summary>As Unity's: false also while a CanvasGroup on it or a parent is not interactable.</summary>
+        public bool IsInteractable()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && !group.interactable)
+                {
+                    return false;
+                }
+            }
+            return interactable;
+        }
     }
 
     public class Button : Selectable

@@ -160,7 +160,7 @@ namespace Rush.Tests
             Toggle toggle = go.GetComponent<Toggle>();
             if (button != null)
             {
-                Assert.True(button.interactable, path + " is not interactable");
+                Assert.True(button.IsInteractable(), path + " is not interactable");
                 button.onClick.Invoke();
             }
             else
@@ -172,7 +172,7 @@ namespace Rush.Tests
 
         public void ClickWhenShown(string path, float seconds = 5f)
         {
-            Assert.True(WaitFor(() => Shown(path) && (Find(path).GetComponent<Button>() == null || Find(path).GetComponent<Button>().interactable), seconds),
+            Assert.True(WaitFor(() => Shown(path) && (Find(path).GetComponent<Button>() == null || Find(path).GetComponent<Button>().IsInteractable()), seconds),
                 path + " never came on screen");
             Click(path);
         }

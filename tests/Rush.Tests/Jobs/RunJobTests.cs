@@ -133,12 +133,7 @@ namespace Rush.Tests.Jobs
                 Assert.True(game.WaitFor(() => Enemy.Instance.Row > enemyRow, 2));
 
                 // A slider carries the hero on for one tap; one out of reach is passed by.
-                var slider = Game.PathTo((r, c, t) => t == RushCellType.Slider);
-                for (int i = 0; i < 150 && slider == null; i++)
-                {
-                    game.HopRows(2);
-                    slider = Game.PathTo((r, c, t) => t == RushCellType.Slider);
-                }
+                var slider = game.HopUntilInReach((r, c, t) => t == RushCellType.Slider, 150);
                 Assert.True(slider != null, "no slider within reach" + Game.BoardText());
                 int sliderRow = Game.Hero.Row + slider.Count;
                 Assert.True(game.HopTo((r, c, t) => t == RushCellType.Slider));

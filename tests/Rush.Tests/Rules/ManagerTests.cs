@@ -42,11 +42,12 @@ namespace Rush.Tests.Rules
                 while (Game.Hero.Row < 150)
                 {
                     game.HopRows(1);
+                    RushBoardManager board = Game.Board;
                     for (int row = Game.Hero.Row + 1; row <= Game.Hero.Row + 20; row++)
                     {
                         for (int col = 0; col < RushBoardManager.BoardWidth; col++)
                         {
-                            var view = Game.Board.GetAssetAt(row, col).GetMainView();
+                            var view = board.GetAssetAt(row, col).GetMainView();
                             bool shown = view.Value != RushCellType.Obstacle && view.Value != RushCellType.Gem && view.Value != RushCellType.Pipe
                                 || view.Key.gameObject.activeInHierarchy;
                             Assert.True(shown, "no view at " + row + ":" + col + Game.BoardText());

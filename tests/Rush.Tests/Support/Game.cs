@@ -380,14 +380,23 @@ namespace Rush.Tests
             }
         }
 
+        // Safe hops, two rows at a time, until a cell that meets the goal is within reach: the
+        // way to it, or null after the given tries.
+        public List<InputType> HopUntilInReach(Func<int, int, RushCellType, bool> goal, int tries, int maxRows = 40)
+        {
+            List<InputType> path = PathTo(goal, maxRows);
+            for (int i = 0; i < tries && path == null; i++)
+            {
+                HopRows(2);
+                path = PathTo(goal, maxRows);
+            }
+            return path;
+        }
+
         // Hops on until a pipe is within reach, then into it; false when none came.
         public bool EnterPipe()
         {
-            for (int i = 0; i < 20 && PathTo((r, c, t) => t == RushCellType.Pipe, 20) == null; i++)
-            {
-                HopRows(2);
-            }
-            return HopTo((r, c, t) => t == RushCellType.Pipe, 20);
+            return HopUntilInReach((r, c, t) => t == RushCellType.Pipe, 20, 20) != null && HopTo((r, c, t) => t == RushCellType.Pipe, 20);
         }
 
         public void Dispose()

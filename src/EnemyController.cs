@@ -53,6 +53,8 @@ public class EnemyController : MonoBehaviour
         _enemyChasingAccSchedule = GameSettings.ChasingAccelerationSchedule;
         _accelerationScheduleIndex = 0;
         _chasingSpeedIndex = 0;
+        _enemyJumpCountDuringSchedule = 0;
+        _enemyReachedMaxSpeed = false;
         // All three tuning lists are read at the same index, so they must be at least as long as
         // each other up to the last speed step reached.
         enemy.JumpAnimationDuration = _enemyChasingAnimationDurationList[_accelerationScheduleIndex];

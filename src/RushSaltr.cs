@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Welnora.Rush;
 using Welnora.Rush.Managers;
@@ -293,10 +294,9 @@ public class RushSaltr : JalteVex.SaltrUnity
         string enemySettingForCurrentBoard = EnemySettingsSchedule.Get(enemySettingsOrder, enemySettingsName);
         Dictionary<string, object> enemySetting = (Dictionary<string, object>)enemySettings[enemySettingForCurrentBoard];
         GameSettings.ChasingAccelerationSchedule = enemySetting["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-        // float.Parse follows the current culture, so the decimal separator in the data must match
-        // it.
-        GameSettings.ChasingAnimDurationList = enemySetting["JumpDurations"].ToString().Split('|').Select(accs => float.Parse(accs)).ToArray();
-        GameSettings.ChasingDelayList = enemySetting["Delays"].ToString().Split('|').Select(accs => float.Parse(accs)).ToArray();
+        // The data writes decimals with a dot whatever the device's culture.
+        GameSettings.ChasingAnimDurationList = enemySetting["JumpDurations"].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
+        GameSettings.ChasingDelayList = enemySetting["Delays"].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
         GameSettings.EnemyDistanceList = enemySetting["MaxDistances"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
         Dictionary<string, object> enemyInvisibilityFeture = (Dictionary<string, object>)enemySettings["InvisibilityMapping"];
@@ -327,12 +327,12 @@ public class RushSaltr : JalteVex.SaltrUnity
         Dictionary<string, object> GemsPack2Feature1 = (Dictionary<string, object>)GemsFeature["Pack2"];
         GameSettings.GemPack2Iap = GemsPack2Feature1["Pack2_IAP"].ToString();
         GameSettings.GemPack2Ammount = int.Parse(GemsPack2Feature1["Amount"].ToString());
-        GameSettings.BuyGemsSaveSecondItemsPercent = float.Parse(GemsPack2Feature1["DiscountPercent"].ToString());
+        GameSettings.BuyGemsSaveSecondItemsPercent = float.Parse(Convert.ToString(GemsPack2Feature1["DiscountPercent"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 
         Dictionary<string, object> GemsPack3Feature = (Dictionary<string, object>)GemsFeature["Pack3"];
         GameSettings.GemPack3Iap = GemsPack3Feature["Pack3_IAP"].ToString();
         GameSettings.GemPack3Ammount = int.Parse(GemsPack3Feature["Amount"].ToString());
-        GameSettings.BuyGemsSaveThirdItemsPercent = float.Parse(GemsPack3Feature["DiscountPercent"].ToString());
+        GameSettings.BuyGemsSaveThirdItemsPercent = float.Parse(Convert.ToString(GemsPack3Feature["DiscountPercent"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
     }
     void GetThemeSettings()
     {

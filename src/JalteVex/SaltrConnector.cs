@@ -533,6 +533,12 @@ namespace JalteVex
 
         private void OnHeartBeat(SLTDownloadResult result)
         {
+            // A failed request leaves the flag unchanged, as an answer without entries does.
+            if (!String.IsNullOrEmpty(result.Error) || String.IsNullOrEmpty(result.Text))
+            {
+                return;
+            }
+
             var response = JsonConvert.DeserializeObject<SLTResponse<SLTBaseEntity>>(result.Text);
 
             if(response != null && !response.Response.IsNullOrEmpty())
@@ -553,6 +559,13 @@ namespace JalteVex
 
         private void OnAddProperties(SLTDownloadResult result)
         {
+            // A transport error or an empty body is reported as a failure, as for getAppData.
+            if (!String.IsNullOrEmpty(result.Error) || String.IsNullOrEmpty(result.Text))
+            {
+                AddPropertiesFail(new SLTErrorStatus() { Message = result.Error ?? result.Text });
+                return;
+            }
+
             var response = JsonConvert.DeserializeObject<SLTResponse<SLTBaseEntity>>(result.Text, new SLTNestedDictionaryConverter());
 
             if (response != null && !response.Response.IsNullOrEmpty())
@@ -595,9 +608,9 @@ namespace JalteVex
                     loadedLevel = gameLevelsFeatureLevels[level.GlobalIndex];
                 }
                 // Same version means the cached content is still valid, so it is loaded through
-                // the cache path. Otherwise the content is fetched again; loadedLevel may be null
-                // here when the level no longer exists.
-                if (loadedLevel != null && level.Version == loadedLevel.Version)
+                // the cache path, as is a level that no longer exists. Otherwise the content is
+                // fetched again.
+                if (loadedLevel == null || level.Version == loadedLevel.Version)
                 {
                     LoadLevelContent(gameLevelsFeatureToken, level);
                 }

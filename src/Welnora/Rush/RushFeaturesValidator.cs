@@ -2,6 +2,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 //-----------------------------
@@ -174,10 +175,10 @@ namespace Welnora.Rush
 
                     var schedule = settings["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
-                    // float.Parse uses the current culture, so on a device whose decimal separator
-                    // is a comma, "0.5" can fail to parse.
-                    var delays = settings["Delays"].ToString().Split('|').Select(sl => float.Parse(sl)).ToArray();
-                    var jumpDurations = settings["JumpDurations"].ToString().Split('|').Select(sl => float.Parse(sl)).ToArray();
+                    // Decimals are read with a dot on every device, so "0.5" parses where the
+                    // culture's separator is a comma too.
+                    var delays = settings["Delays"].ToString().Split('|').Select(sl => float.Parse(sl, CultureInfo.InvariantCulture)).ToArray();
+                    var jumpDurations = settings["JumpDurations"].ToString().Split('|').Select(sl => float.Parse(sl, CultureInfo.InvariantCulture)).ToArray();
                     var distances = settings["MaxDistances"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
                     // All four lists of one group are indexed together and must have equal length,
@@ -266,12 +267,12 @@ namespace Welnora.Rush
                 Dictionary<string, object> sGem = (Dictionary<string, object>)gemsSettings["Pack2"];
                     string sIAP = sGem["Pack2_IAP"].ToString();
                     int sAmnt = int.Parse(sGem["Amount"].ToString());
-                    float secondDCNT = float.Parse(sGem["DiscountPercent"].ToString());
+                    float secondDCNT = float.Parse(Convert.ToString(sGem["DiscountPercent"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 
                 Dictionary<string, object> tGem = (Dictionary<string, object>)gemsSettings["Pack3"];
                     string tIAP = tGem["Pack3_IAP"].ToString();
                     int tAmnt = int.Parse(tGem["Amount"].ToString());
-                    float thirdDCNT = float.Parse(tGem["DiscountPercent"].ToString());
+                    float thirdDCNT = float.Parse(Convert.ToString(tGem["DiscountPercent"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
                 // -------------------------------------------------------
             }
             catch

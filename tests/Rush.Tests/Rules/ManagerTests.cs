@@ -139,6 +139,8 @@ namespace Rush.Tests.Rules
 
                 Assert.True(NativeDialogs.Answer(answer));
                 Assert.Equal(opensStore, game.Log.Contains("OpenURL market://details?id=com.example.versusrun"));
+                // Nor after a later game of this launch, whatever the answer.
+                rateUs.IncrementGameplayCount(false);
 
                 // Never again at a later launch.
                 Object.Destroy(rateUs.gameObject);

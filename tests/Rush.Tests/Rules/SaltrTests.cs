@@ -35,11 +35,15 @@ namespace Rush.Tests.Rules
             return Csv(typeof(GameSettings).GetField(field).GetValue(null));
         }
 
-        [Fact]
-        public void EverySettingsFeatureIsReadIntoTheGameSettings()
+        // Decimals in the data have a dot also where the device's culture writes a comma.
+        [Theory]
+        [InlineData("")]
+        [InlineData("fr-FR")]
+        public void EverySettingsFeatureIsReadIntoTheGameSettings(string culture)
         {
             using (var game = new Game("\"TotalGameplaysCount\":\"i:3\""))
             {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
                 game.CacheAppData(
                     ("GameSettings", "{'GemDensity':{'BoardSchedule':'2|4','GemCount':'6|8'},'SliderSchedule':'2-3|4-6'}"),
                     ("LanguageSettings", "{'LanguageOrder':{'Spanish':0,'English':1}}"),
@@ -53,7 +57,7 @@ namespace Rush.Tests.Rules
                     ("NoAds", "{'IAP':'x.noads'}"),
                     ("RewardedVideo", "{'Frequency':6,'GemCount':40}"),
                     ("GemPacks", "{'Pack1':{'Pack1_IAP':'p1','Amount':100},'Pack2':{'Pack2_IAP':'p2','Amount':200,'DiscountPercent':10},"
-                    + "'Pack3':{'Pack3_IAP':'p3','Amount':300,'DiscountPercent':20}}"),
+                    + "'Pack3':{'Pack3_IAP':'p3','Amount':300,'DiscountPercent':'20.5'}}"),
                     ("ThemeSettings", "{'ThemesVisibility':{'0':true,'3':false},'CustomColors':{'0':'#000000'}}"),
                     ("Heroes", "{'DroidApple':{'Index':0,'Status':'Normal'}}"),
                     ("BonusSettings", "{'PipeDensity':{'GameplaySchedule':'2|4','PipeBoards':'0-1|1-3'}}"));
@@ -71,7 +75,7 @@ namespace Rush.Tests.Rules
                 Assert.Equal("10,20|0.15,0.25|0.3,0.4|7,6|3,1|40,20", string.Join("|", new[] { "ChasingAccelerationSchedule", "ChasingAnimDurationList",
                     "ChasingDelayList", "EnemyDistanceList", "EnemyInvisibilitySchedule", "EnemyInvisibilityShowAfterScores" }.Select(Setting)));
                 Assert.Equal("x.noads|6|40", Setting("NoAdsProductId") + "|" + Setting("RewardedVideoFrequency") + "|" + Setting("RewardedVideoGemCount"));
-                Assert.Equal("p1,100,p2,200,10,p3,300,20", string.Join(",", new[] { "GemPack1Iap", "GemPack1Ammount", "GemPack2Iap", "GemPack2Ammount",
+                Assert.Equal("p1,100,p2,200,10,p3,300,20.5", string.Join(",", new[] { "GemPack1Iap", "GemPack1Ammount", "GemPack2Iap", "GemPack2Ammount",
                     "BuyGemsSaveSecondItemsPercent", "GemPack3Iap", "GemPack3Ammount", "BuyGemsSaveThirdItemsPercent" }.Select(Setting)));
                 Assert.Equal(new[] { "0", "3" }, GameSettings.ThemesVisibility.Keys);
                 Assert.Equal("#000000", GameSettings.CustomColors["0"]);
@@ -263,6 +267,14 @@ namespace Rush.Tests.Rules
                 string level = Path.Combine(game.Dir, "JalteVex", "levels", "Levels", "0.json");
                 Func<string, string> read = f => File.Exists(f) ? File.ReadAllText(f) : "";
                 Assert.True(game.WaitFor(() => read(cache).Contains("New") && read(level).Contains("\"3\""), 5));
+
+                // Content asked without the cache for a level the answer no longer holds: the cached one.
+                var gone = new SLTLevel { GlobalIndex = 1, Version = "3" };
+                SLTLevel served = null;
+                connector.LoadLevelContentSuccess += l => served = l;
+                connector.LoadLevelContent("Levels", gone, false);
+                Assert.True(game.WaitFor(() => served != null, 5));
+                Assert.Same(gone, served);
                 Assert.Empty(EngineHost.Errors);
             }
         }
@@ -282,9 +294,14 @@ namespace Rush.Tests.Rules
                 connector.GetAppDataFail += e => failure = e.Message;
                 connector.GetAppDataSuccess += d => succeeded = true;
 
-                connector.GetAppData();
+                string addFailure = null;
+                connector.AddPropertiesFail += e => addFailure = e.Message;
 
-                Assert.True(game.WaitFor(() => failure != null));
+                connector.GetAppData();
+                connector.AddProperties(new SLTBasicProperties { AppVersion = "1.0" }, null);
+
+                Assert.True(game.WaitFor(() => failure != null && addFailure != null));
+                Assert.StartsWith((message ?? answer).Replace('\'', '"'), addFailure);
                 // The server's own message, else the answer itself.
                 Assert.StartsWith((message ?? answer).Replace('\'', '"'), failure);
                 Assert.False(succeeded);

@@ -116,9 +116,9 @@ namespace Rush.Tests.Rules
 
         [Theory]
         [InlineData(3, true, true, 30)]
-        [InlineData(5, true, true, 15)]
-        [InlineData(6, false, true, 15)]
-        [InlineData(6, true, false, 15)]
+        [InlineData(4, true, true, 15)]
+        [InlineData(5, false, true, 15)]
+        [InlineData(5, true, false, 15)]
         public void EnemyStaysHiddenWhileTheScheduleRunsOrUntilPresented(int gameplays, bool presented, bool hidden, int hiddenSteps)
         {
             using (Played(gameplays))

@@ -27,6 +27,7 @@ namespace Rush.Tests
         readonly TextWriter _console;
         readonly Dictionary<FieldInfo, object> _settings;
         readonly Dictionary<string, string> _env = new Dictionary<string, string>();
+        readonly System.Globalization.CultureInfo _culture = System.Globalization.CultureInfo.CurrentCulture;
 
         public string Dir { get; }
 
@@ -403,6 +404,7 @@ namespace Rush.Tests
         {
             EngineHost.Reset();
             Console.SetOut(_console);
+            System.Globalization.CultureInfo.CurrentCulture = _culture;
             foreach (var pair in _settings)
             {
                 pair.Key.SetValue(null, pair.Value);

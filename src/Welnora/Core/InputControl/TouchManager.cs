@@ -37,6 +37,13 @@ namespace Welnora.Core.InputControl
         void Update()
         {
             if (isEnabled) {
+                // A pending first touch expires before this frame's press is handled.
+                if (_touchState == TouchState.Single) {
+                    if (Time.time - _doubleTouchTime > doubleTouchDelay) {
+                        _touchState = TouchState.None;
+                    }
+                }
+
                 // SingleTouch is raised at once on the first press, so a double tap raises
                 // SingleTouch and then DoubleTouch.
                 if (Input.GetMouseButtonDown(0)) {
@@ -50,12 +57,6 @@ namespace Welnora.Core.InputControl
                         // of another double.
                         _touchState = TouchState.None;
                         DoubleTouch();
-                    }
-                }
-
-                if (_touchState == TouchState.Single) {
-                    if (Time.time - _doubleTouchTime > doubleTouchDelay) {
-                        _touchState = TouchState.None;
                     }
                 }
             }

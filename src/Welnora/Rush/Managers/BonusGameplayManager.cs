@@ -149,9 +149,9 @@ namespace Welnora.Rush.Managers
                 currentRowIndex++;
             }
 
-            // This doubles a field, not a local, so each call doubles the tile count again.
-            _defaultTileCount *= 2;
-            currentRowIndex += _defaultTileCount;
+            // Twice the tile count, leaving the field as it is, so a second Init starts the tiles
+            // on the same row.
+            currentRowIndex += _defaultTileCount * 2;
             currentRowIndex += _heroDistanceFromBoard;
             currentRowIndex *= -1;
 

@@ -34,7 +34,7 @@ namespace Welnora.Rush.Managers
            
             // Hidden while the total play count still falls inside the schedule, or until the
             // enemy has been marked presented.
-            if (tmpGamePlayIndexSum >= gameplayIndex || !PlayerPrefsUtils.GetIsEnemyPresented())
+            if (tmpGamePlayIndexSum > gameplayIndex || !PlayerPrefsUtils.GetIsEnemyPresented())
             {
                 EnemyHiddenStepsCount = GetShowAfterScoreFromConfig(currentShowAfterScoreRangeIndex);
                 return true;

@@ -83,9 +83,10 @@ namespace Welnora.Rush.Managers
                 
                 if (_gameplayCount >= MaxGameplayCount)
                 {
-                    // The flag is saved before the popup opens, so the prompt is not shown again
-                    // even if the player dismisses it or the popup fails.
+                    // The flag is saved and set before the popup opens, so the prompt is not shown
+                    // again even if the player dismisses it or the popup fails.
                     PlayerPrefs.SetInt(IsShownRateUsDialog, 1);
+                    IsShown = true;
                     ShowPopup();
                 }
             }

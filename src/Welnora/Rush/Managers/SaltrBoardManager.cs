@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Welnora.Core.Utils;
 using Welnora.Rush.Gameplay;
@@ -53,13 +54,13 @@ namespace Welnora.Rush.Managers
 
         public static void ShuffleArray<T>(T[] array)
         {
-            // Each index is swapped with a uniformly random one, which is not a uniform shuffle;
-            // an empty array leaves the loop body unrun.
+            // Each index is swapped with a random one at or after it, a uniform shuffle; an empty
+            // array leaves the loop body unrun.
             var len = array.Length;
 
             for (var i = 0; i < len; i++)
             {
-                var r = UnityEngine.Random.Range(0, len);
+                var r = UnityEngine.Random.Range(i, len);
 
                 var temp = array[r];
                 array[r] = array[i];
@@ -379,9 +380,9 @@ namespace Welnora.Rush.Managers
                                                     if (t.ToLower().Contains("speed_"))
                                                     {
                                                         var parts = t.Split('_');
-                                                        // A tag like "speed_150" gives 150. float.Parse
-                                                        // follows the current culture.
-                                                        speedMultiplier = float.Parse(parts[1]);
+                                                        // A tag like "speed_150" gives 150; a fraction
+                                                        // is written with a dot on every device.
+                                                        speedMultiplier = float.Parse(parts[1], CultureInfo.InvariantCulture);
                                                     }
 
                                                     // Tags of a "default" position configure the start
@@ -393,7 +394,7 @@ namespace Welnora.Rush.Managers
                                                             if (tag.ToLower().Contains("speed_"))
                                                             {
                                                                 var parts = tag.Split('_');
-                                                                startPoint.SpeedMultiplier = float.Parse(parts[1]);
+                                                                startPoint.SpeedMultiplier = float.Parse(parts[1], CultureInfo.InvariantCulture);
                                                             }
 
                                                             if (tag.ToLower().Contains("pause"))

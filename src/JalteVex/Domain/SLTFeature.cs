@@ -10,7 +10,7 @@ namespace JalteVex.Domain
 {
 	public class SLTFeature
 	{
-		const string ToStringPatthern = "Feature {{ token : {0} , value : {1}}}";
+		const string ToStringPattern = "Feature {{ token : {0} , value : {1}}}";
 
 		public SLTFeature(SLTInternalFeature internalFeature)
 		{
@@ -42,7 +42,7 @@ namespace JalteVex.Domain
 
 		public override string ToString()
 		{
-			return string.Format(ToStringPatthern, Token, Properties);
+			return string.Format(ToStringPattern, Token, Properties);
 		}
 	}
 }

@@ -479,7 +479,7 @@ namespace JalteVex
 
                     // Synchronization is started after the new active set is built so it sees the
                     // current versions.
-                    _saltrLevelsSynchronizer.StartSyncronization(_activeGameLevelsFeatures, _defaultGameLevelsFeatures, Timeout);
+                    _saltrLevelsSynchronizer.StartSynchronization(_activeGameLevelsFeatures, _defaultGameLevelsFeatures, Timeout);
 
                     GetAppDataSuccess(sltAppData);
                 }

@@ -26,7 +26,7 @@ namespace JalteVex.Repository
         /// version is downloaded and cached in the background. The levels themselves are left as
         /// they are; they pick up the new content on their next load.
         /// </summary>
-        public void StartSyncronization(Dictionary<string, SLTGameLevelsFeature> activeGameLevelsFeatures, Dictionary<string, SLTGameLevelsFeature> defaultGameLevelsFeatures, float timeout)
+        public void StartSynchronization(Dictionary<string, SLTGameLevelsFeature> activeGameLevelsFeatures, Dictionary<string, SLTGameLevelsFeature> defaultGameLevelsFeatures, float timeout)
         {
             foreach (var pair in activeGameLevelsFeatures)
             {

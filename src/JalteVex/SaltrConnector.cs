@@ -621,7 +621,7 @@ namespace JalteVex
             }
         }
 
-        private void SaltrConnector_GetAppDataFail(SLTErrorStatus obj)
+        private void SaltrConnector_GetAppDataFail(SLTErrorStatus error)
         {
             GetAppDataSuccess -= SaltrConnector_GetAppDataSuccess;
             GetAppDataFail -= SaltrConnector_GetAppDataFail;

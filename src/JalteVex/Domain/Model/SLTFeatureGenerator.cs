@@ -64,18 +64,18 @@ namespace JalteVex.Domain.Model
 		/// <param name="properties">Properties.</param>
 		public static List<SLTLevel> GenerateLevelsOutOfProperties(Dictionary<string, object> properties)
 		{
-            object levelObj = null;
+            object levels = null;
 			if(!properties.IsNullOrEmpty () && properties.ContainsKey("levels"))
             {
-                levelObj = properties["levels"];
+                levels = properties["levels"];
                 // After the first parse the "levels" value is a generic object, so it is written
                 // back to JSON and read again as a typed level list.
-                var value = JsonConvert.SerializeObject(levelObj, Formatting.None, JsonSerializerSettings);
-                levelObj = JsonConvert.DeserializeObject<List<SLTLevel>>(value);
+                var levelsJson = JsonConvert.SerializeObject(levels, Formatting.None, JsonSerializerSettings);
+                levels = JsonConvert.DeserializeObject<List<SLTLevel>>(levelsJson);
             }
 
             // Null when properties are null or empty, lack "levels", or hold a JSON null there.
-            return levelObj as List<SLTLevel>;
+            return levels as List<SLTLevel>;
 		}
 	}
 }

@@ -8,8 +8,8 @@ namespace Welnora.Rush.Skin
 {
     public class ResolutionBasedIniter : MonoBehaviour
     {
-        const string UIRersourcesSD = "UI/UIResourcesSD";
-        const string UIRersourcesHD = "UI/UIResourcesHD";
+        const string UIResourcesSD = "UI/UIResourcesSD";
+        const string UIResourcesHD = "UI/UIResourcesHD";
 
         const string SkinItemsSD = "Skins/SkinItemsSD";
         const string SkinItemsHD = "Skins/SkinItemsHD";
@@ -22,12 +22,12 @@ namespace Welnora.Rush.Skin
             if (MainLevelProvider.IsSDDevice())
             {
                 Instantiate(Resources.Load(SkinItemsSD));
-                Instantiate(Resources.Load(UIRersourcesSD));
+                Instantiate(Resources.Load(UIResourcesSD));
             }
             else
             {
                 Instantiate(Resources.Load(SkinItemsHD));
-                Instantiate(Resources.Load(UIRersourcesHD));
+                Instantiate(Resources.Load(UIResourcesHD));
             }
         }
     } 

@@ -5,12 +5,12 @@ using UnityEngine.UI;
 
 public class UIText : MonoBehaviour
 {
-	private Text _logo;
+	private Text _text;
 	private List<Color> _colors; 
 	
 	private void Awake()
 	{
-		_logo = GetComponent<Text>();
+		_text = GetComponent<Text>();
 
 		_colors = new List<Color>();
 		// Same 0–255 values scaled by 255 as UILogo; keep both lists in the same order so the logo
@@ -39,6 +39,6 @@ public class UIText : MonoBehaviour
 	/// </summary>
 	public void ChangeColor()
 	{
-		_logo.color = _colors[ThemeManager.Instance.ThemeId];
+		_text.color = _colors[ThemeManager.Instance.ThemeId];
 	}
 }

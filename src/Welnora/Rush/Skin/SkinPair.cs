@@ -124,14 +124,14 @@ namespace Welnora.Rush.Skin
         /// </summary>
         public static int GetUniqueIdBySkinPairs(SkinId firstSkinId, SkinId secondSkinId)
         {
-            int multiplay = 100;
+            int multiplier = 100;
             int firstSkin = (int)firstSkinId;
             int secondSkin = (int)secondSkinId;
             int max = firstSkin > secondSkin ? firstSkin : secondSkin;
             int min = firstSkin < secondSkin ? firstSkin : secondSkin;
             // Each part is multiplied by 100 and the two are joined as digits, not added, so large
             // skin values can make a string that int.Parse cannot fit into an int.
-            string result = "" + (max * multiplay) + "" + (min * multiplay);
+            string result = "" + (max * multiplier) + "" + (min * multiplier);
             int id = int.Parse(result);
             return id;
         }

@@ -89,14 +89,14 @@ namespace Welnora.Rush.Skin
         {
             SkinItem firstSkin = SkinItems.Instance.GetSkinItemById(heroSkinId);
             SkinItem secondSkin = SkinItems.Instance.GetSkinItemById(enemySkinId);
-            string and = LanguageTexts.Common.VS;
+            string vs = LanguageTexts.Common.VS;
             // When RushLangManager.IsNotLatino is true the separator is padded with spaces and no
             // size tag is used; otherwise the separator is wrapped in a rich-text size tag set to
             // fontSize.
             if (RushLangManager.IsNotLatino)
-                _skinPairName = string.Format("{0}  {1}  {2}", firstSkin.SkinName, and, secondSkin.SkinName).ToUpper();
+                _skinPairName = string.Format("{0}  {1}  {2}", firstSkin.SkinName, vs, secondSkin.SkinName).ToUpper();
             else
-                _skinPairName = string.Format("{0} <size={1}>{3}</size> {2}", firstSkin.SkinName, fontSize, secondSkin.SkinName, and).ToUpper();
+                _skinPairName = string.Format("{0} <size={1}>{3}</size> {2}", firstSkin.SkinName, fontSize, secondSkin.SkinName, vs).ToUpper();
             return _skinPairName;
         }
 		/// <summary>
@@ -107,11 +107,11 @@ namespace Welnora.Rush.Skin
 		{
 			SkinItem firstSkin = SkinItems.Instance.GetSkinItemById(heroSkinId);
 			SkinItem secondSkin = SkinItems.Instance.GetSkinItemById(enemySkinId);
-			string and = LanguageTexts.Common.VS;
+			string vs = LanguageTexts.Common.VS;
 			if (RushLangManager.IsNotLatino)
-				_skinPairName = string.Format("{0}  {1}  {2}", firstSkin.SkinAlterName, and, secondSkin.SkinAlterName).ToUpper();
+				_skinPairName = string.Format("{0}  {1}  {2}", firstSkin.SkinAlterName, vs, secondSkin.SkinAlterName).ToUpper();
 			else
-				_skinPairName = string.Format("{0} <size={1}>{3}</size> {2}", firstSkin.SkinAlterName, fontSize, secondSkin.SkinAlterName, and).ToUpper();
+				_skinPairName = string.Format("{0} <size={1}>{3}</size> {2}", firstSkin.SkinAlterName, fontSize, secondSkin.SkinAlterName, vs).ToUpper();
 			return _skinPairName;
 		}
         public void Reverse()

@@ -132,8 +132,7 @@ namespace Welnora.Rush.Skin
             // Each part is multiplied by 100 and the two are joined as digits, not added, so large
             // skin values can make a string that int.Parse cannot fit into an int.
             string result = "" + (max * multiplier) + "" + (min * multiplier);
-            int id = int.Parse(result);
-            return id;
+            return int.Parse(result);
         }
     }
 }

@@ -53,8 +53,7 @@ public class BonusLevelProvider : LevelProvider
         // from 0 to 4.
         int levelsInRandomLevelsPack = allLevels.Where(l => l.PackIndex == RandomLevelsPackIndex).Count();
         int randomLevelIndex = Random.Range(0, levelsInRandomLevelsPack);
-        var expectedLevel = allLevels.Where(l => l.PackIndex == RandomLevelsPackIndex && l.LocalIndex == randomLevelIndex).SingleOrDefault();
-        return expectedLevel;
+        return allLevels.Where(l => l.PackIndex == RandomLevelsPackIndex && l.LocalIndex == randomLevelIndex).SingleOrDefault();
     }
 
     private void ReserveRandomLevelThatExistsInIPA(List<SLTLevel> allLevels)

@@ -58,8 +58,7 @@ public class MainLevelProvider : LevelProvider
             .Take(GetPerReloadLevelsCountLimit())
             .ToList();
 
-        bool reserveLevel = IsThereNeedForReserveLevel(resultLevels);
-        if (reserveLevel)
+        if (IsThereNeedForReserveLevel(resultLevels))
         {
             PrepareReserveLevel(allLevels);
             resultLevels.Add(_reserveLevel);

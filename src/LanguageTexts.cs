@@ -168,7 +168,7 @@ public class LanguageTexts {
 		/// <summary>
 		/// Same rule as above with the "HeroAlt_" prefix.
 		/// </summary>
-		public static string GetCharacterAltername (SkinId skinId) {
+		public static string GetCharacterAlterName (SkinId skinId) {
 			return languageManager.GetTextValue(CharAlt + skinId.ToString ()); 
 		}
 	}

@@ -32,7 +32,7 @@ namespace Welnora.Rush.Skin
         {
             get
             {
-                _skinAlterName = LanguageTexts.Characters.GetCharacterAltername(skinId);
+                _skinAlterName = LanguageTexts.Characters.GetCharacterAlterName(skinId);
 
                 // A null or empty alternate name falls back to the regular localized name.
                 if(_skinAlterName!=null&& _skinAlterName!=String.Empty)

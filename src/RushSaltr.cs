@@ -286,9 +286,9 @@ public class RushSaltr : JalteVex.SaltrUnity
     void GetEnemySettings()
     {
         Dictionary<string, object> enemySettings = GetFeatureProperties(EnemySettingsFeatureToken, RushFeaturesValidator.ValidateEnemySettings);
-        Dictionary<string, object> enemySettingsFeture = (Dictionary<string, object>)enemySettings["GameplayMappings"];
-        int[] enemySettingsOrder = enemySettingsFeture["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-        string[] enemySettingsName = enemySettingsFeture["SettingGroups"].ToString().Split('|');
+        Dictionary<string, object> enemySettingsFeature = (Dictionary<string, object>)enemySettings["GameplayMappings"];
+        int[] enemySettingsOrder = enemySettingsFeature["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        string[] enemySettingsName = enemySettingsFeature["SettingGroups"].ToString().Split('|');
         // The schedule picks which named setting group applies; that name must also exist as a
         // top-level key or the cast below throws.
         string enemySettingForCurrentBoard = EnemySettingsSchedule.Get(enemySettingsOrder, enemySettingsName);
@@ -299,9 +299,9 @@ public class RushSaltr : JalteVex.SaltrUnity
         GameSettings.ChasingDelayList = enemySetting["Delays"].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
         GameSettings.EnemyDistanceList = enemySetting["MaxDistances"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
-        Dictionary<string, object> enemyInvisibilityFeture = (Dictionary<string, object>)enemySettings["InvisibilityMapping"];
-        GameSettings.EnemyInvisibilitySchedule = enemyInvisibilityFeture["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-        GameSettings.EnemyInvisibilityShowAfterScores = enemyInvisibilityFeture["ShowAfterScore"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        Dictionary<string, object> enemyInvisibilityFeature = (Dictionary<string, object>)enemySettings["InvisibilityMapping"];
+        GameSettings.EnemyInvisibilitySchedule = enemyInvisibilityFeature["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        GameSettings.EnemyInvisibilityShowAfterScores = enemyInvisibilityFeature["ShowAfterScore"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
     }
     void GetNoAdsSettings()
     {

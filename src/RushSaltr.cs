@@ -104,12 +104,12 @@ public class RushSaltr : JalteVex.SaltrUnity
         // the shared success event.
         LoadMultipleLevelContentsSuccess -= OnLoadBonusMultipleLevelContentsSuccess;
         LoadMultipleLevelContentsSuccess += OnLoadBonusMultipleLevelContentsSuccess;
-        List<SLTLevel> levels = GetLevels("BonusLevels");
+        List<SLTLevel> levels = GetLevels(BonusLevelProvider.BonusLevelCollectionFeatureToken);
         // Outdated levels are dropped before random picks are taken, so the pool is never refilled
         // from levels the service no longer lists.
         _bonusLevelsPool.RemoveOutdateLevelsFromPool(levels);
         levels = _bonusLevelsPool.GetRandomLevelsForPool(levels);
-        LoadMultipleLevelContents("BonusLevels", levels);
+        LoadMultipleLevelContents(BonusLevelProvider.BonusLevelCollectionFeatureToken, levels);
     }
     void OnLoadBonusMultipleLevelContentsSuccess(List<SLTLevel> levels)
     {
@@ -125,10 +125,10 @@ public class RushSaltr : JalteVex.SaltrUnity
     {
         LoadMultipleLevelContentsSuccess -= OnLoadMainMultipleLevelContentsSuccess;
         LoadMultipleLevelContentsSuccess += OnLoadMainMultipleLevelContentsSuccess;
-        List<SLTLevel> levels = GetLevels("GameLevels");
+        List<SLTLevel> levels = GetLevels(MainLevelProvider.LevelCollectionFeatureToken);
         _mainLevelsPool.RemoveOutdateLevelsFromPool(levels);
         levels = _mainLevelsPool.GetRandomLevelsForPool(levels);
-        LoadMultipleLevelContents("GameLevels", levels);
+        LoadMultipleLevelContents(MainLevelProvider.LevelCollectionFeatureToken, levels);
     }
     void OnLoadMainMultipleLevelContentsSuccess(List<SLTLevel> levels)
     {

@@ -94,10 +94,10 @@ namespace Welnora.Rush
                 if (denBoards.Length != denGems.Length) validationSuccess = false;
                 // Each pipe-separated entry must be two dash-separated integers, e.g. "3-10|8-20";
                 // a negative number such as "-5" splits into an empty part and fails.
-                var sliderSpeedsells = gameSettings["SliderSchedule"].ToString().Split('|').Select(rs => rs.Split('-').Select(arc => int.Parse(arc)).ToArray()).ToArray();
+                var sliderSchedule = gameSettings["SliderSchedule"].ToString().Split('|').Select(rs => rs.Split('-').Select(arc => int.Parse(arc)).ToArray()).ToArray();
                 // The throw reuses the catch below, so a wrong pair length is reported the same
                 // way as a parse failure.
-                Array.ForEach(sliderSpeedsells, ss => { if (ss.Length != 2) throw new Exception(); });
+                Array.ForEach(sliderSchedule, ss => { if (ss.Length != 2) throw new Exception(); });
 
             }
             catch
@@ -117,18 +117,18 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----
-                var ttxwVariables = (Dictionary<string, object>)commonSettings["CommonSettings"];
+                var commonSettingsFeature = (Dictionary<string, object>)commonSettings["CommonSettings"];
 
                 // Every CommonSettings value is parsed only to prove it exists and has the right
                 // type; a missing key throws and fails the whole section.
-                var rateShowFreq = int.Parse(ttxwVariables["ShowRateUsAfterPlayCount"].ToString());
+                var rateShowFreq = int.Parse(commonSettingsFeature["ShowRateUsAfterPlayCount"].ToString());
 
                 // bool.Parse accepts "True" or "False" in any case, so the value must not be "1"
                 // or "0".
-                var bugsnagDisabled = bool.Parse(ttxwVariables["BugSnagDisabled"].ToString());
-                var bannerDisabled = bool.Parse(ttxwVariables["BannerDisabled"].ToString());
+                var bugsnagDisabled = bool.Parse(commonSettingsFeature["BugSnagDisabled"].ToString());
+                var bannerDisabled = bool.Parse(commonSettingsFeature["BannerDisabled"].ToString());
 
-                var getTimeSyntxRefreshInterval = int.Parse(ttxwVariables["GetAppDataInterval"].ToString());
+                var getAppDataInterval = int.Parse(commonSettingsFeature["GetAppDataInterval"].ToString());
 
                 // LevelPoolsSettings sits beside CommonSettings at the top level of the section,
                 // not inside it.

@@ -341,26 +341,26 @@ namespace Welnora.Rush
                 foreach (string key in heroSettings.Keys)
                 {
                     Dictionary<string, object> heroData = (Dictionary<string, object>)heroSettings[key];
-                    int iData = int.Parse(heroData["Index"].ToString());
+                    int index = int.Parse(heroData["Index"].ToString());
 
-                    string fData = null;
+                    string fbLikeReward = null;
                     if (heroData.ContainsKey("FBLikeReward"))
                     {
-                        fData = heroData["FBLikeReward"].ToString();
-                        if (!constReward.Contains(fData)) validationSuccess = false;
+                        fbLikeReward = heroData["FBLikeReward"].ToString();
+                        if (!constReward.Contains(fbLikeReward)) validationSuccess = false;
                     }
 
 
-                    string tData = null;
+                    string twitterFollowReward = null;
                     if (heroData.ContainsKey("TwitterFollowReward"))
                     {
-                        tData = heroData["TwitterFollowReward"].ToString();
-                        if (!constReward.Contains(tData)) validationSuccess = false;
+                        twitterFollowReward = heroData["TwitterFollowReward"].ToString();
+                        if (!constReward.Contains(twitterFollowReward)) validationSuccess = false;
                     }
 
-                    string sData = heroData["Status"].ToString();
+                    string status = heroData["Status"].ToString();
                     // Any status outside these four exact strings fails the section.
-                    switch (sData)
+                    switch (status)
                     {
                         case "Reversed": break;
                         case "Disabled": break;
@@ -370,7 +370,7 @@ namespace Welnora.Rush
                     }
 
                     // GemPrice is checked only for heroes without an FBLikeReward.
-                    if (fData == null && heroData.ContainsKey("GemPrice"))
+                    if (fbLikeReward == null && heroData.ContainsKey("GemPrice"))
                     {
                         int priceData = int.Parse(heroData["GemPrice"].ToString());
                     }

@@ -234,32 +234,32 @@ public class RushSaltr : JalteVex.SaltrUnity
     {
         Dictionary<string, object> bonusSettings = GetFeatureProperties(BonusSettingsToken, RushFeaturesValidator.ValidateBonusSettings);
 
-        Dictionary<string, object> pipeDensityFeature = (Dictionary<string, object>)bonusSettings["PipeDensity"];
+        Dictionary<string, object> pipeDensityFeature = (Dictionary<string, object>)bonusSettings[GameSettings.PipeDensity];
         // Pipe-separated integers, e.g. "3|5|8" becomes [3, 5, 8]; any non-numeric entry throws
         // FormatException.
-        GameSettings.PipeSchedule = pipeDensityFeature["GameplaySchedule"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+        GameSettings.PipeSchedule = pipeDensityFeature[GameSettings.BonusSettingGameplaySchedule].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
         // Groups are pipe-separated and numbers within a group dash-separated, e.g. "1-2|3-4"
         // becomes [[1, 2], [3, 4]].
-        GameSettings.PipeBoards = pipeDensityFeature["PipeBoards"].ToString().Split('|').Select(rc => rc.Split('-').Select(rcn => int.Parse(rcn)).ToArray()).ToArray();
+        GameSettings.PipeBoards = pipeDensityFeature[GameSettings.BonusSettingsPipeBoards].ToString().Split('|').Select(rc => rc.Split('-').Select(rcn => int.Parse(rcn)).ToArray()).ToArray();
     }
 
     void GetLevelSettings()
     {
         Dictionary<string, object> levelSettings = GetFeatureProperties(LevelSettingsFeatureToken, RushFeaturesValidator.ValidateLevelSettings);
 
-        Dictionary<string, object> levelAvailabilityFeature = (Dictionary<string, object>)levelSettings["LevelAvailability"];
-        GameSettings.LevelAvailabilityGamePlaySchedule = levelAvailabilityFeature["Gameplay"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
-        GameSettings.LevelAvailabilityPackIndexSchedule= levelAvailabilityFeature["PackIndex"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+        Dictionary<string, object> levelAvailabilityFeature = (Dictionary<string, object>)levelSettings[GameSettings.LevelAvailability];
+        GameSettings.LevelAvailabilityGamePlaySchedule = levelAvailabilityFeature[GameSettings.LevelAvailabilityGameplayScheduleToken].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+        GameSettings.LevelAvailabilityPackIndexSchedule= levelAvailabilityFeature[GameSettings.LevelAvailabilityPackIndexScheduleToken].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
     }
     void GetGameSettings()
     {
         Dictionary<string, object> gameSettings = GetFeatureProperties(GameSettingsFeatureToken, RushFeaturesValidator.ValidateGameSettings);
-        Dictionary<string, object> GemDensityFeature = (Dictionary<string, object>)gameSettings["GemDensity"];
+        Dictionary<string, object> GemDensityFeature = (Dictionary<string, object>)gameSettings[GameSettings.GemDensity];
         // Language settings are read here, between the gem-density lookup and its parsing, so a
         // language failure skips the rest of the game settings.
         GetLanguageSettings();
-        GameSettings.GemDensityBoardSchedule = GemDensityFeature["BoardSchedule"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
-        GameSettings.GemDensityGemCountPerBoard = GemDensityFeature["GemCount"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+        GameSettings.GemDensityBoardSchedule = GemDensityFeature[GameSettings.GemDensityBoardScheduleToken].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+        GameSettings.GemDensityGemCountPerBoard = GemDensityFeature[GameSettings.GemDensityGemCountToken].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
         GameSettings.SliderSchedule = gameSettings["SliderSchedule"].ToString().Split('|').Select(rc => rc.Split('-').Select(rcn => int.Parse(rcn)).ToArray()).ToArray();
 
     }
@@ -270,38 +270,38 @@ public class RushSaltr : JalteVex.SaltrUnity
         Dictionary<string, object> commonSettings = GetFeatureProperties(CommonSettingsToken, RushFeaturesValidator.ValidateCommonSettings);
         Dictionary<string, object> commonSettingsFeature = (Dictionary<string, object>)commonSettings[CommonSettingsToken];
 
-        GameSettings.ShowRateUsAfterPlayCount = int.Parse(commonSettingsFeature["ShowRateUsAfterPlayCount"].ToString());
-        GameSettings.GetAppDataInterval = int.Parse(commonSettingsFeature["GetAppDataInterval"].ToString());
+        GameSettings.ShowRateUsAfterPlayCount = int.Parse(commonSettingsFeature[GameSettings.ShowRateUsAfterPlayCountToken].ToString());
+        GameSettings.GetAppDataInterval = int.Parse(commonSettingsFeature[GameSettings.GetAppDataIntervalToken].ToString());
         // Zero or a negative interval falls back to 10.
         GameSettings.GetAppDataInterval = GameSettings.GetAppDataInterval > 0 ? GameSettings.GetAppDataInterval : 10;
-        GameSettings.IsBugsnagDisabled = bool.Parse(commonSettingsFeature["BugSnagDisabled"].ToString());
-        GameSettings.IsBannersAdsDisabledForSlowDevices = bool.Parse(commonSettingsFeature["BannerDisabled"].ToString());
+        GameSettings.IsBugsnagDisabled = bool.Parse(commonSettingsFeature[GameSettings.IsBugsnagDisabledToken].ToString());
+        GameSettings.IsBannersAdsDisabledForSlowDevices = bool.Parse(commonSettingsFeature[GameSettings.IsBannerDisabledToken].ToString());
 
         Dictionary<string, object> levelPoolsSettingsFeature = (Dictionary<string, object>)commonSettings[LevelPoolsSettingsToken];
-        GameSettings.SlowDevicePoolSize = int.Parse(levelPoolsSettingsFeature["SlowDevicePoolSize"].ToString());
-        GameSettings.SlowDeviceLevelsPerLoad = int.Parse(levelPoolsSettingsFeature["SlowDeviceLevelsPerLoad"].ToString());
-        GameSettings.FastDevicePoolSize = int.Parse(levelPoolsSettingsFeature["FastDevicePoolSize"].ToString());
-        GameSettings.FastDeviceLevelsPerLoad = int.Parse(levelPoolsSettingsFeature["FastDeviceLevelsPerLoad"].ToString());
+        GameSettings.SlowDevicePoolSize = int.Parse(levelPoolsSettingsFeature[GameSettings.SlowDevicePoolSizeToken].ToString());
+        GameSettings.SlowDeviceLevelsPerLoad = int.Parse(levelPoolsSettingsFeature[GameSettings.SlowDeviceLevelsPerLoadToken].ToString());
+        GameSettings.FastDevicePoolSize = int.Parse(levelPoolsSettingsFeature[GameSettings.FastDevicePoolSizeToken].ToString());
+        GameSettings.FastDeviceLevelsPerLoad = int.Parse(levelPoolsSettingsFeature[GameSettings.FastDeviceLevelsPerLoadToken].ToString());
     }
     void GetEnemySettings()
     {
         Dictionary<string, object> enemySettings = GetFeatureProperties(EnemySettingsFeatureToken, RushFeaturesValidator.ValidateEnemySettings);
-        Dictionary<string, object> enemySettingsFeature = (Dictionary<string, object>)enemySettings["GameplayMappings"];
-        int[] enemySettingsOrder = enemySettingsFeature["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-        string[] enemySettingsName = enemySettingsFeature["SettingGroups"].ToString().Split('|');
+        Dictionary<string, object> enemySettingsFeature = (Dictionary<string, object>)enemySettings[GameSettings.GameplayMappingsToken];
+        int[] enemySettingsOrder = enemySettingsFeature[GameSettings.GameplayMappingsScheduleToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        string[] enemySettingsName = enemySettingsFeature[GameSettings.GameplayMappingsSettingGroupsToken].ToString().Split('|');
         // The schedule picks which named setting group applies; that name must also exist as a
         // top-level key or the cast below throws.
         string enemySettingForCurrentBoard = EnemySettingsSchedule.Get(enemySettingsOrder, enemySettingsName);
         Dictionary<string, object> enemySetting = (Dictionary<string, object>)enemySettings[enemySettingForCurrentBoard];
-        GameSettings.ChasingAccelerationSchedule = enemySetting["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        GameSettings.ChasingAccelerationSchedule = enemySetting[GameSettings.SpeedSettingsAccScheduleToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
         // The data writes decimals with a dot whatever the device's culture.
-        GameSettings.ChasingAnimDurationList = enemySetting["JumpDurations"].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
-        GameSettings.ChasingDelayList = enemySetting["Delays"].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
-        GameSettings.EnemyDistanceList = enemySetting["MaxDistances"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        GameSettings.ChasingAnimDurationList = enemySetting[GameSettings.SpeedSettingsAnimDurationList].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
+        GameSettings.ChasingDelayList = enemySetting[GameSettings.SpeedSettingsDelayList].ToString().Split('|').Select(accs => float.Parse(accs, CultureInfo.InvariantCulture)).ToArray();
+        GameSettings.EnemyDistanceList = enemySetting[GameSettings.MaxDistancesListToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
-        Dictionary<string, object> enemyInvisibilityFeature = (Dictionary<string, object>)enemySettings["InvisibilityMapping"];
-        GameSettings.EnemyInvisibilitySchedule = enemyInvisibilityFeature["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-        GameSettings.EnemyInvisibilityShowAfterScores = enemyInvisibilityFeature["ShowAfterScore"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        Dictionary<string, object> enemyInvisibilityFeature = (Dictionary<string, object>)enemySettings[GameSettings.InvisibilityMappingToken];
+        GameSettings.EnemyInvisibilitySchedule = enemyInvisibilityFeature[GameSettings.InvisibilityMappingScheduleToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+        GameSettings.EnemyInvisibilityShowAfterScores = enemyInvisibilityFeature[GameSettings.InvisibilityMappingShowAfterScoreToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
     }
     void GetNoAdsSettings()
     {
@@ -311,8 +311,8 @@ public class RushSaltr : JalteVex.SaltrUnity
     void GetRewardedVideoSettings()
     {
         Dictionary<string, object> RewardedVideoSettings = GetFeatureProperties(RewardedVideoFeatureToken, RushFeaturesValidator.ValidateRewardedVideoSettings);
-        GameSettings.RewardedVideoFrequency = int.Parse(RewardedVideoSettings["Frequency"].ToString());
-        GameSettings.RewardedVideoGemCount = int.Parse(RewardedVideoSettings["GemCount"].ToString());
+        GameSettings.RewardedVideoFrequency = int.Parse(RewardedVideoSettings[GameSettings.RewardedVideoFrequencyToken].ToString());
+        GameSettings.RewardedVideoGemCount = int.Parse(RewardedVideoSettings[GameSettings.RewardedVideoGemCountToken].ToString());
     }
     void GetGemsSettings()
     {
@@ -337,8 +337,8 @@ public class RushSaltr : JalteVex.SaltrUnity
     void GetThemeSettings()
     {
         Dictionary<string, object> themeSettings = GetFeatureProperties(ThemeSettingsFeatureToken, RushFeaturesValidator.ValidateThemeSettings);
-        GameSettings.ThemesVisibility = (Dictionary<string, object>)themeSettings["ThemesVisibility"];
-        GameSettings.CustomColors = (Dictionary<string, object>)themeSettings["CustomColors"];
+        GameSettings.ThemesVisibility = (Dictionary<string, object>)themeSettings[GameSettings.ThemesVisibilityToken];
+        GameSettings.CustomColors = (Dictionary<string, object>)themeSettings[GameSettings.CustomColorsToken];
     }
 
     void GetHeroesSettings()

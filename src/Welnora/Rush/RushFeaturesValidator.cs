@@ -28,9 +28,9 @@ namespace Welnora.Rush
 
             try
             {
-                if(languageSettings != null && languageSettings.ContainsKey("LanguageOrder"))
+                if(languageSettings != null && languageSettings.ContainsKey(RushSaltr.LanguageOrderGroupToken))
                 {
-                    var langOrder = (Dictionary<string, object>)languageSettings["LanguageOrder"];
+                    var langOrder = (Dictionary<string, object>)languageSettings[RushSaltr.LanguageOrderGroupToken];
 
                  // Only the values are parsed, as integers; the parse results are discarded, so
                  // duplicate orders or gaps are accepted.
@@ -117,7 +117,7 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----
-                var commonSettingsFeature = (Dictionary<string, object>)commonSettings["CommonSettings"];
+                var commonSettingsFeature = (Dictionary<string, object>)commonSettings[RushSaltr.CommonSettingsToken];
 
                 // Every CommonSettings value is parsed only to prove it exists and has the right
                 // type; a missing key throws and fails the whole section.
@@ -132,7 +132,7 @@ namespace Welnora.Rush
 
                 // LevelPoolsSettings sits beside CommonSettings at the top level of the section,
                 // not inside it.
-                var availPoolsSettings = (Dictionary<string, object>)commonSettings["LevelPoolsSettings"];
+                var availPoolsSettings = (Dictionary<string, object>)commonSettings[RushSaltr.LevelPoolsSettingsToken];
 
                 var slDevicePoolSize = int.Parse(availPoolsSettings["SlowDevicePoolSize"].ToString());
                 var slDeviceLevelsPerLoad = int.Parse(availPoolsSettings["SlowDeviceLevelsPerLoad"].ToString());

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Welnora.Rush.Utils;
 //-----------------------------
 
 namespace Welnora.Rush
@@ -58,13 +59,13 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----
-                var availSettings = (Dictionary<string, object>)levelSettings["LevelAvailability"];
+                var availSettings = (Dictionary<string, object>)levelSettings[GameSettings.LevelAvailability];
                 // A pipe-separated list such as "1|5|12" gives three IDs; an empty string or a
                 // trailing pipe makes int.Parse throw, which fails the section.
-                var levelsIDs = availSettings["Gameplay"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+                var levelsIDs = availSettings[GameSettings.LevelAvailabilityGameplayScheduleToken].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
                 // Each level ID is paired with a pack index at the same position, so both lists
                 // must have the same number of entries.
-                var packsIDs = availSettings["PackIndex"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+                var packsIDs = availSettings[GameSettings.LevelAvailabilityPackIndexScheduleToken].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
                 // -------------------------------------------------------
 
                 if (levelsIDs.Length != packsIDs.Length) validationSuccess = false;
@@ -86,9 +87,9 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----  
-                var denSettings = (Dictionary<string, object>)gameSettings["GemDensity"];
-                var denBoards = denSettings["BoardSchedule"].ToString().Split('|').Select(arc => int.Parse(arc)).ToArray();
-                var denGems = denSettings["GemCount"].ToString().Split('|').Select(arc => int.Parse(arc)).ToArray();
+                var denSettings = (Dictionary<string, object>)gameSettings[GameSettings.GemDensity];
+                var denBoards = denSettings[GameSettings.GemDensityBoardScheduleToken].ToString().Split('|').Select(arc => int.Parse(arc)).ToArray();
+                var denGems = denSettings[GameSettings.GemDensityGemCountToken].ToString().Split('|').Select(arc => int.Parse(arc)).ToArray();
                 // -------------------------------------------------------
 
                 if (denBoards.Length != denGems.Length) validationSuccess = false;
@@ -121,24 +122,24 @@ namespace Welnora.Rush
 
                 // Every CommonSettings value is parsed only to prove it exists and has the right
                 // type; a missing key throws and fails the whole section.
-                var rateShowFreq = int.Parse(commonSettingsFeature["ShowRateUsAfterPlayCount"].ToString());
+                var rateShowFreq = int.Parse(commonSettingsFeature[GameSettings.ShowRateUsAfterPlayCountToken].ToString());
 
                 // bool.Parse accepts "True" or "False" in any case, so the value must not be "1"
                 // or "0".
-                var bugsnagDisabled = bool.Parse(commonSettingsFeature["BugSnagDisabled"].ToString());
-                var bannerDisabled = bool.Parse(commonSettingsFeature["BannerDisabled"].ToString());
+                var bugsnagDisabled = bool.Parse(commonSettingsFeature[GameSettings.IsBugsnagDisabledToken].ToString());
+                var bannerDisabled = bool.Parse(commonSettingsFeature[GameSettings.IsBannerDisabledToken].ToString());
 
-                var getAppDataInterval = int.Parse(commonSettingsFeature["GetAppDataInterval"].ToString());
+                var getAppDataInterval = int.Parse(commonSettingsFeature[GameSettings.GetAppDataIntervalToken].ToString());
 
                 // LevelPoolsSettings sits beside CommonSettings at the top level of the section,
                 // not inside it.
                 var availPoolsSettings = (Dictionary<string, object>)commonSettings[RushSaltr.LevelPoolsSettingsToken];
 
-                var slDevicePoolSize = int.Parse(availPoolsSettings["SlowDevicePoolSize"].ToString());
-                var slDeviceLevelsPerLoad = int.Parse(availPoolsSettings["SlowDeviceLevelsPerLoad"].ToString());
+                var slDevicePoolSize = int.Parse(availPoolsSettings[GameSettings.SlowDevicePoolSizeToken].ToString());
+                var slDeviceLevelsPerLoad = int.Parse(availPoolsSettings[GameSettings.SlowDeviceLevelsPerLoadToken].ToString());
 
-                var fsDevicePoolSize = int.Parse(availPoolsSettings["FastDevicePoolSize"].ToString());
-                var fsDeviceLevelsPerLoad = int.Parse(availPoolsSettings["FastDeviceLevelsPerLoad"].ToString());
+                var fsDevicePoolSize = int.Parse(availPoolsSettings[GameSettings.FastDevicePoolSizeToken].ToString());
+                var fsDeviceLevelsPerLoad = int.Parse(availPoolsSettings[GameSettings.FastDeviceLevelsPerLoadToken].ToString());
                 // -------------------------------------------------------
             }
             catch
@@ -158,11 +159,11 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----
-                var basicSettings = (Dictionary<string, object>)enemySettings["GameplayMappings"];
+                var basicSettings = (Dictionary<string, object>)enemySettings[GameSettings.GameplayMappingsToken];
                 // Schedule and SettingGroups are positional pairs; a length mismatch marks failure
                 // but the loop below still runs so parse errors in the groups are also caught.
-                var basicScheduleSequence = basicSettings["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-                var basicGroupsSequence = basicSettings["SettingGroups"].ToString().Split('|');
+                var basicScheduleSequence = basicSettings[GameSettings.GameplayMappingsScheduleToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+                var basicGroupsSequence = basicSettings[GameSettings.GameplayMappingsSettingGroupsToken].ToString().Split('|');
                 // -------------------------------------------------------
 
                 if (basicScheduleSequence.Length != basicGroupsSequence.Length) validationSuccess = false;
@@ -173,13 +174,13 @@ namespace Welnora.Rush
                     // missing one throws KeyNotFoundException.
                     var settings = (Dictionary<string, object>)enemySettings[group];
 
-                    var schedule = settings["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+                    var schedule = settings[GameSettings.SpeedSettingsAccScheduleToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
                     // Decimals are read with a dot on every device, so "0.5" parses where the
                     // culture's separator is a comma too.
-                    var delays = settings["Delays"].ToString().Split('|').Select(sl => float.Parse(sl, CultureInfo.InvariantCulture)).ToArray();
-                    var jumpDurations = settings["JumpDurations"].ToString().Split('|').Select(sl => float.Parse(sl, CultureInfo.InvariantCulture)).ToArray();
-                    var distances = settings["MaxDistances"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+                    var delays = settings[GameSettings.SpeedSettingsDelayList].ToString().Split('|').Select(sl => float.Parse(sl, CultureInfo.InvariantCulture)).ToArray();
+                    var jumpDurations = settings[GameSettings.SpeedSettingsAnimDurationList].ToString().Split('|').Select(sl => float.Parse(sl, CultureInfo.InvariantCulture)).ToArray();
+                    var distances = settings[GameSettings.MaxDistancesListToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
 
                     // All four lists of one group are indexed together and must have equal length,
                     // e.g. three schedule entries need three delays, three durations and three
@@ -188,10 +189,10 @@ namespace Welnora.Rush
                         validationSuccess = false;
                 }
 
-                var invisibilityMap = (Dictionary<string, object>)enemySettings["InvisibilityMapping"];
+                var invisibilityMap = (Dictionary<string, object>)enemySettings[GameSettings.InvisibilityMappingToken];
                 // The invisibility lists are parsed but their lengths are not compared.
-                var invisibilityScheduleSequence = invisibilityMap["Schedule"].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
-                var invisibilityShowScoresSequence = invisibilityMap["ShowAfterScore"].ToString().Split('|');
+                var invisibilityScheduleSequence = invisibilityMap[GameSettings.InvisibilityMappingScheduleToken].ToString().Split('|').Select(accs => int.Parse(accs)).ToArray();
+                var invisibilityShowScoresSequence = invisibilityMap[GameSettings.InvisibilityMappingShowAfterScoreToken].ToString().Split('|');
 
             }
             catch
@@ -239,8 +240,8 @@ namespace Welnora.Rush
             try
             {
                 // Both values must be integers; a decimal such as "2.5" fails.
-                var frequency = int.Parse(rewardedVideoSettings["Frequency"].ToString());
-                var videobonus = int.Parse(rewardedVideoSettings["GemCount"].ToString());
+                var frequency = int.Parse(rewardedVideoSettings[GameSettings.RewardedVideoFrequencyToken].ToString());
+                var videobonus = int.Parse(rewardedVideoSettings[GameSettings.RewardedVideoGemCountToken].ToString());
             }
             catch
             {
@@ -292,7 +293,7 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----
-                Dictionary<string, object> themesVisibility = (Dictionary<string, object>)themeSettings["ThemesVisibility"];
+                Dictionary<string, object> themesVisibility = (Dictionary<string, object>)themeSettings[GameSettings.ThemesVisibilityToken];
                 // -------------------------------------------------------
 
                 if (themesVisibility.Keys.Count == 0) validationSuccess = false;
@@ -305,7 +306,7 @@ namespace Welnora.Rush
                     if (value) int.Parse(key);
                 }
 
-                Dictionary<string, object> customColors = (Dictionary<string, object>)themeSettings["CustomColors"];
+                Dictionary<string, object> customColors = (Dictionary<string, object>)themeSettings[GameSettings.CustomColorsToken];
 
                 foreach (string key in customColors.Keys)
                 {
@@ -402,13 +403,13 @@ namespace Welnora.Rush
             try
             {
                 // ----  dictionary variables for code optimization  ----
-                Dictionary<string,object> density = (Dictionary<string,object>)bonusSettings["PipeDensity"];
+                Dictionary<string,object> density = (Dictionary<string,object>)bonusSettings[GameSettings.PipeDensity];
                 // Each schedule entry pairs with one dash-separated group of pipe counts at the
                 // same position, e.g. "1|10" with "2-3|4-5".
-                int[] boardsData = density["GameplaySchedule"].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
+                int[] boardsData = density[GameSettings.BonusSettingGameplaySchedule].ToString().Split('|').Select(rc => int.Parse(rc)).ToArray();
                 // GetLength(0) of this jagged array is its number of groups; groups may hold
                 // different counts.
-                int[][] densityData = density["PipeBoards"].ToString().Split('|').Select(rc => rc.Split('-').Select(rcn => int.Parse(rcn)).ToArray()).ToArray();
+                int[][] densityData = density[GameSettings.BonusSettingsPipeBoards].ToString().Split('|').Select(rc => rc.Split('-').Select(rcn => int.Parse(rcn)).ToArray()).ToArray();
                 // -------------------------------------------------------
 
                 if (boardsData.Length != densityData.GetLength(0)) validationSuccess = false; 

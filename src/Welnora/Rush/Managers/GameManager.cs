@@ -396,7 +396,7 @@ namespace Welnora.Rush.Managers
             PauseGame(false);
         }
 
-        private void InitLevelStartPopoupListeners()
+        private void InitLevelStartPopupListeners()
         {
             if (_isLevelStartPopupShown)
             {
@@ -750,7 +750,7 @@ namespace Welnora.Rush.Managers
             OnLevelStartPopupBtnFreeSpaceClick();
         }
 
-        private void OntBtnFbLikeClick()
+        private void OnBtnFbLikeClick()
         {
             FBPage.Open();
         }
@@ -992,12 +992,12 @@ namespace Welnora.Rush.Managers
                     {
                         // The start popup's button listeners are attached only after its show
                         // animation finishes, so taps during the animation are ignored.
-                        _uiManager.LevelStartPopup.ShowFastWithAnim(delegate { InitLevelStartPopoupListeners(); });
+                        _uiManager.LevelStartPopup.ShowFastWithAnim(delegate { InitLevelStartPopupListeners(); });
                     }
                 }
                 else
                 {
-                    _uiManager.LevelStartPopup.Show(delegate { InitLevelStartPopoupListeners(); });
+                    _uiManager.LevelStartPopup.Show(delegate { InitLevelStartPopupListeners(); });
                 }
 
                 // The loading screen is deactivated after it hides, so it does not stay over the

@@ -324,8 +324,8 @@ namespace Welnora.Rush.Managers
             _uiManager.LanguagePopup.LanguageChangedEvent -= OnLanguagePopupLanguageChanged;
             _uiManager.LanguagePopup.LanguageChangedEvent += OnLanguagePopupLanguageChanged;
 
-            _uiManager.PausePopup.BtnPlayClickEvent -= OnPausePopupBtnBackClick;
-            _uiManager.PausePopup.BtnPlayClickEvent += OnPausePopupBtnBackClick;
+            _uiManager.PausePopup.BtnPlayClickEvent -= OnPausePopupBtnPlayClick;
+            _uiManager.PausePopup.BtnPlayClickEvent += OnPausePopupBtnPlayClick;
 
             _uiManager.SettingsPopup.BtnLanguageClickEvent -= OnSettingsPopupBtnLanguageClick;
             _uiManager.SettingsPopup.BtnLanguageClickEvent += OnSettingsPopupBtnLanguageClick;
@@ -390,7 +390,7 @@ namespace Welnora.Rush.Managers
             _uiManager.LanguagePopup.Hide(PopupAnimationType.Scale, () => { _uiManager.LanguagePopup.gameObject.SetActive(false); });
         }
 
-        private void OnPausePopupBtnBackClick()
+        private void OnPausePopupBtnPlayClick()
         {
             AudioPlayer.Instance.PlaySound(GameSound.ButtonTap);
             PauseGame(false);
@@ -427,7 +427,7 @@ namespace Welnora.Rush.Managers
             _uiManager.LanguagePopup.BtnBackClickEvent -= OnLanguagePopupBtnBackClick;
             _uiManager.LanguagePopup.LanguageChangedEvent -= OnLanguagePopupLanguageChanged;
 
-            _uiManager.PausePopup.BtnPlayClickEvent -= OnPausePopupBtnBackClick;
+            _uiManager.PausePopup.BtnPlayClickEvent -= OnPausePopupBtnPlayClick;
 
             _uiManager.SettingsPopup.BtnLanguageClickEvent -= OnSettingsPopupBtnLanguageClick;
             _uiManager.SettingsPopup.PlexFbPageLikedEvent -= OnPlexFbPageLiked;

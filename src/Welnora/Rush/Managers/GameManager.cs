@@ -525,7 +525,7 @@ namespace Welnora.Rush.Managers
             _uiManager.LevelEndPopup.RewardVideoWatchedEvent -= RewardVideoWatched;
         }
 
-        private void RewardVideoWatched(string obj)
+        private void RewardVideoWatched(string state)
         {
             ScoreManager.GiveCollectedGems(GameSettings.RewardedVideoGemCount);
             RushAnalytics.Instance.TrackVideoAd(GameSettings.RewardedVideoGemCount);
@@ -870,7 +870,7 @@ namespace Welnora.Rush.Managers
             }
         }
 
-        private void OnFirstInput(InputType obj)
+        private void OnFirstInput(InputType inputType)
         {
             // The static tutorial hint is dismissed on the first input of a run only, after which
             // this handler removes itself.
@@ -1022,7 +1022,7 @@ namespace Welnora.Rush.Managers
             if (isUpdateAvailable)
             {
                 NativeDialogs.Instance.ShowMessageBox("Update Available", "New version of game is now available",
-                    new[] {"Update"}, false, delegate(string b)
+                    new[] {"Update"}, false, delegate(string result)
                     {
                         Application.OpenURL(_updateChecker.TrackUrl);
                     });

@@ -60,17 +60,17 @@ namespace Welnora.Rush.Managers
 
         #region Properties
         public TileCreator TileCreator { get; set; }
-        public int CameraShfit { get; set; }
+        public int CameraShift { get; set; }
         private void Awake()
         {
             if (SystemInfo.deviceModel.Contains("iPad"))
             {
                 // Starting camera row offset; it is changed to -1 or 0 after the first step.
-                CameraShfit = -3;
+                CameraShift = -3;
             }
             else
             {
-                CameraShfit = -2;
+                CameraShift = -2;
             }
         }
         public int GetGemCount
@@ -130,7 +130,7 @@ namespace Welnora.Rush.Managers
 
         public void MoveCamera()
        {
-            _cameraMover.UpdatePosition( BoardCreator.GetTilePositionByRowCol(_lastCreatedRow+ CameraShfit, _lastCreatedCol,true),false);
+            _cameraMover.UpdatePosition( BoardCreator.GetTilePositionByRowCol(_lastCreatedRow+ CameraShift, _lastCreatedCol,true),false);
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace Welnora.Rush.Managers
         {
             InitListeners();
             _rushBoardManager.BoardCreator.gameObject.SetActive(true);
-            _cameraMover.UpdatePosition(BoardCreator.GetTilePositionByRowCol(_heroController.hero.Row + CameraShfit, _heroController.hero.Col, true), true);
+            _cameraMover.UpdatePosition(BoardCreator.GetTilePositionByRowCol(_heroController.hero.Row + CameraShift, _heroController.hero.Col, true), true);
 
         }
 
@@ -312,11 +312,11 @@ namespace Welnora.Rush.Managers
             if (SystemInfo.deviceModel.Contains("iPad"))
             {
 
-                CameraShfit = -1;
+                CameraShift = -1;
             }
             else
             {
-                CameraShfit = 0;
+                CameraShift = 0;
             }
             
             
@@ -366,7 +366,7 @@ namespace Welnora.Rush.Managers
         {
             _lastCreatedRow = row;
             _lastCreatedCol = col;
-            MoveCamera(BoardCreator.GetTilePositionByRowCol(row + CameraShfit, col, true));
+            MoveCamera(BoardCreator.GetTilePositionByRowCol(row + CameraShift, col, true));
             _heroController.Move(row, col, _isGameStarted);
         }
 

@@ -71,7 +71,7 @@ namespace Welnora.Rush.Managers
         public TileCreator TileCreator { get; set; }
         public bool isEnemyPresented { get; set; }
         public bool IsCollidedWithEnemy { get; private set; }
-        public int CameraShfit { get; set; }
+        public int CameraShift { get; set; }
         
         public bool IsGameStarted
         {
@@ -87,11 +87,11 @@ namespace Welnora.Rush.Managers
             // and after it.
             if (SystemInfo.deviceModel.Contains("iPad"))
             {
-                CameraShfit = -3;
+                CameraShift = -3;
             }
             else
             {
-                CameraShfit = -2;
+                CameraShift = -2;
             }
         }
 
@@ -170,7 +170,7 @@ namespace Welnora.Rush.Managers
 
         public void MoveCamera()
         {
-            _cameraMover.UpdatePosition(BoardCreator.GetTilePositionByRowCol(_lastCreatedRow + CameraShfit, _lastCreatedCol), false);
+            _cameraMover.UpdatePosition(BoardCreator.GetTilePositionByRowCol(_lastCreatedRow + CameraShift, _lastCreatedCol), false);
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace Welnora.Rush.Managers
             
             _rushBoardManager.BoardCreator.gameObject.SetActive(true);
             // Snaps the camera back to the last cell where the characters moved.
-            _cameraMover.UpdatePosition(BoardCreator.GetTilePositionByRowCol(_lastCreatedRow + CameraShfit, _lastCreatedCol), true);
+            _cameraMover.UpdatePosition(BoardCreator.GetTilePositionByRowCol(_lastCreatedRow + CameraShift, _lastCreatedCol), true);
             // Listeners are only added again once the hero has finished coming out of the pipe at
             // the stored depth.
             _heroController.PrepareForMainLevel(_pipeZPosition, () => InitListeners());
@@ -452,7 +452,7 @@ namespace Welnora.Rush.Managers
                 UIManager.Instance.EventSystemSetActive(false);
                 InputManager.Instance.IsRectAreaNeed = false;
                 // After the first step the camera follows one row closer than before.
-                CameraShfit = SystemInfo.deviceModel.Contains("iPad") ? -1 : 0;
+                CameraShift = SystemInfo.deviceModel.Contains("iPad") ? -1 : 0;
             }
 
 			if (rushCellType != RushCellType.Slider && rushCellType != RushCellType.Pipe)
@@ -524,7 +524,7 @@ namespace Welnora.Rush.Managers
 			_lastCreatedRow = row;
 			_lastCreatedCol = col;
             
-			MoveCamera(BoardCreator.GetTilePositionByRowCol(row + CameraShfit, col));
+			MoveCamera(BoardCreator.GetTilePositionByRowCol(row + CameraShift, col));
             _heroController.Move(row, col, _isGameStarted);
             _enemyController.Move(row, col, _isGameStarted);
         }

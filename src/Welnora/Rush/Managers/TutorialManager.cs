@@ -242,9 +242,9 @@ namespace Welnora.Rush.Managers {
 
 			// iPad gets a camera shift of -1; other devices use 0.
 			if(SystemInfo.deviceModel.Contains("iPad"))
-				_gameplayManager.CameraShfit = -1;
+				_gameplayManager.CameraShift = -1;
 			else
-				_gameplayManager.CameraShfit = 0;
+				_gameplayManager.CameraShift = 0;
 		}
 		public void ShowStaticTutorial () {
 			_timer.StartTimer();
@@ -277,7 +277,7 @@ namespace Welnora.Rush.Managers {
 
 			// The camera is shifted by -2 for the tutorial; HideStaticTutorial and the final step
 			// restore -1 on iPad or 0 elsewhere.
-			_gameplayManager.CameraShfit = -2;
+			_gameplayManager.CameraShift = -2;
 			_gameplayManager.MoveCamera();
 
 			_uiManager.DynamicTutorial.Show(() => {_uiManager.DynamicTutorial.ResetParts();});
@@ -401,9 +401,9 @@ namespace Welnora.Rush.Managers {
 					_tileCreator.transform.localPosition = Vector3.zero;
 
 					if(SystemInfo.deviceModel.Contains("iPad"))
-						_gameplayManager.CameraShfit = -1;
+						_gameplayManager.CameraShift = -1;
 					else
-						_gameplayManager.CameraShfit = 0;
+						_gameplayManager.CameraShift = 0;
 
 					_gameplayManager.MoveCamera();
 

@@ -174,23 +174,23 @@ namespace Welnora.Rush.Managers
         }
 
         /// <summary>
-        /// Start column from the default values: 7 is odd, so initX stays 1; the tile count doubles
+        /// Start row from the default values: 7 is odd, so startRow stays 1; the tile count doubles
         /// 4 to 8; 1 + 8 + 6 = 15 gives -15, or -21 in the tutorial run.
         /// </summary>
         private void CreateDefaultTiles()
         {
-            int initX = 1;
-            int straightLineY = 7;
-            if(straightLineY % 2 == 0){ // is even?
-                initX ++;
+            int startRow = 1;
+            int startCol = 7;
+            if(startCol % 2 == 0){ // is even?
+                startRow ++;
             }
             // This doubles the field itself, so every extra call doubles it again.
             _defaultTileCount *= 2;
-            initX = initX + _defaultTileCount;
-            initX = initX + _heroDistanceFromBoard;
-            initX = initX * -1;
+            startRow = startRow + _defaultTileCount;
+            startRow = startRow + _heroDistanceFromBoard;
+            startRow = startRow * -1;
 
-            TileCreator.CreateDefaultTiles(initX, straightLineY, InitialTileDirections);
+            TileCreator.CreateDefaultTiles(startRow, startCol, InitialTileDirections);
         }
 
         private void InitListeners()

@@ -344,7 +344,7 @@ namespace Welnora.Rush.Managers
                         mainView.gameObject.SetActive(false);
                         // Orders the slider's linked cells by row so the steps are replayed from
                         // bottom to top.
-                        _rushBoardManager.Sliders[asset] = _rushBoardManager.Sliders[asset].OrderBy(or => or.Cell.Row).ToList();
+                        _rushBoardManager.Sliders[asset] = _rushBoardManager.Sliders[asset].OrderBy(linkedAsset => linkedAsset.Cell.Row).ToList();
                         // Taps are ignored while the slider steps play out.
                         GameManager.Instance.InputEvent -= OnInput;
                         List<InputType> inputTypes = new List<InputType>();
@@ -354,8 +354,8 @@ namespace Welnora.Rush.Managers
                             RushAsset nextAsset = _rushBoardManager.Sliders[asset][i];
                             // For each linked cell, picks the side that moves it toward that cell
                             // from the previous one.
-                            InputType inputT = nextAsset.Cell.Col > currentAsset.Cell.Col ? InputType.Right : InputType.Left;
-                            inputTypes.Add(inputT);
+                            InputType stepInputType = nextAsset.Cell.Col > currentAsset.Cell.Col ? InputType.Right : InputType.Left;
+                            inputTypes.Add(stepInputType);
                             currentAsset = nextAsset;
                         }
                         // The first step always follows the player's own tap, since the first
@@ -403,9 +403,9 @@ namespace Welnora.Rush.Managers
                     {
                         _heroController.TurnHero(mainView.transform.position);
                         AudioPlayer.Instance.PlaySound(GameSound.Hit);
-                        Vector2 alternativePoistion = TileCreator.GetPositionByRowAndCol(heroNextRowIndex, heroNextColIndex);
+                        Vector2 alternativePosition = TileCreator.GetPositionByRowAndCol(heroNextRowIndex, heroNextColIndex);
                         Transform obsTransform = asset.View.transform;
-                        GameOver(obsTransform, true, alternativePoistion);
+                        GameOver(obsTransform, true, alternativePosition);
                         foreach (KeyValuePair<View, RushCellType> viewData in asset.ViewData)
                         {
                             // Disables every other static obstacle in the hit cell, leaving only

@@ -234,19 +234,19 @@ namespace Welnora.Rush.Managers
                         asset.View.gameObject.SetActive(false);
 
                         // we must sort list by Y because if we won't do this char will be incorrectly moved
-                        _rushBoardManager.Sliders[asset] = _rushBoardManager.Sliders[asset].OrderBy(or => or.Cell.Row).ToList();
+                        _rushBoardManager.Sliders[asset] = _rushBoardManager.Sliders[asset].OrderBy(linkedAsset => linkedAsset.Cell.Row).ToList();
                         GameManager.Instance.InputEvent -= OnInput;
 
                         var allDirections = new List<InputType>();
                         var oldAsset = asset;
                         for (int q = 0; q < _rushBoardManager.Sliders[asset].Count; q++)
                         {
-                            var tempItem = _rushBoardManager.Sliders[asset][q];
+                            var nextAsset = _rushBoardManager.Sliders[asset][q];
                             // Each step direction comes from the column change between consecutive
                             // sliders. The first entry is then replaced by the player's own input.
-                            var tempInputType = (tempItem.Cell.Col > oldAsset.Cell.Col) ? InputType.Right : InputType.Left;
-                            allDirections.Add(tempInputType);
-                            oldAsset = tempItem;
+                            var stepInputType = (nextAsset.Cell.Col > oldAsset.Cell.Col) ? InputType.Right : InputType.Left;
+                            allDirections.Add(stepInputType);
+                            oldAsset = nextAsset;
                         }
                         
 

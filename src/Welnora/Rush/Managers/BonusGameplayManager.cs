@@ -342,9 +342,9 @@ namespace Welnora.Rush.Managers
             PipeExitedEvent();
         }
 
-        private void MoveUpObstacle(Transform transform)
+        private void MoveUpObstacle(Transform obstacleTransform)
         {
-            transform.DOMoveY(transform.position.y + ObstacleMoveUpDistance, CameraMoveDuration).SetEase(Ease.OutBounce);
+            obstacleTransform.DOMoveY(obstacleTransform.position.y + ObstacleMoveUpDistance, CameraMoveDuration).SetEase(Ease.OutBounce);
         }
 
         private void CollectGem(Gem gem)

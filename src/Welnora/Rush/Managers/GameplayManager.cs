@@ -492,12 +492,12 @@ namespace Welnora.Rush.Managers
             PipeEnteredEvent();
         }
 
-        public void MoveUpObstacle(Transform transform)
+        public void MoveUpObstacle(Transform obstacleTransform)
         {
             // The tiny step toward the camera draws the lifted obstacle in front of neighbours at
             // the same depth.
-            transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z - 0.000005f);
-            transform.DOMoveY(transform.position.y + ObstacleMoveUpDistance, 0.5f).SetEase(Ease.OutBounce);
+            obstacleTransform.position = new Vector3(obstacleTransform.position.x, obstacleTransform.position.y, obstacleTransform.position.z - 0.000005f);
+            obstacleTransform.DOMoveY(obstacleTransform.position.y + ObstacleMoveUpDistance, 0.5f).SetEase(Ease.OutBounce);
         }
 
         private void CollectGem(Gem gem)

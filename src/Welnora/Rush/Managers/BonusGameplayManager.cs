@@ -17,7 +17,7 @@ namespace Welnora.Rush.Managers
     {
         #region Constants
 
-        private const float CameraMoveDuration = 0.5f;
+        private const float ObstacleMoveUpDuration = 0.5f;
         private const float ObstacleMoveUpDistance = 0.3f;
         #endregion
 
@@ -344,7 +344,7 @@ namespace Welnora.Rush.Managers
 
         private void MoveUpObstacle(Transform obstacleTransform)
         {
-            obstacleTransform.DOMoveY(obstacleTransform.position.y + ObstacleMoveUpDistance, CameraMoveDuration).SetEase(Ease.OutBounce);
+            obstacleTransform.DOMoveY(obstacleTransform.position.y + ObstacleMoveUpDistance, ObstacleMoveUpDuration).SetEase(Ease.OutBounce);
         }
 
         private void CollectGem(Gem gem)

@@ -256,7 +256,7 @@ namespace Welnora.Rush.Managers
             }
         }
         
-        public void ShowBufferedObstaclesBottonsAfterTutorial()
+        public void ShowBufferedObstaclesBottomsAfterTutorial()
         {
             _rushBoardManager.FadeInBufferedObstaclesBottons();
         }

@@ -373,7 +373,7 @@ namespace Welnora.Rush.Managers {
 					HideObstacleTutorial();
 					_uiManager.TutorialObstacles.gameObject.SetActive(false);
 					_gameplayManager.MoveObstaclesUnderBlocker();
-					GameplayManager.Instance.ShowBufferedObstaclesBottonsAfterTutorial();
+					GameplayManager.Instance.ShowBufferedObstaclesBottomsAfterTutorial();
 					ShowStart();
 					return;
 				} else if(_uiManager.TutorialEnemy.gameObject.activeSelf) {

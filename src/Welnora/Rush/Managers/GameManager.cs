@@ -123,7 +123,7 @@ namespace Welnora.Rush.Managers
 
             _collectedGemCountInOneGame = 0;
 
-            _gameplayManager = transform.parent.gameObject.GetChild<GameplayManager>("GameplayManager");
+            _gameplayManager = transform.parent.gameObject.GetChild<GameplayManager>(GONames.GameplayManager);
 
             _uiManager = UIManager.Instance;
             _rushSaltr = RushSaltr.Instance;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Welnora.Core.Utils;
+using Welnora.Pool;
 using Welnora.Rush.Gameplay;
 using Welnora.UI;
 using PathologicalGames;
@@ -135,7 +136,7 @@ namespace Welnora.Rush.Managers
 
             // The floater is spawned once and kept hidden; CreateFloater only moves it and shows
             // it again.
-            _floaterGO = PoolManager.Pools["Gem"].Spawn("GemFloater", transform).gameObject;
+            _floaterGO = PoolManager.Pools[PoolNames.Gem].Spawn("GemFloater", transform).gameObject;
             _floater = _floaterGO.GetComponent<GemFloater>();
 
             _floaterGO.SetActive(false);
@@ -427,7 +428,7 @@ namespace Welnora.Rush.Managers
                     // Input stays off while in the pipe. PrepareForBonusLevel and
                     // PrepareForMainLevel handle it from here.
                     GameManager.Instance.InputEvent -= OnInput;
-                    PipeGem pipeGem = mainView.transform.gameObject.GetChild<PipeGem>("PipeGem");
+                    PipeGem pipeGem = mainView.transform.gameObject.GetChild<PipeGem>(GONames.PipeGem);
                     pipeGem.Hide();
                     
                     Animator animator = mainView.GetComponent<Animator>();

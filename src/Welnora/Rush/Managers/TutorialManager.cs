@@ -70,7 +70,7 @@ namespace Welnora.Rush.Managers {
 
 		public static TutorialManager Instance;
 		private GameplayManager _gameplayManager;
-		private bool _startEnemyJuming;
+		private bool _startEnemyJumping;
 
 		private void Awake() {
 			Instance = this;
@@ -311,7 +311,7 @@ namespace Welnora.Rush.Managers {
 			PlayerPrefs.SetInt(TutorialShowCountKey, showCount);
 		}
 
-		IEnumerator EnambleAnim (float delay, Animator anim)
+		IEnumerator EnableAnim (float delay, Animator anim)
 		{
 			yield return new WaitForSeconds (delay);
 			anim.enabled = true;
@@ -382,10 +382,10 @@ namespace Welnora.Rush.Managers {
 					_uiManager.ScoreUI.Show();
 					// The enemy starts jumping only on the next swipe, so the closing hint can
 					// fade first.
-					_startEnemyJuming = true;
+					_startEnemyJumping = true;
 					return;
-				} else if (_startEnemyJuming) {
-					_startEnemyJuming = false;
+				} else if (_startEnemyJumping) {
+					_startEnemyJumping = false;
 					EnemyController.Instance.enemy.ForceStartJumping ();
 					InputEvent(inputType);
 					PrepareToHideTutorial();
@@ -438,7 +438,7 @@ namespace Welnora.Rush.Managers {
 						var anim = _uiManager.TutorialStart.FindChild ("TutStaticRight/TapCircle/Finger").GetComponent<Animator> ();
 						anim.enabled = false;
 
-						StartCoroutine (EnambleAnim (0.4f, anim));
+						StartCoroutine (EnableAnim (0.4f, anim));
 
 						StartCoroutine (ShowObstacleTutorial ());
 

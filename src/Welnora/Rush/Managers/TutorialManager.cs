@@ -183,8 +183,8 @@ namespace Welnora.Rush.Managers {
 			Image arrowImage = arrow.GetComponent<Image>();
 			arrowImage.color = new Color(1, 1, 1, 0);
 
-			Text textText = text.GetComponent<Text>();
-			textText.color = new Color(1, 1, 1, 0);
+			Text enemyText = text.GetComponent<Text>();
+			enemyText.color = new Color(1, 1, 1, 0);
 
 			float enemyBoundHeight = EnemyController.Instance.enemy.view.bounds.size.y;
 
@@ -208,7 +208,7 @@ namespace Welnora.Rush.Managers {
 			text.GetComponent<Text>().text = LanguageTexts.TutorialTexts.Tutorial_EnemyText;
 
 			arrowImage.DOFade(1, 0.4f);
-			textText.DOColor(new Color(1, 1, 1, 1), 0.4f);
+			enemyText.DOColor(new Color(1, 1, 1, 1), 0.4f);
 
 			waitingForEnemy = false;
 
@@ -293,8 +293,8 @@ namespace Welnora.Rush.Managers {
 
 			_uiManager.TutorialBonus.gameObject.SetActive(true);
 
-			Text textText = Util.GetChild<Text>(_uiManager.TutorialBonus.gameObject, "TxtStart");
-			textText.text = LanguageTexts.TutorialTexts.Tutorial_BonusLevelText;
+			Text bonusText = Util.GetChild<Text>(_uiManager.TutorialBonus.gameObject, "TxtStart");
+			bonusText.text = LanguageTexts.TutorialTexts.Tutorial_BonusLevelText;
 
 			CanvasGroup canvasGroup = _uiManager.TutorialBonus.gameObject.GetComponent<CanvasGroup>();
 			canvasGroup.alpha = 0f;

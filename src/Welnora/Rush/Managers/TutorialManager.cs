@@ -49,7 +49,7 @@ namespace Welnora.Rush.Managers {
 		/// Swipes the player must make in order; the head is the next expected swipe, removed as
 		/// each one matches.
 		/// </summary>
-		private List<InputType> _rightInputSequence;
+		private List<InputType> _expectedInputSequence;
 		private GameObject _tutorialTileLeft;
 		private GameObject _tutorialTileRight;
 
@@ -88,11 +88,11 @@ namespace Welnora.Rush.Managers {
 			_timer.TimerElapsedEvent += OnTimerElapsed;
 			_timer.Duration = TimeToWaitForStaticTutorial;
 
-			_rightInputSequence = new List<InputType>();
-			_rightInputSequence.Add(InputType.Right);
-			_rightInputSequence.Add(InputType.Left);
-			_rightInputSequence.Add(InputType.Right);
-			_rightInputSequence.Add(InputType.Left);
+			_expectedInputSequence = new List<InputType>();
+			_expectedInputSequence.Add(InputType.Right);
+			_expectedInputSequence.Add(InputType.Left);
+			_expectedInputSequence.Add(InputType.Right);
+			_expectedInputSequence.Add(InputType.Left);
 
 			_tutorialTapToPlay = _uiManager.transform.FindChild("Tutorials/TextHint").GetComponent<Text>();
 
@@ -321,7 +321,7 @@ namespace Welnora.Rush.Managers {
 		/// <summary>
 		/// After _isGameReadyToStart is set, the overlays are checked in order: start prompt, touch
 		/// hinter, bonus, obstacles, enemy, then the pending enemy jump, then the final step.
-		/// Before that, swipes are matched against _rightInputSequence.
+		/// Before that, swipes are matched against _expectedInputSequence.
 		/// </summary>
 		private void OnInput(InputType inputType) {
 			if(_isGameReadyToStart) {
@@ -415,13 +415,13 @@ namespace Welnora.Rush.Managers {
 			// This runs whenever none of the branches above returned, including after a finished
 			// or exited tutorial. The sequence is never emptied: the last swipe is kept and only
 			// handled once.
-			InputType inputResult = _rightInputSequence[0];
+			InputType expectedInput = _expectedInputSequence[0];
 
-			if(inputResult == inputType) {
+			if(expectedInput == inputType) {
 				InputEvent (inputType);
 				// The last expected swipe finishes the swipe phase. _isGameReadyToStart stops a
 				// repeat, and the tutorial count is saved only here.
-				if(_rightInputSequence.Count == 1) {
+				if(_expectedInputSequence.Count == 1) {
 					if(!_isGameReadyToStart) {
 						Destroy(_tutorialTileRight);
 						Destroy(_tutorialTileLeft);
@@ -452,8 +452,8 @@ namespace Welnora.Rush.Managers {
 					}
 
 				} else {
-					_rightInputSequence.Remove(inputResult);
-					if(_rightInputSequence.Count > 0) {
+					_expectedInputSequence.Remove(expectedInput);
+					if(_expectedInputSequence.Count > 0) {
 						ShowTutorialParts();
 					}
 				}	
@@ -515,7 +515,7 @@ namespace Welnora.Rush.Managers {
 		/// changes the tracked row and column, so it must run once per matched swipe.
 		/// </summary>
 		private void ShowTutorialParts() {
-			bool isLeftSequence = _rightInputSequence[0] == InputType.Left;
+			bool isLeftSequence = _expectedInputSequence[0] == InputType.Left;
 
 			_tutorialTileLeft.gameObject.SetActive(isLeftSequence);
 			_tutorialTileRight.gameObject.SetActive(!isLeftSequence);		

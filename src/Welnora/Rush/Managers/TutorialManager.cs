@@ -431,9 +431,7 @@ namespace Welnora.Rush.Managers {
 						SkinItem heroSkinItem = SkinItems.Instance.GetSkinItemById (skinPair.heroSkinId);
 						string heroName = heroSkinItem.SkinName.ToUpper();
 
-						string informativString = LanguageTexts.TutorialTexts.RunMessage;
-
-						string txtMessageConcated = string.Format(informativString, heroName);
+						string txtMessageConcated = string.Format(LanguageTexts.TutorialTexts.RunMessage, heroName);
 
 						var anim = _uiManager.TutorialStart.FindChild ("TutStaticRight/TapCircle/Finger").GetComponent<Animator> ();
 						anim.enabled = false;

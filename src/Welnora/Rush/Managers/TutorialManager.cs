@@ -431,7 +431,7 @@ namespace Welnora.Rush.Managers {
 						SkinItem heroSkinItem = SkinItems.Instance.GetSkinItemById (skinPair.heroSkinId);
 						string heroName = heroSkinItem.SkinName.ToUpper();
 
-						string txtMessageConcated = string.Format(LanguageTexts.TutorialTexts.RunMessage, heroName);
+						string runMessage = string.Format(LanguageTexts.TutorialTexts.RunMessage, heroName);
 
 						var anim = _uiManager.TutorialStart.FindChild ("TutStaticRight/TapCircle/Finger").GetComponent<Animator> ();
 						anim.enabled = false;

@@ -107,9 +107,9 @@ namespace Welnora.Rush.Managers
         {
             // Only one of the layers whose names start with "slider" is kept per board, picked at
             // random; all other layers are kept.
-            var sliderLayerTokens = allLayerTokens.Where(l => l.IndexOf("slider") == 0).ToList();
+            var sliderLayerTokens = allLayerTokens.Where(l => l.IndexOf(BoardSliderLayerToken) == 0).ToList();
 
-            _boardLayerTokens = allLayerTokens.Where(l => !(l.IndexOf("slider") == 0)).ToList();
+            _boardLayerTokens = allLayerTokens.Where(l => !(l.IndexOf(BoardSliderLayerToken) == 0)).ToList();
 
             if (sliderLayerTokens.Count > 0)
             {
@@ -120,7 +120,7 @@ namespace Welnora.Rush.Managers
             // match, so descending order moves matching names ahead of the rest. Gems come last so
             // a gem is kept only when no earlier layer had an asset in that cell.
             _boardLayerTokens = _boardLayerTokens.OrderByDescending(l => l.IndexOf(BoardPipeLayerToken))
-                .ThenByDescending(l => l.IndexOf("slider"))
+                .ThenByDescending(l => l.IndexOf(BoardSliderLayerToken))
                 .ThenByDescending(l => l.IndexOf(BoardObstaclesLayerToken))
                 .ThenByDescending(l => l.IndexOf(BoardMovingTilesLayerToken))
                 .ThenByDescending(l => l.IndexOf(BoardGemsLayerToken))

@@ -21,7 +21,7 @@ namespace Welnora.Rush.Managers
         private List<string> _boardLayerTokens;
         private int _currentSltBoardHeight;
         private int _currentSltBoardSmallEdgeSize;
-        private int _currentDiagonlBoardHeight;
+        private int _currentDiagonalBoardHeight;
         private int _currentLevelIndex;
         private string _currentBoardToken;
         private List<string> _currentSequence;
@@ -44,7 +44,7 @@ namespace Welnora.Rush.Managers
         private const string AssetTokenSlider = "slider";
 
         public int DiagonalBoardWidth { get; set; }
-        public int CurrentDiagonalBoardDoubleHeight { get { return 2 * _currentDiagonlBoardHeight; } }
+        public int CurrentDiagonalBoardDoubleHeight { get { return 2 * _currentDiagonalBoardHeight; } }
         public Dictionary<RushCell, List<MovingObstaclePoint>> CurrentBoardMovingObstacles { get; private set; }
         public Dictionary<RushCell, float> CurrentBoardMovingObstacleDelays { get; private set; }
         public List<RushCell> CurrentBoardObstacles { get; private set; }
@@ -274,7 +274,7 @@ namespace Welnora.Rush.Managers
 
             // Example: a 10x12 board with DiagonalBoardWidth 4 gives min 10, so the height is
             // 10-4+1 = 7 diagonal steps.
-            _currentDiagonlBoardHeight = _currentSltBoardSmallEdgeSize - DiagonalBoardWidth + 1;
+            _currentDiagonalBoardHeight = _currentSltBoardSmallEdgeSize - DiagonalBoardWidth + 1;
 
             int diagonalBoardColIndex = 0;
             // Starts in the bottom-left area and moves one row down and one column right on each
@@ -306,7 +306,7 @@ namespace Welnora.Rush.Managers
             var sltBoardColIndex = sltBoardStartingColIndex;
 
             // row/col from sltBoard are decimals. NOT integers!
-            while (sltBoardRowIndex > sltBoardStartingRowIndex - _currentDiagonlBoardHeight)
+            while (sltBoardRowIndex > sltBoardStartingRowIndex - _currentDiagonalBoardHeight)
             {
                 var sltCell = _currentSltBoardCells[sltBoardRowIndex, sltBoardColIndex];
 

@@ -207,14 +207,14 @@ namespace Welnora.Rush.Managers
                 // Each extra exclusion is added only while the skip set has fewer than count-1
                 // entries, so at least one board can remain available. Example: 5 boards and 4
                 // skipped means nothing more is added.
-                if (!string.IsNullOrEmpty(_currentSequenceId) && IsCollectionSizeLittleThenCountMinusOne(result, boardsCountInLevel))
+                if (!string.IsNullOrEmpty(_currentSequenceId) && IsCollectionSizeLessThanCountMinusOne(result, boardsCountInLevel))
                 {
                     result.Add(boardSequences[_currentSequenceId].First());
                 }
             }
 
             // Avoids repeating the last board when enough boards remain.
-            if (_currentBoardToken != null && IsCollectionSizeLittleThenCountMinusOne(result, boardsCountInLevel))
+            if (_currentBoardToken != null && IsCollectionSizeLessThanCountMinusOne(result, boardsCountInLevel))
             {
                 result.Add(_currentBoardToken);
             }
@@ -222,7 +222,7 @@ namespace Welnora.Rush.Managers
             return result;
         }
 
-        private bool IsCollectionSizeLittleThenCountMinusOne(HashSet<string> collection, int count)
+        private bool IsCollectionSizeLessThanCountMinusOne(HashSet<string> collection, int count)
         {
             return collection.Count < count - 1;
         }

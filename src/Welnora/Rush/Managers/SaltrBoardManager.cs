@@ -363,23 +363,23 @@ namespace Welnora.Rush.Managers
 
                                         try
                                         {
-                                            foreach (string t in asset.AltPositions[i].Tags)
+                                            foreach (string altPositionTag in asset.AltPositions[i].Tags)
                                             {
-                                                if (t.ToLower().Contains("tile"))
+                                                if (altPositionTag.ToLower().Contains("tile"))
                                                 {
                                                     isBounceTile = true;
                                                     mObstacleCoords.Add(new Vector2(cellX, cellY));
                                                 }
                                                 else
                                                 {
-                                                    if (t.ToLower().Contains("reset"))
+                                                    if (altPositionTag.ToLower().Contains("reset"))
                                                     {
                                                         isResetPoint = true;
                                                     }
 
-                                                    if (t.ToLower().Contains("speed_"))
+                                                    if (altPositionTag.ToLower().Contains("speed_"))
                                                     {
-                                                        var parts = t.Split('_');
+                                                        var parts = altPositionTag.Split('_');
                                                         // A tag like "speed_150" gives 150; a fraction
                                                         // is written with a dot on every device.
                                                         speedMultiplier = float.Parse(parts[1], CultureInfo.InvariantCulture);
@@ -414,9 +414,9 @@ namespace Welnora.Rush.Managers
                                                     }
                                                     else
                                                     {
-                                                        if (t.ToLower().Contains("pause"))
+                                                        if (altPositionTag.ToLower().Contains("pause"))
                                                         {
-                                                            var parts = t.Split('_');
+                                                            var parts = altPositionTag.Split('_');
                                                             pauseTime = int.Parse(parts[1]);
                                                         }
                                                     }

@@ -445,8 +445,8 @@ namespace Welnora.Rush.Managers
 				asset.Add(view, cell.Type);
 
 				// Check for movings.
-				var pathes = _saltrBoardManager.CurrentBoardMovingObstacles[cell];
-				if (pathes.Count > 0)
+				var paths = _saltrBoardManager.CurrentBoardMovingObstacles[cell];
+				if (paths.Count > 0)
 				{
 					var mover = obstacleTransform.gameObject.AddComponent<ObstacleMover>();
 					currentMovers.Add(mover);
@@ -454,27 +454,27 @@ namespace Welnora.Rush.Managers
 					mover.AddMovingInfo(asset, new MovingObstaclePoint(obstacleTransform.transform.localPosition));
 					// A Vector2 is used with x as the column and y as the row.
 					var currentCell = new Vector2(cell.Col, cell.Row);
-					// Pathes[0] - first delay.
+					// Paths[0] - first delay.
 					float startingPointDelay = -1;
 					float startingPointSpeed = 0;
-					for (int i = 1; i < pathes.Count; i++)
+					for (int i = 1; i < paths.Count; i++)
 					{
-						if (pathes[i].Type == "start")
+						if (paths[i].Type == "start")
 						{
-							startingPointDelay = pathes[i].Delay;
-							startingPointSpeed = pathes[i].SpeedMultiplier;
+							startingPointDelay = paths[i].Delay;
+							startingPointSpeed = paths[i].SpeedMultiplier;
 							continue;
 						}
 
 						// Each step moves one column and one row at once, so the path follows a
 						// diagonal. The step stops when the column reaches the target, or at a
 						// board side.
-						int currentCol = currentCell.x < pathes[i].Position.x ? 1 : -1;
-						int currentRow = currentCell.y < pathes[i].Position.y ? 1 : -1;
+						int currentCol = currentCell.x < paths[i].Position.x ? 1 : -1;
+						int currentRow = currentCell.y < paths[i].Position.y ? 1 : -1;
 						MovingObstaclePoint lastMovingObstaclePoint = null;
 						int checkCol = (int)currentCell.x + currentCol;
 						int checkRow = (int)currentCell.y + currentRow;
-						while ((currentCol == 1 ? checkCol <= pathes[i].Position.x : checkCol >= pathes[i].Position.x))
+						while ((currentCol == 1 ? checkCol <= paths[i].Position.x : checkCol >= paths[i].Position.x))
 						{
 							if (checkCol < 0 || checkCol >= _board.GetLength(1))
 							{
@@ -487,20 +487,20 @@ namespace Welnora.Rush.Managers
 							checkCol += currentCol;
 							checkRow += currentRow;
 						}
-						currentCell = pathes[i].Position;
+						currentCell = paths[i].Position;
 						// Timing settings go on the last cell reached by the step. A step that
 						// adds no cells drops them.
 						if (lastMovingObstaclePoint != null)
 						{
-							lastMovingObstaclePoint.Delay = pathes[i].Delay;
-							lastMovingObstaclePoint.SettedDelayFromSaltr = pathes[i].SettedDelayFromSaltr;
-							lastMovingObstaclePoint.IsResetPoint = pathes[i].IsResetPoint;
-							lastMovingObstaclePoint.SpeedMultiplier = pathes[i].SpeedMultiplier;
-							lastMovingObstaclePoint.IsFromSaltr = pathes[i].IsFromSaltr;
+							lastMovingObstaclePoint.Delay = paths[i].Delay;
+							lastMovingObstaclePoint.SettedDelayFromSaltr = paths[i].SettedDelayFromSaltr;
+							lastMovingObstaclePoint.IsResetPoint = paths[i].IsResetPoint;
+							lastMovingObstaclePoint.SpeedMultiplier = paths[i].SpeedMultiplier;
+							lastMovingObstaclePoint.IsFromSaltr = paths[i].IsFromSaltr;
 						}
 					}
 					// The first entry's delay is in milliseconds.
-					mover.InitialDelay = pathes[0].Delay / 1000f;
+					mover.InitialDelay = paths[0].Delay / 1000f;
 					mover.StartingPointDelay = startingPointDelay;
 					mover.StartingPointSpeedMultiplier = startingPointSpeed;
 				}

@@ -469,12 +469,12 @@ namespace Welnora.Rush.Managers
 						// Each step moves one column and one row at once, so the path follows a
 						// diagonal. The step stops when the column reaches the target, or at a
 						// board side.
-						int currentCol = currentCell.x < paths[i].Position.x ? 1 : -1;
-						int currentRow = currentCell.y < paths[i].Position.y ? 1 : -1;
+						int colDirection = currentCell.x < paths[i].Position.x ? 1 : -1;
+						int rowDirection = currentCell.y < paths[i].Position.y ? 1 : -1;
 						MovingObstaclePoint lastMovingObstaclePoint = null;
-						int checkCol = (int)currentCell.x + currentCol;
-						int checkRow = (int)currentCell.y + currentRow;
-						while ((currentCol == 1 ? checkCol <= paths[i].Position.x : checkCol >= paths[i].Position.x))
+						int checkCol = (int)currentCell.x + colDirection;
+						int checkRow = (int)currentCell.y + rowDirection;
+						while ((colDirection == 1 ? checkCol <= paths[i].Position.x : checkCol >= paths[i].Position.x))
 						{
 							if (checkCol < 0 || checkCol >= _board.GetLength(1))
 							{
@@ -484,8 +484,8 @@ namespace Welnora.Rush.Managers
 							var position = BoardCreator.GetTilePositionByRowCol(pathAsset.Cell.Row + _highestRowIndex, pathAsset.Cell.Col);
 							lastMovingObstaclePoint = new MovingObstaclePoint(position);
 							mover.AddMovingInfo(pathAsset, lastMovingObstaclePoint);
-							checkCol += currentCol;
-							checkRow += currentRow;
+							checkCol += colDirection;
+							checkRow += rowDirection;
 						}
 						currentCell = paths[i].Position;
 						// Timing settings go on the last cell reached by the step. A step that

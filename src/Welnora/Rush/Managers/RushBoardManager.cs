@@ -679,11 +679,11 @@ namespace Welnora.Rush.Managers
 					// The prefab variant is picked by the device's resolution class.
 					string pipeGemPrefabPath = "PipeGem_" + (MainLevelProvider.IsSDDevice() ? "sd" : "hd");
 					Transform pooledPipeGem = pipeTransform.FindChild(GONames.PipeGem);
-					var pipeGemTransform = pooledPipeGem != null ? pooledPipeGem.gameObject : Instantiate(Resources.Load(pipeGemPrefabPath)) as GameObject;
-					pipeGemTransform.SetActive(true);
-					pipeGemTransform.transform.SetParent(pipeTransform);
-					pipeGemTransform.transform.localPosition = new Vector3(0, 0.2f, 0);
-					pipeGemTransform.name = "PipeGem";
+					var pipeGem = pooledPipeGem != null ? pooledPipeGem.gameObject : Instantiate(Resources.Load(pipeGemPrefabPath)) as GameObject;
+					pipeGem.SetActive(true);
+					pipeGem.transform.SetParent(pipeTransform);
+					pipeGem.transform.localPosition = new Vector3(0, 0.2f, 0);
+					pipeGem.name = "PipeGem";
 				}
 
 				if (count >= AssetMinCountAddToPool)

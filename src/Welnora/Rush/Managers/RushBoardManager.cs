@@ -683,7 +683,7 @@ namespace Welnora.Rush.Managers
 					pipeGem.SetActive(true);
 					pipeGem.transform.SetParent(pipeTransform);
 					pipeGem.transform.localPosition = new Vector3(0, 0.2f, 0);
-					pipeGem.name = "PipeGem";
+					pipeGem.name = GONames.PipeGem;
 				}
 
 				if (count >= AssetMinCountAddToPool)

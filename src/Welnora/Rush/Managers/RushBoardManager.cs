@@ -108,7 +108,7 @@ namespace Welnora.Rush.Managers
 			_pipeSchedule.Update(true);
 		}
 
-		private float GetOrthograpicSizeMyBoardWidth()
+		private float GetOrthographicSizeByBoardWidth()
 		{
 			const int originalPhysicalPixelTo1 = 100;
 			const int initialWidth = 1080;

@@ -13,7 +13,7 @@ namespace Welnora.Rush.Managers
 	public class RushBoardManager : MonoBehaviour
 	{
 		private const int MaxRowCountToShowOnTopOfHero = 20;
-		private const int AssetMinCountAddToPool = 10;
+		private const int AssetCountPerFrame = 10;
 		private const int SaltrBoardWidth = 8;
 		private const int BoardPartsCount = 3;
 		private const float CameraBottomBoundOffset = 0.58f;
@@ -566,7 +566,7 @@ namespace Welnora.Rush.Managers
 				}
 				count++;
 				// Creation yields every 10 obstacles to spread the work across frames.
-				if (count >= AssetMinCountAddToPool)
+				if (count >= AssetCountPerFrame)
 				{
 					count = 0;
 					yield return null;
@@ -686,7 +686,7 @@ namespace Welnora.Rush.Managers
 					pipeGem.name = GONames.PipeGem;
 				}
 
-				if (count >= AssetMinCountAddToPool)
+				if (count >= AssetCountPerFrame)
 				{
 					count = 0;
 				}

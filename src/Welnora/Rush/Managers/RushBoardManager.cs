@@ -516,12 +516,12 @@ namespace Welnora.Rush.Managers
 				if(mover.parentCell == null)
 				{
 					//find children
-					foreach (var rel in currentMovers.Where(o => o.parentCell != null && o.parentCell == mover.selfCell))
+					foreach (var childMover in currentMovers.Where(o => o.parentCell != null && o.parentCell == mover.selfCell))
 					{
-						mover.AddChildPath(rel.movingPathAssets);
-						rel.parent = mover;
-						mover.AddChild(rel);
-						rel.transform.SetParent(mover.transform, true);
+						mover.AddChildPath(childMover.movingPathAssets);
+						childMover.parent = mover;
+						mover.AddChild(childMover);
+						childMover.transform.SetParent(mover.transform, true);
 					}
 					mover.AddChildPath(mover.movingPathAssets);
 					// The root lists itself as a child so that pooling its children also pools the

@@ -25,8 +25,8 @@ namespace Welnora.Rush.Managers
         private AdType _lastShownAdType = AdType.None;
         bool bannerShowed = false;
         private int _gameplayCount;
-        private int _interstitialFaildCount;
-        private int _incentivizedFaildCount;
+        private int _interstitialFailedCount;
+        private int _incentivizedFailedCount;
 
         private bool _bannerIsLoaded;
         private bool _bannerEnabled;
@@ -116,16 +116,16 @@ namespace Welnora.Rush.Managers
 
             // Three failed availability checks in a row force a fresh fetch, then the failure
             // count starts over.
-            if (_interstitialFaildCount >= 3)
+            if (_interstitialFailedCount >= 3)
             {
                 HZInterstitialAd.Fetch();
-                _interstitialFaildCount = 0;
+                _interstitialFailedCount = 0;
             }
 
-            if (_incentivizedFaildCount >= 3)
+            if (_incentivizedFailedCount >= 3)
             {
                 HZIncentivizedAd.Fetch();
-                _incentivizedFaildCount = 0;
+                _incentivizedFailedCount = 0;
                 // The banner is only requested again on the incentivized retry path, not the
                 // interstitial one.
                 ShowBanner();
@@ -139,8 +139,8 @@ namespace Welnora.Rush.Managers
         public bool CheckIncentivizedAvailability()
         {
             bool canShow = HZIncentivizedAd.IsAvailable();
-            if (canShow) { _incentivizedFaildCount = 0; return true; }
-            else _incentivizedFaildCount++;
+            if (canShow) { _incentivizedFailedCount = 0; return true; }
+            else _incentivizedFailedCount++;
             return false;
         }
 
@@ -188,12 +188,12 @@ namespace Welnora.Rush.Managers
             {
 
                 HZIncentivizedAd.Show();
-                _incentivizedFaildCount = 0;
+                _incentivizedFailedCount = 0;
 
             }
             else
             {
-                _incentivizedFaildCount++;
+                _incentivizedFailedCount++;
             }
         }
 
@@ -219,12 +219,12 @@ namespace Welnora.Rush.Managers
             if (HZInterstitialAd.IsAvailable())
             {
                 HZInterstitialAd.Show();
-                _interstitialFaildCount = 0;
+                _interstitialFailedCount = 0;
 
             }
             else
             {
-                _interstitialFaildCount++;
+                _interstitialFailedCount++;
             }
         }
 

@@ -14,24 +14,24 @@ namespace Welnora.Rush.Managers
 
         public static void LoadSplashScene()
         {
-            LoadIntroScene(SceneNameSplash);
+            LoadScene(SceneNameSplash);
         }
 
         public static void LoadIntroScene()
         {
-            LoadIntroScene(SceneNameIntro);
+            LoadScene(SceneNameIntro);
         }
 
         public static void LoadMainScene()
         {
-            LoadIntroScene(SceneNameMain);
+            LoadScene(SceneNameMain);
         }
 
         /// <summary>
         /// All three public loaders go through this method; loading is asynchronous and returns
         /// before the scene is ready.
         /// </summary>
-        private static void LoadIntroScene(string sceneName)
+        private static void LoadScene(string sceneName)
         {
             Application.LoadLevelAsync(sceneName);
         }

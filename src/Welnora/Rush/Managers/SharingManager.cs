@@ -7,20 +7,20 @@ namespace Welnora.Rush.Managers
 		public static void ShareScreenshot(int score)
 		{
 			string shareMessage = LanguageTexts.Common.ShareMessage;
-			string playUrl = GetUrel();
+			string playUrl = GetUrl();
 			// Argument 0 of the message is the score and argument 1 is the link, on its own line.
 			string message = string.Format(shareMessage, score, "\n"+playUrl);
 			// The link is passed both inside the text and separately.
 			UserActivity.Instance.ShareScreenshot(message, playUrl);
 		}
 
-		private static string GetUrel()
+		private static string GetUrl()
 		{						
-			string d = string.Empty;
+			string url = string.Empty;
 			
-			d = "http://play.google.com/store/apps/details?id=com.example.versusrun";
+			url = "http://play.google.com/store/apps/details?id=com.example.versusrun";
 			
-			return d;
+			return url;
 		}
 	}
 }

@@ -178,9 +178,8 @@ namespace Welnora.Rush.Managers
 
 		public void ChangeTheme(int themeId)
 		{
-			int t = GetValidThemeId(themeId);
 			// Any id that is not enabled or has no settings entry becomes the default theme 0.
-			_themeId = t;
+			_themeId = GetValidThemeId(themeId);
 
 			ThemeSettings themeSettings = _themeSettingsList[_themeId];
 			

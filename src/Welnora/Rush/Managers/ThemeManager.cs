@@ -211,16 +211,16 @@ namespace Welnora.Rush.Managers
 
 		private int GetValidThemeId(int themeId)
 		{
-			int t = _defaultThemeId;
+			int validThemeId = _defaultThemeId;
 
 			// Before ThemesVisibility is set the enabled list is null, so every id falls back to
 			// the default.
 			if ( _enabledThemeIds != null && _enabledThemeIds.Contains(themeId) && themeId < _themeSettingsList.Count )
 			{
-				t = themeId;
+				validThemeId = themeId;
 			}
 
-			return t;
+			return validThemeId;
 		}
 
 		public string GetNameByTheme(string name)

@@ -189,11 +189,11 @@ namespace Welnora.Rush.Managers
 
 			// The popup must have children named "Blocker" and "Mask", and its buttons one named
 			// "ButtonsBlocker".
-			Image background = UIManager.Instance.LevelStartPopup.transform.FindChild("Blocker").GetComponent<Image>();
+			Image blocker = UIManager.Instance.LevelStartPopup.transform.FindChild("Blocker").GetComponent<Image>();
 			Image mask = UIManager.Instance.LevelStartPopup.transform.FindChild("Mask").GetComponent<Image>();
 			Image buttonblocker = UIManager.Instance.LevelStartPopup.buttons.transform.FindChild("ButtonsBlocker").GetComponent<Image>();
 
-			background.color = new Color(themeSettings.backgroundColor.r, themeSettings.backgroundColor.g, themeSettings.backgroundColor.b, 1);
+			blocker.color = new Color(themeSettings.backgroundColor.r, themeSettings.backgroundColor.g, themeSettings.backgroundColor.b, 1);
 			// Mask and button blocker take the theme colour fully transparent, while the blocker
 			// is opaque.
 			mask.color = new Color(themeSettings.backgroundColor.r, themeSettings.backgroundColor.g, themeSettings.backgroundColor.b, 0);

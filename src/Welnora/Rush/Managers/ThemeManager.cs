@@ -103,7 +103,7 @@ namespace Welnora.Rush.Managers
                 _mainCamera = Camera.main;
 
                 // Needs a child named "Background" with a SpriteRenderer under the main camera.
-                Transform backgroundTransform = _mainCamera.transform.FindChild("Background");
+                Transform backgroundTransform = _mainCamera.transform.FindChild(GONames.Background);
                 _background = backgroundTransform.GetComponent<SpriteRenderer>();
 
                 _defaultThemeId = 0;

@@ -157,11 +157,11 @@ namespace Welnora.Rush.Managers
 
 		private SkinPairUserData GetSkinPairUserData(SkinPairID skinPairId)
 		{
-			foreach( SkinPairUserData iter in _skinPairsData )
+			foreach( SkinPairUserData userData in _skinPairsData )
 			{
-				if(iter.SkinPairId.Equals(skinPairId.ToString()) )
+				if(userData.SkinPairId.Equals(skinPairId.ToString()) )
 				{
-					return iter;
+					return userData;
 				}
 			}
 			return null;

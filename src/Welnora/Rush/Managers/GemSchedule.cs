@@ -34,9 +34,7 @@ namespace Welnora.Rush.Managers
             int gems = GetGemsCountFromConfig(currentBoardRangeIndex);
 
             // if no board seen so far, do not show gems, first board is board 0
-            var result = currentBoardRangeIndex == -1 ? 0 : gems;
-
-            return result;
+            return currentBoardRangeIndex == -1 ? 0 : gems;
         }
 
         private int GetGemsCountFromConfig(int index)

@@ -41,7 +41,7 @@ namespace Welnora.Rush.Gameplay
         [SerializeField]
         private int _stepPointer;
         private int _stepDirection;
-        private float _unitDistanceBeetwenPoints;
+        private float _unitDistanceBetweenPoints;
         private bool _isBackward;
         private float _tweenDuration;
 
@@ -97,7 +97,7 @@ namespace Welnora.Rush.Gameplay
             {
                 // Covered threshold is 80% of the first step length. For points 1 unit apart, an
                 // obstacle counts as covering a point when it is under 0.8 units from it.
-                _unitDistanceBeetwenPoints = (movingPathPositions[0].Position - movingPathPositions[1].Position).magnitude * 0.8f;
+                _unitDistanceBetweenPoints = (movingPathPositions[0].Position - movingPathPositions[1].Position).magnitude * 0.8f;
             }
 
             if (HighestYPositionOnPath < point.Position.y) { 
@@ -513,7 +513,7 @@ namespace Welnora.Rush.Gameplay
         {
             float dist = Vector3.Distance(transform.localPosition, movingPathPositions[assetIndex].Position);
 
-            bool isCovered = dist < _unitDistanceBeetwenPoints;
+            bool isCovered = dist < _unitDistanceBetweenPoints;
             return isCovered;
         }
 

@@ -430,9 +430,9 @@ namespace Welnora.Rush.Gameplay
         /// </summary>
         public bool CheckCollidingWithHero(RushAsset asset)
         {
-            List<ObstacleMover> parentsOwnExceptMe = asset.GetAllParentMovingObstacleViews();
+            List<ObstacleMover> parents = asset.GetAllParentMovingObstacleViews();
 
-            foreach (ObstacleMover parent in parentsOwnExceptMe)
+            foreach (ObstacleMover parent in parents)
             {
                 int coveredAssetIndex = 0;
                 ObstacleMover coveredMover = null;
@@ -457,9 +457,9 @@ namespace Welnora.Rush.Gameplay
 
         private bool GetCoveredAsset(RushAsset asset, ref int coveredAssetIndex, ref ObstacleMover coveredMover)
         {
-            List<ObstacleMover> movingOwnExceptMe = asset.GetAllMovingObstacles(this);
+            List<ObstacleMover> ownMovers = asset.GetAllMovingObstacles(this);
 
-            foreach (ObstacleMover mover in movingOwnExceptMe)
+            foreach (ObstacleMover mover in ownMovers)
             {
                 coveredMover = mover;
                 // IndexOf gives -1 when the asset is not on that mover's path, which

@@ -340,9 +340,7 @@ namespace Welnora.Rush.Gameplay
         
         private bool CheckForReset()
         {
-            bool isRestPoint = movingPathPositions[_stepPointer].IsResetPoint;            
-
-            return isRestPoint;
+            return movingPathPositions[_stepPointer].IsResetPoint;
         }
 
         /// <summary>
@@ -445,8 +443,7 @@ namespace Welnora.Rush.Gameplay
                     return true;
                 }
 
-                bool isNext = parent.IsNext(asset);
-                if (isNext)
+                if (parent.IsNext(asset))
                 {
                     parent.SnapBack();
                 }
@@ -465,9 +462,7 @@ namespace Welnora.Rush.Gameplay
                 // IndexOf gives -1 when the asset is not on that mover's path, which
                 // IsAssetCovered would then index with.
                 coveredAssetIndex = coveredMover.movingPathAssets.IndexOf(asset);
-                bool isCovered = IsAssetCovered(coveredAssetIndex);
-
-                if (isCovered)
+                if (IsAssetCovered(coveredAssetIndex))
                 {
                     return true;
                 }
@@ -513,8 +508,7 @@ namespace Welnora.Rush.Gameplay
         {
             float dist = Vector3.Distance(transform.localPosition, movingPathPositions[assetIndex].Position);
 
-            bool isCovered = dist < _unitDistanceBetweenPoints;
-            return isCovered;
+            return dist < _unitDistanceBetweenPoints;
         }
 
         private void StopMoving()

@@ -150,10 +150,8 @@ namespace Welnora.Rush.Gameplay
 
         public override string ToString()
         {
-            string res = GetHashCode() + " # " + Cell.Row + ":" + Cell.Col + "  " + Cell.Type +
-                         (View != null ? " " + View.ToString() : string.Empty);
-
-            return res;
+            return GetHashCode() + " # " + Cell.Row + ":" + Cell.Col + "  " + Cell.Type +
+                   (View != null ? " " + View.ToString() : string.Empty);
         }
     }
 }

@@ -71,11 +71,11 @@ namespace Welnora.Rush.Gameplay
         /// </summary>
         public List<ObstacleMover> GetAllMovingObstacles(ObstacleMover parent)
         {
-            return ViewData.Select(v => new { v = v, vObstacleMover = v.Key.GetComponent<ObstacleMover>() })
-                           .Select(a => new { a = a, vType = a.v.Value })
-                           .Where(a => (a.vType == RushCellType.MovingObstacle || a.vType == RushCellType.MovingObstacleTransparent) && 
-                                       (a.a.vObstacleMover.parent == parent || a.a.vObstacleMover == parent))
-                           .Select(a => a.a.vObstacleMover)
+            return ViewData.Select(entry => new { entry = entry, mover = entry.Key.GetComponent<ObstacleMover>() })
+                           .Select(withMover => new { withMover = withMover, type = withMover.entry.Value })
+                           .Where(item => (item.type == RushCellType.MovingObstacle || item.type == RushCellType.MovingObstacleTransparent) && 
+                                          (item.withMover.mover.parent == parent || item.withMover.mover == parent))
+                           .Select(item => item.withMover.mover)
                            .ToList();
         }
 

@@ -81,7 +81,7 @@ namespace Welnora.Rush.Gameplay
             point.transform.localPosition = _defaultPos;
             point.color = new Color(point.color.r, point.color.g, point.color.b, 0);
 
-            transform.AddToPool("Gem");
+            transform.AddToPool(PoolNames.Gem);
         }
 
         private void OnDespawned()

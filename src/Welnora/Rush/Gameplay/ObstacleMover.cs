@@ -71,8 +71,8 @@ namespace Welnora.Rush.Gameplay
             movingPathAssets = new List<RushAsset>();
             movingPathPositions = new List<MovingObstaclePoint>();
 
-            _viewTransform = Util.GetChild(gameObject, "View").transform;
-            _viewBottomTransform = Util.GetChild(gameObject, "ViewBottom").transform;
+            _viewTransform = Util.GetChild(gameObject, GONames.View).transform;
+            _viewBottomTransform = Util.GetChild(gameObject, GONames.ObstacleViewBottom).transform;
             _viewBottomTransform.GetComponent<SpriteRenderer>().enabled = true;
             _view = GetComponent<View>();
 

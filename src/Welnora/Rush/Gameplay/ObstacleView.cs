@@ -18,7 +18,7 @@ namespace Welnora.Rush.Gameplay
         {
             base.Awake();
 
-            _viewBottom = transform.FindChild("ViewBottom").GetComponent<SpriteRenderer>();
+            _viewBottom = transform.FindChild(GONames.ObstacleViewBottom).GetComponent<SpriteRenderer>();
             isBottomVisible = true;
         }
 

@@ -26,7 +26,7 @@ namespace Welnora.Rush.Gameplay
         }
         private void Init()
         {
-            viewRenderer = transform.FindChild("View").GetComponent<SpriteRenderer>();
+            viewRenderer = transform.FindChild(GONames.View).GetComponent<SpriteRenderer>();
             SkinType = SkinType.Left;
         }
 

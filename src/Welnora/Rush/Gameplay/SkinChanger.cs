@@ -53,9 +53,9 @@ namespace Welnora.Rush.Gameplay
             viewRenderer.sprite = skinType == SkinType.Left ? _leftSprite : _rightSprite;
         }
 
-        public void ChangeSortingLayer(int layer)
+        public void ChangeSortingLayer(int sortingOrder)
         {
-            viewRenderer.sortingOrder = layer;
+            viewRenderer.sortingOrder = sortingOrder;
         }
     }
 }

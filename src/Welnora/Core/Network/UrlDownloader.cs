@@ -24,10 +24,10 @@ namespace Welnora.Core.Network
 
         public static void Download(string url, Action<WWW> callback)
         {
-            _monoBehaviour.StartCoroutine(DownloadCaroutine(url, callback));
+            _monoBehaviour.StartCoroutine(DownloadCoroutine(url, callback));
         }
 
-        private static IEnumerator DownloadCaroutine(string url, Action<WWW> callback)
+        private static IEnumerator DownloadCoroutine(string url, Action<WWW> callback)
         {
             WWW www = new WWW(url);
             yield return www;

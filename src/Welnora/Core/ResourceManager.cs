@@ -37,9 +37,9 @@ public event Action LoadComplete = () => { };
 
         private void CreateGameObject()
         {
-            GameObject obj = new GameObject("[ResourceManager]");
-            UnityEngine.Object.DontDestroyOnLoad(obj);
-            _monoBehaviour = obj.AddComponent<CoroutineHost>();
+            GameObject host = new GameObject("[ResourceManager]");
+            UnityEngine.Object.DontDestroyOnLoad(host);
+            _monoBehaviour = host.AddComponent<CoroutineHost>();
         }
 
         /// <summary>
@@ -148,9 +148,9 @@ public event Action LoadComplete = () => { };
 
         public void ReleaseResource(string name)
         {
-            UnityEngine.Object obj;
+            UnityEngine.Object resource;
             // Names not in the cache are ignored.
-            if (_resources.TryGetValue(name, out obj)) {
+            if (_resources.TryGetValue(name, out resource)) {
                 _resources.Remove(name);
             }
         }

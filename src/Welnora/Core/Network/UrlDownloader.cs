@@ -17,9 +17,9 @@ namespace Welnora.Core.Network
         /// </summary>
         static UrlDownloader()
         {
-            GameObject obj = new GameObject("[UrlDownloader]");
-            UnityEngine.Object.DontDestroyOnLoad(obj);
-            _monoBehaviour = obj.AddComponent<CoroutineHost>();
+            GameObject host = new GameObject("[UrlDownloader]");
+            UnityEngine.Object.DontDestroyOnLoad(host);
+            _monoBehaviour = host.AddComponent<CoroutineHost>();
         }
 
         public static void Download(string url, Action<WWW> callback)

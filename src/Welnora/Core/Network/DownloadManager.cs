@@ -143,14 +143,14 @@ namespace Welnora.Core.Network
             }
 
 
-            DownloadResult downlaodResult = null;
+            DownloadResult downloadResult = null;
 
             // A missing WWW is reported the same way as a timeout.
             if (downloadRequest.IsTimeout == false && downloadRequest.WWW != null)
             {
                 // On a download error the result carries the error and no payload; Text stays
                 // empty from the constructor.
-                downlaodResult = new DownloadResult(downloadRequest.WWW.error) { StateObject = downloadRequest.StateObject };
+                downloadResult = new DownloadResult(downloadRequest.WWW.error) { StateObject = downloadRequest.StateObject };
 
                 if (string.IsNullOrEmpty(downloadRequest.WWW.error))
                 {
@@ -159,19 +159,19 @@ namespace Welnora.Core.Network
                     switch (downloadRequest.ResultType)
                     {
                         case DownloadResultType.Text:
-                            downlaodResult.Text = downloadRequest.WWW.text ?? string.Empty;
+                            downloadResult.Text = downloadRequest.WWW.text ?? string.Empty;
                             break;
                         case DownloadResultType.Bytes:
-                            downlaodResult.Bytes = downloadRequest.WWW.bytes;
+                            downloadResult.Bytes = downloadRequest.WWW.bytes;
                             break;
                         case DownloadResultType.Texture:
-                            downlaodResult.Texture = downloadRequest.WWW.texture;
+                            downloadResult.Texture = downloadRequest.WWW.texture;
                             break;
                         case DownloadResultType.AudioClip:
-                            downlaodResult.AudioClip = downloadRequest.WWW.audioClip;
+                            downloadResult.AudioClip = downloadRequest.WWW.audioClip;
                             break;
                         case DownloadResultType.AssetBundle:
-                            downlaodResult.AssetBundle = downloadRequest.WWW.assetBundle;
+                            downloadResult.AssetBundle = downloadRequest.WWW.assetBundle;
                             break;
                     }
                 }
@@ -182,20 +182,20 @@ namespace Welnora.Core.Network
 
                 if (downloadRequest.DownloadCallback != null)
                 {
-                    downloadRequest.DownloadCallback(downlaodResult);
+                    downloadRequest.DownloadCallback(downloadResult);
                 }
             }
             else
             {
                 // The error text joins the URL, the timeout marker, the start time and the current
                 // time with " - ".
-                downlaodResult = new DownloadResult(string.Format("{0} - {1} - {2} - {3}", downloadRequest.Url, "Request timeout", downloadRequest.StartTime.ToString(), Time.time.ToString())) { StateObject = downloadRequest.StateObject };
-                Debug.LogWarning(downlaodResult.Error);
+                downloadResult = new DownloadResult(string.Format("{0} - {1} - {2} - {3}", downloadRequest.Url, "Request timeout", downloadRequest.StartTime.ToString(), Time.time.ToString())) { StateObject = downloadRequest.StateObject };
+                Debug.LogWarning(downloadResult.Error);
                 // The callback is raised on both paths, so callers get one result per request
                 // unless Dispose stopped it.
                 if (downloadRequest.DownloadCallback != null)
                 {
-                    downloadRequest.DownloadCallback(downlaodResult);
+                    downloadRequest.DownloadCallback(downloadResult);
                 }
             }
         }

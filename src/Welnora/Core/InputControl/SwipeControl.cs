@@ -140,17 +140,17 @@ namespace Welnora.Core.InputControl
 
                     // Each axis is tested on its own; a diagonal past the threshold on both axes
                     // raises ANY, then one horizontal and one vertical event.
-                    bool right = Mathf.Abs(_swipeOffset.x) > minSwipeDistance ? true : false;
-                    bool up = Mathf.Abs(_swipeOffset.y) > minSwipeDistance ? true : false;
+                    bool horizontal = Mathf.Abs(_swipeOffset.x) > minSwipeDistance ? true : false;
+                    bool vertical = Mathf.Abs(_swipeOffset.y) > minSwipeDistance ? true : false;
 
                     // any direction swipe
-                    if (right || up) {
+                    if (horizontal || vertical) {
                         if (ANY != null) {
                             ANY(this);
                         }
                     }
 
-                    if (right) {
+                    if (horizontal) {
                         // detect right swipe
                         if (_swipeOffset.x > 0) {
                             if (RIGHT != null) {
@@ -165,7 +165,7 @@ namespace Welnora.Core.InputControl
                         }
                     }
 
-                    if (up) {
+                    if (vertical) {
                         // detect swipe up
                         if (_swipeOffset.y > 0) {
                             if (UP != null) {
@@ -190,10 +190,10 @@ namespace Welnora.Core.InputControl
 
                     // DRAG is tested on per-frame movement, so a slow drag below minDragOffset per
                     // frame raises nothing.
-                    bool right = Mathf.Abs(_dragOffset.x) > minDragOffset ? true : false;
-                    bool up = Mathf.Abs(_dragOffset.y) > minDragOffset ? true : false;
+                    bool horizontal = Mathf.Abs(_dragOffset.x) > minDragOffset ? true : false;
+                    bool vertical = Mathf.Abs(_dragOffset.y) > minDragOffset ? true : false;
 
-                    if (right || up) {
+                    if (horizontal || vertical) {
                         if (DRAG != null) {
                             DRAG(this);
                         }

@@ -232,7 +232,7 @@ namespace Welnora.UI
 
             // Play, rate and leaderboard re-enable all buttons when released through
             // SelectableButton, since their actions may keep this popup on screen.
-            _btnPlay.GetComponent<SelectableButton>().Relesed += OnRelesedHandler;
+            _btnPlay.GetComponent<SelectableButton>().Released += OnReleasedHandler;
 
             _btnLanguage.onClick.AddListener(() =>
             {
@@ -252,7 +252,7 @@ namespace Welnora.UI
                 BtnRateClickEvent();
             });
 
-            _btnRate.GetComponent<SelectableButton>().Relesed += OnRelesedHandler;
+            _btnRate.GetComponent<SelectableButton>().Released += OnReleasedHandler;
 
             btnSettings.onClick.AddListener(() =>
             {
@@ -264,7 +264,7 @@ namespace Welnora.UI
                 DisableButtons();
                 BtnLeaderboardClickEvent();
             });
-            _btnLeaderboard.GetComponent<SelectableButton>().Relesed += OnRelesedHandler;
+            _btnLeaderboard.GetComponent<SelectableButton>().Released += OnReleasedHandler;
 
             // The free-space buttons raise their events without disabling anything, so taps
             // outside the menu keep working.
@@ -279,7 +279,7 @@ namespace Welnora.UI
             });
         }
 
-        private void OnRelesedHandler()
+        private void OnReleasedHandler()
         {
             EnableButtons();
         }

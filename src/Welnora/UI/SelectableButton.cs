@@ -12,7 +12,7 @@ namespace Welnora.UI
     [RequireComponent(typeof(Button))]
     public class SelectableButton : MonoBehaviour
     {
-        public event Action Relesed = delegate { };
+        public event Action Released = delegate { };
 
         private void Awake()
         {
@@ -22,7 +22,7 @@ namespace Welnora.UI
         private IEnumerator RaiseReleased()
         {
             yield return null;
-            Relesed();
+            Released();
         }
     }
 }

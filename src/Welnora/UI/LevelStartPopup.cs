@@ -119,22 +119,22 @@ namespace Welnora.UI
 
             // Unsubscribing before subscribing keeps one handler per event when Init runs more
             // than once, so a tap never starts the game twice.
-            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted -= OnCharackterTapAnimStarted;
-            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted -= OnCharackterTapAnimStarted;
+            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted -= OnCharacterTapAnimStarted;
+            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted -= OnCharacterTapAnimStarted;
 
-            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted += OnCharackterTapAnimStarted;
-            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted += OnCharackterTapAnimStarted;
+            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted += OnCharacterTapAnimStarted;
+            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimStarted += OnCharacterTapAnimStarted;
 
-            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded -= OnCharackterTapAnimEnded;
-            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded -= OnCharackterTapAnimEnded;
+            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded -= OnCharacterTapAnimEnded;
+            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded -= OnCharacterTapAnimEnded;
 
-            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded += OnCharackterTapAnimEnded;
-            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded += OnCharackterTapAnimEnded;
+            _heroSprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded += OnCharacterTapAnimEnded;
+            _enemySprite.GetComponent<CharacterTapJumping>().JumpingAnimEnded += OnCharacterTapAnimEnded;
 
             InitListeners();
         }
 
-        private void OnCharackterTapAnimStarted()
+        private void OnCharacterTapAnimStarted()
         {
             DisableButtons();
         }
@@ -143,7 +143,7 @@ namespace Welnora.UI
         /// A finished tap jump on either character starts the game the same way the play button
         /// does, with buttons kept disabled.
         /// </summary>
-        private void OnCharackterTapAnimEnded()
+        private void OnCharacterTapAnimEnded()
         {
             DisableButtons();
             BtnPlayClickEvent();
@@ -179,9 +179,9 @@ namespace Welnora.UI
         /// </summary>
         public void InitCharacters()
         {
-            SkinPair currenSkinSet = SkinManager.Instance.CurrentSkinPair;
-            SkinItem heroItem = SkinItems.Instance.GetSkinItemById(currenSkinSet.heroSkinId);
-            SkinItem enemyItem = SkinItems.Instance.GetSkinItemById(currenSkinSet.enemySkinId);
+            SkinPair currentSkinPair = SkinManager.Instance.CurrentSkinPair;
+            SkinItem heroItem = SkinItems.Instance.GetSkinItemById(currentSkinPair.heroSkinId);
+            SkinItem enemyItem = SkinItems.Instance.GetSkinItemById(currentSkinPair.enemySkinId);
 
             _heroSprite.sprite = heroItem.faceRightSprite;
             _heroSprite.rectTransform.parent.GetComponent<RectTransform>().anchoredPosition = GetSkinItemPosition(heroItem);
@@ -284,7 +284,7 @@ namespace Welnora.UI
             EnableButtons();
         }
 
-        private IEnumerator DelayedSengBtnLanguageClickEvent()
+        private IEnumerator DelayedSendBtnLanguageClickEvent()
         {
             yield return new WaitForSeconds(0.3f);
             EnableButtons();

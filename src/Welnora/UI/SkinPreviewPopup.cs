@@ -68,9 +68,9 @@ namespace Welnora.UI
 
         public event Action BtnPlusClickEvent = () => { };
 
-        public event Action<SkinPairID> SkinPairReversedEvent = skinPairIndex => { };
+        public event Action<SkinPairID> SkinPairReversedEvent = skinPairId => { };
 
-        public event Action<SkinPairID> BtnPlayClickEvent = skinPairIndex => { };
+        public event Action<SkinPairID> BtnPlayClickEvent = skinPairId => { };
 
         public event Action<SkinPair> SkinPairUnlockedEvent = skinPair => { };
 
@@ -190,14 +190,14 @@ namespace Welnora.UI
                 }
 
                 //Remove other skin view items from the scroll
-                var removeAbleSkinPairs =
+                var removableItems =
                     _skinViewItems.Where(svi => (currentSkinPairs.Contains(svi.SkinPair) == false)).ToList();
-                foreach (var svi in removeAbleSkinPairs)
+                foreach (var svi in removableItems)
                 {
                     RemoveOnePopupItem(svi.SkinPair);
                 }
 
-                // Remembering the page means a later Show without a skinPairID reopens on the page
+                // Remembering the page means a later Show without a pageIndex reopens on the page
                 // the player last viewed.
                 startingPage = snapRect.currentPage;
                 _previousIndex = startingPage;
@@ -246,13 +246,13 @@ namespace Welnora.UI
 
             foreach (SkinPair skinPair in SkinPairs.Instance.GetOrderedSkinPairs())
             {
-                var skinViewItem = Util.Create("PopupViewItemHolder");
-                skinViewItem.transform.SetParent(_content);
-                skinViewItem.transform.localScale = Vector3.one;
+                var holder = Util.Create("PopupViewItemHolder");
+                holder.transform.SetParent(_content);
+                holder.transform.localScale = Vector3.one;
 
                 // Each ordered pair gets one empty holder page; items are spawned into the holders
                 // lazily by PageChangedEvent. A pair listed twice would make Dictionary.Add throw.
-                pageSkinDictionary.Add(skinPair, skinViewItem);
+                pageSkinDictionary.Add(skinPair, holder);
                 _pairs.Add(skinPair);
 
                 var isLocked = SkinManager.Instance.IsLocked(skinPair.Id);
@@ -366,8 +366,8 @@ namespace Welnora.UI
         {
             var textFormat = PopupTexts.SkinPreviewUnlockedOutOf;
             var unlockCount = "<size=120>" + _unlockedCount + "</size>";
-            var searchedCount = "<size=120>" + _skinCounts + "</size>";
-            _unlockedItemsCountText.text = string.Format(textFormat, unlockCount, searchedCount);
+            var totalCount = "<size=120>" + _skinCounts + "</size>";
+            _unlockedItemsCountText.text = string.Format(textFormat, unlockCount, totalCount);
         }
 
         private void OnSkinViewItemBuy(SkinViewItem skinViewItem)
@@ -511,7 +511,7 @@ namespace Welnora.UI
 
         #region public methods
 
-        public void Show(int gemCount, PopupAnimationType animType = PopupAnimationType.None, int skinPairID = -1,
+        public void Show(int gemCount, PopupAnimationType animType = PopupAnimationType.None, int pageIndex = -1,
             Action showEndCallback = null)
         {
             _popupOpened = false;
@@ -522,11 +522,11 @@ namespace Welnora.UI
 
             UpdateGemCountText(gemCount);
 
-            // A skinPairID other than -1 is used directly as a page index, so it must match the
-            // pair's position in the ordered list.
-            if (skinPairID != -1)
+            // A pageIndex other than -1 is used directly as the starting page, so it must match
+            // the pair's position in the ordered list.
+            if (pageIndex != -1)
             {
-                startingPage = skinPairID;
+                startingPage = pageIndex;
                 _previousIndex = startingPage;
             }
             else
@@ -606,10 +606,10 @@ namespace Welnora.UI
             Hide(hideCallback);
         }
 
-        IEnumerator DispatchSkinPairUnlockedEvent(SkinViewItem skinPair)
+        IEnumerator DispatchSkinPairUnlockedEvent(SkinViewItem skinViewItem)
         {
             yield return new WaitForSeconds(AnimationDuration);
-            SkinPairUnlockedEvent(skinPair.SkinPair);
+            SkinPairUnlockedEvent(skinViewItem.SkinPair);
         }
 
         #endregion

@@ -305,8 +305,7 @@ namespace Welnora.UI
         {
             var pair = _pairs[index];
             var holder = pageSkinDictionary[pair].transform;
-            var item = CreateOnePreviewItem(holder, pair);
-            return item;
+            return CreateOnePreviewItem(holder, pair);
         }
 
         /// <summary>

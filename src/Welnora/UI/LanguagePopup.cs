@@ -71,7 +71,7 @@ namespace Welnora.UI
                     continue;
                 }
 
-                GameObject item = (GameObject)Instantiate(_itemTemplate);
+                GameObject item = Instantiate(_itemTemplate);
                 item.name = pair.Key;
                 item.transform.SetParent(_content, false);
                 item.SetActive(true);

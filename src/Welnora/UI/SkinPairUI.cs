@@ -93,9 +93,9 @@ namespace Welnora.UI
             _heroItem = heroItem;
             _enemyItem = enemyItem;
 
-            Transform sp = btnSelectTransform.FindChild("SkinPair");
-            _heroIcon = sp.FindChild("HeroIcon").GetComponent<Image>();
-            _enemyIcon = sp.FindChild("EnemyIcon").GetComponent<Image>();
+            Transform skinPairTransform = btnSelectTransform.FindChild("SkinPair");
+            _heroIcon = skinPairTransform.FindChild("HeroIcon").GetComponent<Image>();
+            _enemyIcon = skinPairTransform.FindChild("EnemyIcon").GetComponent<Image>();
 
             // Init states
             Transform statesTransform = Util.GetChild(btnSelectTransform.gameObject, "States").transform;
@@ -200,8 +200,8 @@ namespace Welnora.UI
             else
             {
                 // Activate name or price by condition: if pair is locked - activate price, else - name
-                bool isActiveName = stateToActivate == SkinPairUIState.Locked;
-                EnableEitherNamesOrPrice(isActiveName);
+                bool isLocked = stateToActivate == SkinPairUIState.Locked;
+                EnableEitherNamesOrPrice(isLocked);
                 skinNamesText.color = _unselectedTextColor;
             }
 
@@ -235,9 +235,9 @@ namespace Welnora.UI
             {
                 _heroIcon.sprite = _heroItem.faceRightSprite;
                 _enemyIcon.sprite = _enemyItem.faceLeftSprite;
-                float color = 42f / 255f;
-                _heroIcon.color = new Color(color, color, color, 1);
-                _enemyIcon.color = new Color(color, color, color, 1);
+                float brightness = 42f / 255f;
+                _heroIcon.color = new Color(brightness, brightness, brightness, 1);
+                _enemyIcon.color = new Color(brightness, brightness, brightness, 1);
             }
             else
             {

@@ -51,9 +51,9 @@ namespace Welnora.UI
             gameObject.SetActive( false );
         }
 
-        public void UpdateGemCountText( int score )
+        public void UpdateGemCountText( int gemCount )
         {
-            _textGemCount.text = score.ToString();
+            _textGemCount.text = gemCount.ToString();
         }
 
         public void AddGemCountText( int gemCount )

@@ -1,4 +1,4 @@
-// Jobs 8 to 15 and 17: the popups, purchases, ads and settings around the runs, on the example's
+// The popups, purchases, ads and settings around the runs, on the example's
 // scenes.
 using System.IO;
 using System.Linq;

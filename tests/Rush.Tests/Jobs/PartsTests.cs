@@ -1,4 +1,4 @@
-// Job 18: the parts no game code calls yet, each used as a caller would.
+// The parts no game code calls yet, each used as a caller would.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 2 to 6: a run from the title popup, played by taps on the example's scenes.
+// A run from the title popup, played by taps on the example's scenes.
 using System.Linq;
 using Assets.Scripts.Soomla;
 using UnityEngine;

@@ -23,7 +23,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job8_PauseDuringARunAndResumeWithSoundAndMusicToggles()
+        public void PauseDuringARunAndResumeWithSoundAndMusicToggles()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -73,7 +73,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job9_SkinsUnlockWithGemsAndTooFewGemsOpenTheGemShop()
+        public void SkinsUnlockWithGemsAndTooFewGemsOpenTheGemShop()
         {
             using (var game = new Game(Game.Seasoned + ",\"soomla.balance.currency_gems\":\"i:150\""))
             {
@@ -116,7 +116,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job10_GemShopAndNoAdsAreAnsweredUnpaidAndRestoreFindsNothing()
+        public void GemShopAndNoAdsAreAnsweredUnpaidAndRestoreFindsNothing()
         {
             using (var game = new Game(Game.Seasoned + ",\"soomla.balance.currency_gems\":\"i:10\""))
             {
@@ -150,7 +150,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job11_RewardedVideoAndInterstitialTakeTurnsAndTheBannerShows()
+        public void RewardedVideoAndInterstitialTakeTurnsAndTheBannerShows()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -182,7 +182,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job12_APickedLanguageChangesTheTextsAndIsKept()
+        public void APickedLanguageChangesTheTextsAndIsKept()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -209,7 +209,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job13_SettingsPanelOpensClosesAndALikeGivesGemsOnce()
+        public void SettingsPanelOpensClosesAndALikeGivesGemsOnce()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -234,7 +234,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job14_RateShareAndLeaderboard()
+        public void RateShareAndLeaderboard()
         {
             using (var game = new Game(Game.Seasoned + ",\"RateUsGameplayCount\":\"i:11\""))
             {
@@ -263,7 +263,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job7_TutorialOnTheFirstRunHintLaterAndHelpReplaysIt()
+        public void TutorialOnTheFirstRunHintLaterAndHelpReplaysIt()
         {
             using (var game = new Game("\"TotalGameplaysCount\":\"i:6\",\"IsEnemyPresented\":\"i:1\""))
             {
@@ -297,7 +297,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job15_TheRunTakesAVisibleThemeAndEventsCarryTheExperiments()
+        public void TheRunTakesAVisibleThemeAndEventsCarryTheExperiments()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -317,7 +317,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job17_DebugKeysEnterThePipeAndPause()
+        public void DebugKeysEnterThePipeAndPause()
         {
             using (var game = new Game(Game.Seasoned))
             {

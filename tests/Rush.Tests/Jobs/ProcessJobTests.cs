@@ -29,7 +29,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job1_FirstLaunchStartsARunThenTheTitlePopup()
+        public void FirstLaunchStartsARunThenTheTitlePopup()
         {
             string dir = NewDir();
 
@@ -45,7 +45,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job4_TheBestScoreIsKeptOverARelaunch()
+        public void TheBestScoreIsKeptOverARelaunch()
         {
             string dir = NewDir(Game.Seasoned);
             string run = "click UIManager/LevelStartPopup/FreeSpace; wait 1; tap right; tap left; tap right; wait 10; screen";
@@ -58,7 +58,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job16_AppDataIsRefreshedFromTheServerAtGameOver()
+        public void AppDataIsRefreshedFromTheServerAtGameOver()
         {
             // The server's app data: other experiments, a new rewarded video reward, level 0 in a
             // new version, with the shipped level files beside it.

@@ -14,7 +14,7 @@ namespace Rush.Tests.Jobs
         // Past the tutorial, the enemy's hidden starts and the first-launch run.
 
         [Fact]
-        public void Job2_TapsHopTheHeroScoreAndTheCameraFollows()
+        public void TapsHopTheHeroScoreAndTheCameraFollows()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -48,7 +48,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job3_GemsOfARunArePaidIntoTheStoreAtGameOver()
+        public void GemsOfARunArePaidIntoTheStoreAtGameOver()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -75,7 +75,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job4_ObstacleWallAndEnemyEndTheRunReplayAndHome()
+        public void ObstacleWallAndEnemyEndTheRunReplayAndHome()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -114,7 +114,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job5_EnemyChasesObstaclesMoveSlidersCarry()
+        public void EnemyChasesObstaclesMoveSlidersCarry()
         {
             using (var game = new Game(Game.Seasoned))
             {
@@ -143,7 +143,7 @@ namespace Rush.Tests.Jobs
         }
 
         [Fact]
-        public void Job6_APipeLeadsToTheBonusLevelWithTripleGemsAndBack()
+        public void APipeLeadsToTheBonusLevelWithTripleGemsAndBack()
         {
             using (var game = new Game(Game.Seasoned))
             {

@@ -34,7 +34,7 @@ namespace Rush.Tests.Jobs
                 Assert.Equal(score.ToString(), Game.TextOf("UIManager/ScoreUI/TxtScore"));
                 Assert.True(Camera.main.transform.position.y > cameraY + 1, "the camera stayed behind");
                 // The board ahead holds the obstacles of the shipped levels.
-                Assert.Contains(Enumerable.Range(Game.Hero.Row, 30).SelectMany(r => Enumerable.Range(0, 15).Select(c => Game.Board.GetAssetAt(r, c).GetMainView().Value)),
+                Assert.Contains(Enumerable.Range(Game.Hero.Row, 30).SelectMany(r => Enumerable.Range(0, RushBoardManager.BoardWidth).Select(c => Game.Board.GetAssetAt(r, c).GetMainView().Value)),
                     t => t == RushCellType.Obstacle);
                 Assert.Empty(EngineHost.Errors);
             }
@@ -84,7 +84,7 @@ namespace Rush.Tests.Jobs
 
                 // An obstacle: the end popup with the score, the best score kept.
                 int start = Game.Hero.Row;
-                Assert.True(game.HopTo((r, c, t) => t == RushCellType.Obstacle && c >= 0 && c < 15));
+                Assert.True(game.HopTo((r, c, t) => t == RushCellType.Obstacle && c >= 0 && c < RushBoardManager.BoardWidth));
                 int score = Game.Hero.Row - start;
                 Assert.True(game.WaitFor(() => Game.Shown("UIManager/LevelEndPopup")));
                 Assert.False(GameplayManager.Instance.IsCollidedWithEnemy);

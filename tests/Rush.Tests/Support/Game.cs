@@ -311,7 +311,7 @@ namespace Rush.Tests
             for (int r = Hero.Row + above; r >= Hero.Row - below; r--)
             {
                 text.Append(r.ToString().PadLeft(4) + " ");
-                for (int c = 0; c < 15; c++)
+                for (int c = 0; c < RushBoardManager.BoardWidth; c++)
                 {
                     text.Append(r == Hero.Row && c == Hero.Col ? 'H' : "._OMmSGP"[(int)CellAt(board, r, c)]);
                 }

@@ -18,8 +18,7 @@ namespace Rush.Tests.Rules
 
         static Game Played(int gameplays)
         {
-            var game = new Game("\"TotalGameplaysCount\":\"i:" + gameplays + "\"");
-            return game;
+            return new Game("\"TotalGameplaysCount\":\"i:" + gameplays + "\"");
         }
 
         [Theory]

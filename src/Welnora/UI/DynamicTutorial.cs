@@ -41,7 +41,7 @@ namespace Welnora.UI
             _right.SetActive(false);
         }
 
-        public void ShowPartes(bool isLeft)
+        public void ShowParts(bool isLeft)
         {
             _left.SetActive(isLeft);
             _right.SetActive(!isLeft);

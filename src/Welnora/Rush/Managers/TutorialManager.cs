@@ -518,7 +518,7 @@ namespace Welnora.Rush.Managers {
 			_tutorialTileLeft.gameObject.SetActive(isLeftSequence);
 			_tutorialTileRight.gameObject.SetActive(!isLeftSequence);		
 
-			_uiManager.DynamicTutorial.ShowPartes(isLeftSequence);
+			_uiManager.DynamicTutorial.ShowParts(isLeftSequence);
 
 			if(isLeftSequence) {
 				_tutorialTileLeft.transform.localPosition = BoardCreator.GetTilePositionByRowCol(++_heroCurrentRow, --_heroCurrentCol);

@@ -12,7 +12,7 @@ namespace Welnora.Rush.Gameplay
 
         /// <summary>
         /// The bottom part starts visible. Enable can only hide it, and once hidden it stays hidden
-        /// until FadeInBottonPart.
+        /// until FadeInBottomPart.
         /// </summary>
         protected override void Awake()
         {
@@ -37,7 +37,7 @@ namespace Welnora.Rush.Gameplay
             _viewBottom.enabled = isEnabled;
         }
 
-        public void FadeInBottonPart()
+        public void FadeInBottomPart()
         {
             // Starts at alpha 0, keeping the RGB, then fades to full over 0.3 s.
             _viewBottom.color = new Color(_viewBottom.color.r, _viewBottom.color.g, _viewBottom.color.b, 0);

@@ -164,7 +164,7 @@ namespace Welnora.Rush.Managers
 		{
 			foreach (var obstacleView in _obstacleViewsToFadeInAfterTutorial)
 			{
-				obstacleView.FadeInBottonPart();
+				obstacleView.FadeInBottomPart();
 			}
 			_obstacleViewsToFadeInAfterTutorial.Clear();
 		}

@@ -259,7 +259,7 @@ namespace Welnora.Rush.Managers
         
         public void ShowBufferedObstaclesBottomsAfterTutorial()
         {
-            _rushBoardManager.FadeInBufferedObstaclesBottons();
+            _rushBoardManager.FadeInBufferedObstaclesBottoms();
         }
         
         /// <summary>

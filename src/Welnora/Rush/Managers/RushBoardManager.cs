@@ -160,7 +160,7 @@ namespace Welnora.Rush.Managers
 			}
 		}
 
-		public void FadeInBufferedObstaclesBottons()
+		public void FadeInBufferedObstaclesBottoms()
 		{
 			foreach (var obstacleView in _obstacleViewsToFadeInAfterTutorial)
 			{
@@ -244,7 +244,7 @@ namespace Welnora.Rush.Managers
 							var shouldSetEdges = IsLeftEdgeVisible(row, col) || IsRightEdgeVisible(row, col);
 							var shouldHideBottom = !GameManager.Instance.CanShowObstaclesBottomParts();
 							// While bottoms cannot be shown, the view is buffered so
-							// FadeInBufferedObstaclesBottons can reveal it later.
+							// FadeInBufferedObstaclesBottoms can reveal it later.
 							if (shouldHideBottom)
 							{
 								_obstacleViewsToFadeInAfterTutorial.Add(obstacleView);

@@ -161,12 +161,12 @@ namespace Welnora.Rush.Managers
 
         public void MoveObstaclesUnderBlocker()
         {
-            _rushBoardManager.MoveTotorialsObstaclesDown();
+            _rushBoardManager.MoveTutorialObstaclesDown();
         }
 
         public void MoveObstaclesOverTheBlocker()
         {
-            _rushBoardManager.MoveTotorialsObstaclesUp();
+            _rushBoardManager.MoveTutorialObstaclesUp();
         }
 
         public void MoveCamera()

@@ -595,7 +595,7 @@ namespace Welnora.Rush.Managers
 			}
 		}
 
-		public void MoveTotorialsObstaclesUp()
+		public void MoveTutorialObstaclesUp()
 		{
 			if (_tutorialBoardObstacles == null) {
 				return;
@@ -606,7 +606,7 @@ namespace Welnora.Rush.Managers
 			}
 		}
 
-		public void MoveTotorialsObstaclesDown()
+		public void MoveTutorialObstaclesDown()
 		{
 			if (_tutorialBoardObstacles == null) {
 				return;

@@ -80,7 +80,7 @@ namespace Welnora.UI
             _txtScore.text = ScoreManager.Score.ToString();
             _txtBestScore.text = ScoreManager.BestScore.ToString();
             _newHighscore.SetActive(GameManager.Instance.isHighscoreAchieved);
-            _watchAd.SetActive(AdsManager.Instance.IsIncentivesedAdShowTime());
+            _watchAd.SetActive(AdsManager.Instance.IsIncentivizedAdShowTime());
             _btnWatchAd.interactable = true;
 
             ShowAnimated(PopupAnimationType.Scale, onShown);

@@ -296,7 +296,7 @@ namespace Welnora.Rush.Managers
         /// <summary>
         /// Checking availability here also counts a miss toward the three-failure refetch.
         /// </summary>
-        public bool IsIncentivesedAdShowTime()
+        public bool IsIncentivizedAdShowTime()
         {
             return GetAdTypeToShow() == AdType.Incentivized && CheckIncentivizedAvailability();
         }

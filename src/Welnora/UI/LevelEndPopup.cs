@@ -28,7 +28,7 @@ namespace Welnora.UI
         /// <summary>
         /// Raised by the home button.
         /// </summary>
-        public event Action BtnRestartClickEvent = delegate { };
+        public event Action BtnHomeClickEvent = delegate { };
         public event Action BtnSkinsClickEvent = delegate { };
         public event Action BtnShareClickEvent = delegate { };
         public event Action BtnRateClickEvent = delegate { };
@@ -52,7 +52,7 @@ namespace Welnora.UI
             _txtNewHighscore = Util.GetChild<Text>(_newHighscore, "Text");
 
             transform.FindChild("FreeSpace").GetComponent<Button>().onClick.AddListener(() => { FreeSpaceClickEvent(); });
-            Util.GetChild<Button>(gameObject, "Buttons/BtnHome/Button").onClick.AddListener(() => { BtnRestartClickEvent(); });
+            Util.GetChild<Button>(gameObject, "Buttons/BtnHome/Button").onClick.AddListener(() => { BtnHomeClickEvent(); });
             Util.GetChild<Button>(gameObject, "Buttons/BtnSkins/Button").onClick.AddListener(() => { BtnSkinsClickEvent(); });
             Util.GetChild<Button>(gameObject, "Buttons/BtnShare/Button").onClick.AddListener(() => { BtnShareClickEvent(); });
             Util.GetChild<Button>(gameObject, "Buttons/BtnRate/Button").onClick.AddListener(() => { BtnRateClickEvent(); });

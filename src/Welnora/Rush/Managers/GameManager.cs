@@ -332,8 +332,8 @@ namespace Welnora.Rush.Managers
             _uiManager.SettingsPopup.PlexFbPageLikedEvent -= OnPlexFbPageLiked;
             _uiManager.SettingsPopup.PlexFbPageLikedEvent += OnPlexFbPageLiked;
 
-            _uiManager.LevelEndPopup.BtnRestartClickEvent -= OnLevelEndPopupBtnHomeClick;
-            _uiManager.LevelEndPopup.BtnRestartClickEvent += OnLevelEndPopupBtnHomeClick;
+            _uiManager.LevelEndPopup.BtnHomeClickEvent -= OnLevelEndPopupBtnHomeClick;
+            _uiManager.LevelEndPopup.BtnHomeClickEvent += OnLevelEndPopupBtnHomeClick;
             _uiManager.LevelEndPopup.BtnSkinsClickEvent -= OnLevelEndPopupBtnSkinsClick;
             _uiManager.LevelEndPopup.BtnSkinsClickEvent += OnLevelEndPopupBtnSkinsClick;
 
@@ -433,7 +433,7 @@ namespace Welnora.Rush.Managers
             _uiManager.SettingsPopup.PlexFbPageLikedEvent -= OnPlexFbPageLiked;
 
             _uiManager.LevelEndPopup.FreeSpaceClickEvent -= OnLevelEndPopupBtnFreespaceClick;
-            _uiManager.LevelEndPopup.BtnRestartClickEvent -= OnLevelEndPopupBtnHomeClick;
+            _uiManager.LevelEndPopup.BtnHomeClickEvent -= OnLevelEndPopupBtnHomeClick;
             _uiManager.LevelEndPopup.BtnSkinsClickEvent -= OnLevelEndPopupBtnSkinsClick;
             _uiManager.LevelEndPopup.BtnShareClickEvent -= OnBtnShareClick;
             _uiManager.LevelEndPopup.BtnRateClickEvent -= OnBtnRateClick;

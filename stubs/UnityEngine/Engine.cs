@@ -831,7 +831,7 @@ namespace UnityEngine
         /// <summary>Calls OnApplicationPause(paused) on every script of the active objects.</summary>
         public static void SendApplicationPause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
 
-        /// <summary>Stands in for an animation clip event: after SetTrigger(trigger) (or Play(trigger)) on this
+        /// <summary>Stands in for an animation clip event: after SetTrigger(trigger) on this
         /// Animator (or on its clones), method is sent by SendMessage to its object after delay seconds.</summary>
         public static void AddAnimationEvent(Animator animator, string trigger, string method, float delay)
         {
